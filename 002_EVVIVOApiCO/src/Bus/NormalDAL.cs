@@ -1,0 +1,237 @@
+using System;
+using System.Reflection;
+using System.Data;
+using System.Data.SqlClient;
+using EVVIVO.Api.CO.Tool;
+using ADODB;
+using MSXML2;
+using EVVIVO.Api.Model;
+
+namespace EVVIVO.Api.CO.Bus
+{
+    public class NormalDAL
+    {
+        /// <summary>
+        /// 获取U8单据编码
+        /// </summary>
+        /// <param name="cardNumber"></param>
+        /// <param name="domHead"></param>
+        /// <param name="u8login"></param>
+        /// <param name="connection"></param>
+        /// <returns></returns>
+        public string GetBillNo(string cardNumber, MSXML2.DOMDocument domHead, object u8login, ADODB.Connection connection)
+        {
+            string bilCode = "";
+
+            try
+            {
+                object sLogin = null;
+
+                Type clsVoucherType = Type.GetTypeFromProgID("USERPCO.VoucherCO");
+                object clsVoucher = Activator.CreateInstance(clsVoucherType);
+
+                Type clsCommonType = Type.GetTypeFromProgID("USCOMMON.PublicSub");
+                object clsCommon = Activator.CreateInstance(clsCommonType);
+                string sPassword = "";
+                // sPassword is passed by value, so it stays empty. A failed initialisation
+                // therefore throws with an empty message, which is swallowed below.
+                bool bret = (bool)clsVoucherType.InvokeMember("IniLogin", BindingFlags.InvokeMethod, null, clsVoucher, new object[] { u8login, sPassword });
+                if (!bret)
+                    throw new Exception(sPassword);
+
+                //获取login类的对象
+                sLogin = clsVoucherType.InvokeMember("Login", BindingFlags.GetProperty, null, clsVoucher, null);
+
+                // SetBillSerial is called only when manual editing of the number is disabled.
+                // Otherwise the caller's number is used.
+                if (BVoucherCodeAuto(cardNumber, connection))
+                {
+                    bilCode = clsCommonType.InvokeMember("SetBillSerial", BindingFlags.InvokeMethod, null, clsCommon, new object[] { sLogin, cardNumber, domHead }).ToString();
+                }
+            }
+            catch (Exception ex)
+            {
+                bilCode = "";
+                string str = ex.Message;
+            }
+
+            return bilCode;
+        }
+
+        /// <summary>
+        /// 获取扩展信息
+        /// </summary>
+        /// <param name="cardnumber"></param>
+        /// <param name="cExtendType"></param>
+        /// <param name="conn"></param>
+        /// <param name="cExtendField"></param>
+        /// <param name="cExtendJoin"></param>
+        public static void GetExtraTableInfo(string cardnumber, string cExtendType, ADODB.Connection conn, out string cExtendField, out string cExtendJoin)
+        {
+
+            try
+            {
+                cExtendField = "";
+                cExtendJoin = "";
+                string cSQLSignDz = string.Format("select cextendfield,cextendjoin from voucherextendinfo with(nolock) where cardnumber='{0}' and cextendtype='{1}' and  bextend='2' ", (cardnumber ?? "").Replace("'", "''"), (cExtendType ?? "").Replace("'", "''"));
+
+
+                DataTable dt = DBhelper.ExecuteAdodb(conn, cSQLSignDz);
+                // Only the first matching row is used.
+                if (dt != null && dt.Rows.Count > 0)
+                {
+                    cExtendField = dt.Rows[0]["cextendfield"].ToString();
+                    cExtendJoin = dt.Rows[0]["cextendjoin"].ToString();
+                }
+
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
+        }
+
+        /// <summary>
+        /// 判断是否自动生成单据号
+        /// </summary>
+        /// <param name="cardNumber"></param>
+        /// <param name="connection"></param>
+        /// <returns></returns>
+        public bool BVoucherCodeAuto(string cardNumber, ADODB.Connection connection)
+        {
+            try
+            {
+                MSXML2.IXMLDOMElement test;
+                MSXML2.DOMDocument doc = new MSXML2.DOMDocumentClass();
+                Type clsCommonType = Type.GetTypeFromProgID("UFBillComponent.clsBillComponent");
+                object clsCommon = Activator.CreateInstance(clsCommonType);
+
+                // InitBill's result is not checked, so a failed init surfaces as a format or parse
+                // error below.
+                bool bret = (bool)clsCommonType.InvokeMember("InitBill", BindingFlags.InvokeMethod, null, clsCommon, new object[] { connection.ConnectionString, cardNumber });
+                string format = clsCommonType.InvokeMember("GetBillFormat", BindingFlags.InvokeMethod, null, clsCommon, null).ToString();
+                doc.loadXML(format);
+                test = (MSXML2.IXMLDOMElement)doc.selectSingleNode("//单据编号");
+                if (test.getAttribute("允许手工修改").ToString().ToLower().Equals("true"))
+                {
+                    return false;
+                }
+                else
+                {
+                    return true;
+                }
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
+        }
+
+        /// <summary>
+        /// 获取登陆对象
+        /// </summary>
+        /// <param name="sSubId"></param>
+        /// <param name="sAccId"></param>
+        /// <param name="sYear"></param>
+        /// <param name="sUserId"></param>
+        /// <param name="sPassword"></param>
+        /// <param name="sDate"></param>
+        /// <param name="sServer"></param>
+        /// <param name="sSerial"></param>
+        /// <returns></returns>
+        public object GetU8Login(string sSubId, string sAccId, string sYear, string sUserId, string sPassword, string sDate, string sServer, string sSerial = "")
+        {
+            Type clsType = Type.GetTypeFromProgID("U8Login.clsLogin");
+            object clsObj = null;
+            bool bret = false;
+            try
+            {
+                #region .Net 授权代码
+
+                DateTime dt = DateTime.Now;
+                string cErrMsg = "";
+                int tp = new AuthorizeHelper().GetAuthorize(ref dt, ref cErrMsg);
+                if (!string.IsNullOrEmpty(cErrMsg))
+                {
+                    throw new Exception(cErrMsg);
+                }
+
+                if (tp == 0)
+                {
+                    throw new Exception("当前服务授权时间已到!");
+                }
+
+                #endregion
+
+
+                clsObj = Activator.CreateInstance(clsType);
+                bret = (bool)clsType.InvokeMember("Login", System.Reflection.BindingFlags.InvokeMethod, null, clsObj, new object[] { sSubId, sAccId, sYear, sUserId, sPassword, sDate, sServer, sSerial });
+                if (!bret)
+                {
+                    // On failure the component's ShareString property holds the reason.
+                    string sMsg = "登陆失败,原因:" + clsType.InvokeMember("ShareString", System.Reflection.BindingFlags.GetProperty, null, clsObj, null).ToString();
+                    throw new Exception(sMsg);
+                }
+
+                return clsObj;
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
+        }
+
+        #region 通过反射机制升成对象 调用方法
+
+        /// <summary>
+        /// 读取组件的属性值
+        /// </summary>
+        /// <param name="ComObject">组件实例</param>
+        /// <param name="PropertyName">属性名称</param>
+        /// <returns></returns>
+        public string InvokeProperty(object ComObject, string PropertyName)
+        {
+            if (ComObject == null) throw new Exception("未能获取组件的实例");
+            return ComObject.GetType().InvokeMember(PropertyName, BindingFlags.GetProperty, null, ComObject, null).ToString();
+        }
+
+        /// <summary>
+        /// 通过ProgID创建对象实例
+        /// </summary>
+        /// <param name="ComObjectName"></param>
+        /// <returns></returns>
+        public object CreateComFromString(string ComObjectName)
+        {
+            Type type = CreateComTypeFromString(ComObjectName);
+            object obj = Activator.CreateInstance(type);
+            return obj;
+        }
+
+        /// <summary>
+        /// 通过ProgID获取组件类型
+        /// </summary>
+        /// <param name="ComObjectName"></param>
+        /// <returns></returns>
+        public Type CreateComTypeFromString(string ComObjectName)
+        {
+            // Passing true makes an unknown ProgID throw instead of returning null.
+            Type t = Type.GetTypeFromProgID(ComObjectName, true);
+            return t;
+        }
+
+        /// <summary>
+        /// 调用对象的方法
+        /// </summary>
+        /// <param name="ComObject">获取要调用的组件</param>
+        /// <param name="Method">待调用的方法名称,如:'IniLogin'</param>
+        /// <param name="Args">方法中的实参,如:new object[]{,''}</param>
+        /// <returns></returns>
+        public object InvokeMethod(object ComObject, string Method, object[] Args,System.Reflection.ParameterModifier[] paramMods = null, string[] namedParameter=null)
+        {
+            if (ComObject == null) throw new Exception("未能获取组件的实例");
+            return ComObject.GetType().InvokeMember(Method, BindingFlags.InvokeMethod, null, ComObject, Args, paramMods, null, namedParameter);
+        }
+        #endregion
+    }
+
+}
