@@ -118,7 +118,8 @@ namespace BriroRen.ControllerTool
             string[] str_temp = cCurrentUserData.U8DbName.Split('_');
             // The login date is the day the session was created, not today.
             string sU8LoginDate = cCurrentUserData.LoginDateTime.ToString("yyyy-MM-dd");
-            string sPassword = cCurrentUserData.sPassword;
+            // The session (and DefaultLoginInfo) keep the password DES-encrypted.
+            string sPassword = Decrypt(cCurrentUserData.sPassword);
             NormalDAL normal = new NormalDAL();
             // Each call builds a new login object from the cached credentials.
             object U8login = normal.GetU8Login(sSubId, str_temp[1], str_temp[2], cCurrentUserData.sUserId, sPassword, sU8LoginDate, cCurrentUserData.U8ServerUrl);

@@ -64,7 +64,7 @@ namespace BriroRen.ControllerTool
             // The flow check rejects the call only when a workflow is enabled for this voucher
             // type and the header asks for it. In every other case the flag is forced to 0 below,
             // so the document is always saved outside the workflow.
-            bool IsEnabled = WF.IsFlowEnabled(con, VouchCardNumber.OtherOutVouch, out TableName);
+            bool IsEnabled = WF.IsFlowEnabled(con, VouchCardNumber.OtherOutVouch, ref TableName);
             if (IsEnabled)
             {
                 if (OtherOutData.iHead.iswfcontrolled == 1)
@@ -170,7 +170,7 @@ namespace BriroRen.ControllerTool
             MP_SaveVouchResult result;//返回结果
             //审批流过滤
             WorkFlowDAL WF = new WorkFlowDAL();
-            bool IsEnabled = WF.IsFlowEnabled(con, VouchCardNumber.OtherInVouch, out TableName);
+            bool IsEnabled = WF.IsFlowEnabled(con, VouchCardNumber.OtherInVouch, ref TableName);
             if (IsEnabled)
             {
                 if (OtherInData.iHead.iswfcontrolled == 1)
@@ -266,7 +266,7 @@ namespace BriroRen.ControllerTool
             //审批流过滤
             WorkFlowDAL WF = new WorkFlowDAL();
             string TableName = string.Empty;
-            bool IsEnabled = WF.IsFlowEnabled(con, VouchCardNumber.PosAdjustVouch, out TableName);
+            bool IsEnabled = WF.IsFlowEnabled(con, VouchCardNumber.PosAdjustVouch, ref TableName);
             if (IsEnabled)
             {
                 if (PosAdjustData.iHead.iswfcontrolled == 1)
@@ -349,7 +349,7 @@ namespace BriroRen.ControllerTool
             //审批流过滤
             WorkFlowDAL WF = new WorkFlowDAL();
             string TableName = string.Empty;
-            bool IsEnabled = WF.IsFlowEnabled(con, VouchCardNumber.TransVouch, out TableName);
+            bool IsEnabled = WF.IsFlowEnabled(con, VouchCardNumber.TransVouch, ref TableName);
             if (IsEnabled)
             {
                 if (WhTransData.iHead.iswfcontrolled == 1)
@@ -487,7 +487,7 @@ namespace BriroRen.ControllerTool
                 throw new Exception("保存材料出库单失败:请输入正确的单据数据!");
             }
             WorkFlowDAL WF = new WorkFlowDAL();
-            bool IsEnabled = WF.IsFlowEnabled(con, VouchCardNumber.MaterialOut, out TableName);
+            bool IsEnabled = WF.IsFlowEnabled(con, VouchCardNumber.MaterialOut, ref TableName);
             if (IsEnabled)
             {
                 if (MaterialOutData.iHead.iswfcontrolled == 1)
@@ -805,7 +805,7 @@ namespace BriroRen.ControllerTool
             //审批流过滤
             WorkFlowDAL WF = new WorkFlowDAL();
             string TableName = string.Empty;
-            bool IsEnabled = WF.IsFlowEnabled(con, VouchCardNumber.ProductIn, out TableName);
+            bool IsEnabled = WF.IsFlowEnabled(con, VouchCardNumber.ProductIn, ref TableName);
             if (IsEnabled)
             {
                 if (ProductInData.iHead.iswfcontrolled == 1)
@@ -930,7 +930,7 @@ namespace BriroRen.ControllerTool
             //审批流过滤
             WorkFlowDAL WF = new WorkFlowDAL();
             string TableName = string.Empty;
-            bool IsEnabled = WF.IsFlowEnabled(con, VouchCardNumber.PurchaseIn, out TableName);
+            bool IsEnabled = WF.IsFlowEnabled(con, VouchCardNumber.PurchaseIn, ref TableName);
             if (IsEnabled)
             {
                 if (PurchaseInData.iHead.iswfcontrolled == 1)
@@ -1136,7 +1136,7 @@ namespace BriroRen.ControllerTool
 
             //审批流过滤
             WorkFlowDAL WF = new WorkFlowDAL();
-            bool IsEnabled = WF.IsFlowEnabled(con, VouchCardNumber.SaleOut, out TableName);
+            bool IsEnabled = WF.IsFlowEnabled(con, VouchCardNumber.SaleOut, ref TableName);
             if (IsEnabled)
             {
                 if (SaleOutData.iHead.iswfcontrolled == 1)
@@ -1298,7 +1298,7 @@ namespace BriroRen.ControllerTool
             //审批流过滤
             WorkFlowDAL WF = new WorkFlowDAL();
 
-            bool IsEnabled = WF.IsFlowEnabled(con, VouchCardNumber.ShapeChangVouch, out TableName);
+            bool IsEnabled = WF.IsFlowEnabled(con, VouchCardNumber.ShapeChangVouch, ref TableName);
             if (IsEnabled)
             {
                 if (AssemData.iHead.iswfcontrolled == 1)

@@ -350,7 +350,7 @@ namespace BriroRen.Controllers
         /// <param name="listVouchDatas"></param>
         /// <returns></returns>
         [HttpPost]
-        public MP_ApiResult Add([FromBody] List<MP_SaveVouchDatas<ST.OtherIn>> listVouchDatas)
+        public MP_ApiResult Add([FromBody] List<MP_SaveVouchDatas<EVVIVO.Api.Model.ST.OtherIn>> listVouchDatas)
         {
             string inum = "OtherIn";
             string actinName = "Add";
@@ -382,7 +382,7 @@ namespace BriroRen.Controllers
 
                 lock (vouchSaveCore)
                 {
-                    foreach (MP_SaveVouchDatas<ST.OtherIn> mpsv in listVouchDatas)
+                    foreach (MP_SaveVouchDatas<EVVIVO.Api.Model.ST.OtherIn> mpsv in listVouchDatas)
                     {
                         if (mpsv.Inum.Equals(inum))
                         {
@@ -626,7 +626,7 @@ namespace BriroRen.Controllers
         /// <param name="listVouchDatas"></param>
         /// <returns></returns>
         [HttpPost]
-        public MP_ApiResult AddByPDA([FromBody] List<MP_SaveVouchDatas<ST.OtherIn>> listVouchDatas)
+        public MP_ApiResult AddByPDA([FromBody] List<MP_SaveVouchDatas<EVVIVO.Api.Model.ST.OtherIn>> listVouchDatas)
         {
             string inum = "OtherIn";
             string actinName = "AddByPDA";
@@ -660,11 +660,11 @@ namespace BriroRen.Controllers
                 {
                     conn.Open("", "", "", (int)ADODB.ConnectOptionEnum.adConnectUnspecified);
 
-                    foreach (MP_SaveVouchDatas<ST.OtherIn> mpsv in listVouchDatas)
+                    foreach (MP_SaveVouchDatas<EVVIVO.Api.Model.ST.OtherIn> mpsv in listVouchDatas)
                     {
                         if (mpsv.Inum.Equals(inum))
                         {
-                            ST.OtherIn oo = mpsv.Data;
+                            EVVIVO.Api.Model.ST.OtherIn oo = mpsv.Data;
                             oo.iHead.cDefine3 = oo.iHead.cCode;
                             for (int i = 0; i < oo.iBody.Count; i++)
                             {
@@ -755,7 +755,7 @@ namespace BriroRen.Controllers
         /// <param name="listVouchDatas"></param>
         /// <returns></returns>
         [HttpPost]
-        public MP_ApiResult AddByPDATest([FromBody] List<MP_SaveVouchDatas<ST.OtherIn>> listVouchDatas)
+        public MP_ApiResult AddByPDATest([FromBody] List<MP_SaveVouchDatas<EVVIVO.Api.Model.ST.OtherIn>> listVouchDatas)
         {
             MP_ApiResult r = new MP_ApiResult { Flag = "1", Msg = "" };
             return r;

@@ -50,7 +50,7 @@ namespace EVVIVO.Api.CO.Bus
 
                 // Each call creates its own instance of the voucher component. IniLogin must
                 // succeed on that instance before any other member is called on it.
-                Type oType = Type.GetTypeFromProgID("USERPCO.VoucherCO");
+                Type oType = NormalDAL.CreateComTypeFromString("USERPCO.VoucherCO");
                 object oCOM = Activator.CreateInstance(oType);
 
 
@@ -194,7 +194,7 @@ namespace EVVIVO.Api.CO.Bus
                 // connection string.
                 if (cnnFrom.State == 0) { cnnFrom.Open("", "", "", -1); }
 
-                Type oType = Type.GetTypeFromProgID("USERPCO.VoucherCO");
+                Type oType = NormalDAL.CreateComTypeFromString("USERPCO.VoucherCO");
                 object oCOM = Activator.CreateInstance(oType);
 
                 //初始化登陆对象
@@ -257,7 +257,7 @@ namespace EVVIVO.Api.CO.Bus
                 if (cnnFrom == null) { throw new Exception("数据库尚未初始化!"); }
                 if (cnnFrom.State == 0) { cnnFrom.Open("", "", "", -1); }
 
-                Type oType = Type.GetTypeFromProgID("USERPCO.VoucherCO");
+                Type oType = NormalDAL.CreateComTypeFromString("USERPCO.VoucherCO");
                 object oCOM = Activator.CreateInstance(oType);
 
                 //初始化登陆对象
@@ -333,7 +333,7 @@ namespace EVVIVO.Api.CO.Bus
                 if (cnnFrom == null) { throw new Exception("数据库尚未初始化!"); }
                 if (cnnFrom.State == 0) { cnnFrom.Open("", "", "", -1); }
 
-                Type oType = Type.GetTypeFromProgID("USERPCO.VoucherCO");
+                Type oType = NormalDAL.CreateComTypeFromString("USERPCO.VoucherCO");
                 object oCOM = Activator.CreateInstance(oType);
 
                 //初始化登陆对象

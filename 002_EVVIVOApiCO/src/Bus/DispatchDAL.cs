@@ -1,6 +1,6 @@
 using EVVIVO.Api.CO.Tool;
 using EVVIVO.Api.Model.Common;
-using EVVIVO.Api.Model.ST.SaleOut;
+using static EVVIVO.Api.Model.ST.SaleOut;
 using MSXML2;
 using System;
 using System.Collections.Generic;
@@ -53,7 +53,7 @@ namespace EVVIVO.Api.CO.Bus
                 MSXML2.IXMLDOMElement oRowHead;
 
                 //动态加载dll
-                Type typeObject = Type.GetTypeFromProgID("USERPCO.VoucherCO");
+                Type typeObject = NormalDAL.CreateComTypeFromString("USERPCO.VoucherCO");
                 object objSaleOut = Activator.CreateInstance(typeObject);
 
                 // Named arguments plus a ParameterModifier with slot 1 set pass errMsg by
@@ -262,7 +262,7 @@ namespace EVVIVO.Api.CO.Bus
                     cnnFrom.Open();
                 }
 
-                Type typeObject = Type.GetTypeFromProgID("USERPCO.VoucherCO");
+                Type typeObject = NormalDAL.CreateComTypeFromString("USERPCO.VoucherCO");
                 object pcoObj = Activator.CreateInstance(typeObject);
                 object[] paramsRegion = new object[] { u8login, strError };
                 // This overload passes no ParameterModifier, so errMsg is not written back into
@@ -342,7 +342,7 @@ namespace EVVIVO.Api.CO.Bus
                     throw new Exception("用户登录失败");
                 }
 
-                Type objTypeLogin = Type.GetTypeFromProgID("U8Login.clsLogin");
+                Type objTypeLogin = NormalDAL.CreateComTypeFromString("U8Login.clsLogin");
                 string resultStr = objTypeLogin.InvokeMember("LogState", BindingFlags.GetProperty, null, u8login, null).ToString();
                 // LogState must read "0" for the login to count as active. Any other value is
                 // treated as a failed login.
@@ -351,7 +351,7 @@ namespace EVVIVO.Api.CO.Bus
                     throw new Exception("用户登录失败");
                 }
 
-                Type objInterFace = Type.GetTypeFromProgID("USSAServer.clsSystem");
+                Type objInterFace = NormalDAL.CreateComTypeFromString("USSAServer.clsSystem");
                 object objInterFaceObj = Activator.CreateInstance(objInterFace);
                 // Init and then INIMySAInfor must run before the sales-system object is handed to
                 // ClsVoucherCO_SA.Init as its last argument.
@@ -360,7 +360,7 @@ namespace EVVIVO.Api.CO.Bus
                 #endregion
 
                 #region 审核
-                Type objInterFace_A = Type.GetTypeFromProgID("VoucherCO_Sa.ClsVoucherCO_SA");
+                Type objInterFace_A = NormalDAL.CreateComTypeFromString("VoucherCO_Sa.ClsVoucherCO_SA");
                 object objInterFaceObj_A = Activator.CreateInstance(objInterFace_A);
 
                 string strErrA = "";
@@ -426,7 +426,7 @@ namespace EVVIVO.Api.CO.Bus
                 string UserToken = dal.InvokeProperty(u8login, "userToken");
                 string stGroup = VouchCardNumber.SaleOut;
                 string actCode = stGroup + ".Submit";
-                Type objAudService = Type.GetTypeFromProgID("UFIDA.U8.Audit.ServiceProxy.AuditServiceProxy");
+                Type objAudService = NormalDAL.CreateComTypeFromString("UFIDA.U8.Audit.ServiceProxy.AuditServiceProxy");
                 object audServiceObj = Activator.CreateInstance(objAudService);
                 object[] paramsData = new object[] { stGroup, actCode, UserToken, strError };
                 m_Return = (bool)objAudService.InvokeMember("IsFlowEnabled2", BindingFlags.InvokeMethod, null, audServiceObj, paramsData);
@@ -437,7 +437,7 @@ namespace EVVIVO.Api.CO.Bus
                     throw new Exception("单据已启用审批流,不能使用当前接口弃审单据!");
                 }
 
-                Type typeObject = Type.GetTypeFromProgID("USERPCO.VoucherCO");
+                Type typeObject = NormalDAL.CreateComTypeFromString("USERPCO.VoucherCO");
                 object pcoObj = Activator.CreateInstance(typeObject);
                 string[] paramsName = new string[] { "oLogin", "errMsg" };
                 object[] paramsRegion = new object[] { u8login, strError };
@@ -520,8 +520,8 @@ namespace EVVIVO.Api.CO.Bus
                 }
 
                 //销售管理.Delete
-                Type objTypeLogin = Type.GetTypeFromProgID("U8Login.clsLogin");
-                Type typeObject = Type.GetTypeFromProgID("USERPCO.VoucherCO");
+                Type objTypeLogin = NormalDAL.CreateComTypeFromString("U8Login.clsLogin");
+                Type typeObject = NormalDAL.CreateComTypeFromString("USERPCO.VoucherCO");
 
                 object pcoObj = Activator.CreateInstance(typeObject);
 

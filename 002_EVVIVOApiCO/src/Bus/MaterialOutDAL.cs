@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Dynamic;
 using System.Linq;
 using System.Text;
-using EVVIVO.Api.Model.ST.MaterialOut;
+using static EVVIVO.Api.Model.ST.MaterialOut;
 using ADODB;
 using EVVIVO.Api.CO.Tool;
 using System.Data;
@@ -58,7 +58,7 @@ namespace EVVIVO.Api.CO.Bus
                     throw new Exception("单据表体数据不能为空!");
                 }
 
-                Type clsType = Type.GetTypeFromProgID("USERPCO.VoucherCO");
+                Type clsType = NormalDAL.CreateComTypeFromString("USERPCO.VoucherCO");
                 object clsObj = Activator.CreateInstance(clsType);
                 // The named-argument list must match objArr position for position. The modifier
                 // marks errMsg as by-ref so the component can write its message back into
@@ -294,7 +294,7 @@ namespace EVVIVO.Api.CO.Bus
                     cnnFrom.Open();
                 }
 
-                Type clsType = Type.GetTypeFromProgID("USERPCO.VoucherCO");
+                Type clsType = NormalDAL.CreateComTypeFromString("USERPCO.VoucherCO");
                 object clsObj = Activator.CreateInstance(clsType);
                 object[] objArr = new object[] { u8login, errorString };
                 // Unlike Add, errMsg is not marked by-ref here, so an initialisation message from
@@ -374,7 +374,7 @@ namespace EVVIVO.Api.CO.Bus
                     cnnFrom.Open();
                 }
 
-                Type clsType = Type.GetTypeFromProgID("USERPCO.VoucherCO");
+                Type clsType = NormalDAL.CreateComTypeFromString("USERPCO.VoucherCO");
                 object clsObj = Activator.CreateInstance(clsType);
                 string[] stringArr = new string[] { "oLogin", "errMsg" };
                 object[] objArr = new object[] { u8login, errorString };
@@ -457,8 +457,8 @@ namespace EVVIVO.Api.CO.Bus
                 }
 
                 // The login type resolved here is not used later in this method.
-                Type clsType1 = Type.GetTypeFromProgID("U8Login.clsLogin");
-                Type clsType = Type.GetTypeFromProgID("USERPCO.VoucherCO");
+                Type clsType1 = NormalDAL.CreateComTypeFromString("U8Login.clsLogin");
+                Type clsType = NormalDAL.CreateComTypeFromString("USERPCO.VoucherCO");
                 object clsObj = Activator.CreateInstance(clsType);
                 object[] objArr = new object[] { u8login, errorString };
                 bret = (bool)clsType.InvokeMember("IniLogin", System.Reflection.BindingFlags.InvokeMethod, null, clsObj, objArr);

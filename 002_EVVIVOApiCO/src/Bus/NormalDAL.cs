@@ -27,10 +27,10 @@ namespace EVVIVO.Api.CO.Bus
             {
                 object sLogin = null;
 
-                Type clsVoucherType = Type.GetTypeFromProgID("USERPCO.VoucherCO");
+                Type clsVoucherType = NormalDAL.CreateComTypeFromString("USERPCO.VoucherCO");
                 object clsVoucher = Activator.CreateInstance(clsVoucherType);
 
-                Type clsCommonType = Type.GetTypeFromProgID("USCOMMON.PublicSub");
+                Type clsCommonType = NormalDAL.CreateComTypeFromString("USCOMMON.PublicSub");
                 object clsCommon = Activator.CreateInstance(clsCommonType);
                 string sPassword = "";
                 // sPassword is passed by value, so it stays empty. A failed initialisation
@@ -103,7 +103,7 @@ namespace EVVIVO.Api.CO.Bus
             {
                 MSXML2.IXMLDOMElement test;
                 MSXML2.DOMDocument doc = new MSXML2.DOMDocumentClass();
-                Type clsCommonType = Type.GetTypeFromProgID("UFBillComponent.clsBillComponent");
+                Type clsCommonType = NormalDAL.CreateComTypeFromString("UFBillComponent.clsBillComponent");
                 object clsCommon = Activator.CreateInstance(clsCommonType);
 
                 // InitBill's result is not checked, so a failed init surfaces as a format or parse
@@ -141,7 +141,7 @@ namespace EVVIVO.Api.CO.Bus
         /// <returns></returns>
         public object GetU8Login(string sSubId, string sAccId, string sYear, string sUserId, string sPassword, string sDate, string sServer, string sSerial = "")
         {
-            Type clsType = Type.GetTypeFromProgID("U8Login.clsLogin");
+            Type clsType = NormalDAL.CreateComTypeFromString("U8Login.clsLogin");
             object clsObj = null;
             bool bret = false;
             try
@@ -212,11 +212,30 @@ namespace EVVIVO.Api.CO.Bus
         /// </summary>
         /// <param name="ComObjectName"></param>
         /// <returns></returns>
-        public Type CreateComTypeFromString(string ComObjectName)
+        public static Type CreateComTypeFromString(string ComObjectName)
         {
-            // Passing true makes an unknown ProgID throw instead of returning null.
-            Type t = Type.GetTypeFromProgID(ComObjectName, true);
-            return t;
+            try
+            {
+                // Passing true makes an unknown ProgID throw instead of returning null.
+                Type t = Type.GetTypeFromProgID(ComObjectName, true);
+                return t;
+            }
+            catch (Exception)
+            {
+                // No COM activation (Mono): take the loaded class that carries this ProgId.
+                foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
+                {
+                    Type[] types;
+                    try { types = assembly.GetTypes(); } catch (ReflectionTypeLoadException) { continue; }
+                    foreach (Type type in types)
+                    {
+                        var progId = (System.Runtime.InteropServices.ProgIdAttribute)Attribute.GetCustomAttribute(type, typeof(System.Runtime.InteropServices.ProgIdAttribute));
+                        if (progId != null && string.Equals(progId.Value, ComObjectName, StringComparison.OrdinalIgnoreCase))
+                            return type;
+                    }
+                }
+                throw;
+            }
         }
 
         /// <summary>
@@ -226,7 +245,7 @@ namespace EVVIVO.Api.CO.Bus
         /// <param name="Method">待调用的方法名称,如:'IniLogin'</param>
         /// <param name="Args">方法中的实参,如:new object[]{,''}</param>
         /// <returns></returns>
-        public object InvokeMethod(object ComObject, string Method, object[] Args,System.Reflection.ParameterModifier[] paramMods = null, string[] namedParameter=null)
+        public object InvokeMethod(object ComObject, string Method, object[] Args = null,System.Reflection.ParameterModifier[] paramMods = null, string[] namedParameter=null)
         {
             if (ComObject == null) throw new Exception("未能获取组件的实例");
             return ComObject.GetType().InvokeMember(Method, BindingFlags.InvokeMethod, null, ComObject, Args, paramMods, null, namedParameter);

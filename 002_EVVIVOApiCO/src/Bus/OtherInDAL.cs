@@ -86,7 +86,7 @@ namespace EVVIVO.Api.CO.Bus
                 domMsg = new MSXML2.DOMDocument();
 
                 //初始化
-                type = Type.GetTypeFromProgID("USERPCO.VoucherCO");
+                type = NormalDAL.CreateComTypeFromString("USERPCO.VoucherCO");
                 objVou关Co = Activator.CreateInstance(type);
 
                 // IniLogin takes the login object and an error-text output. Index 1 is marked
@@ -325,7 +325,7 @@ namespace EVVIVO.Api.CO.Bus
                 domMsg = new MSXML2.DOMDocument();
 
                 //初始化
-                type = Type.GetTypeFromProgID("USERPCO.VoucherCO");
+                type = NormalDAL.CreateComTypeFromString("USERPCO.VoucherCO");
                 objVou关Co = Activator.CreateInstance(type);
 
                 lstrPara = new string[] { "oLogin", "errMsg" };
@@ -568,7 +568,7 @@ namespace EVVIVO.Api.CO.Bus
                 }
 
                 //初始化
-                Type type = Type.GetTypeFromProgID("USERPCO.VoucherCO");
+                Type type = NormalDAL.CreateComTypeFromString("USERPCO.VoucherCO");
                 Object objVouchCO = Activator.CreateInstance(type);
                 string[] lstrPara = new string[] { "oLogin", "errMsg" };
                 object[] objPara = new object[] { u8login, sErrorMsg };
@@ -667,7 +667,7 @@ namespace EVVIVO.Api.CO.Bus
                 }
 
                 //初始化
-                Type type = Type.GetTypeFromProgID("USERPCO.VoucherCO");
+                Type type = NormalDAL.CreateComTypeFromString("USERPCO.VoucherCO");
                 Object objVouchCO = Activator.CreateInstance(type);
                 object[] objPara = new object[] { u8login, sErrorMsg };
                 // IniLogin is called here without parameter names or by-reference marks, so its
@@ -753,7 +753,7 @@ namespace EVVIVO.Api.CO.Bus
                 }
 
                 //初始化
-                Type type = Type.GetTypeFromProgID("USERPCO.VoucherCO");
+                Type type = NormalDAL.CreateComTypeFromString("USERPCO.VoucherCO");
                 Object objVouchCO = Activator.CreateInstance(type);
                 object[] objPara = new object[] { u8login, sErrorMsg };
                 bResult = (Boolean)type.InvokeMember("IniLogin", BindingFlags.InvokeMethod,
@@ -784,7 +784,7 @@ namespace EVVIVO.Api.CO.Bus
                 // The flow check is made against the card number's ".Submit" action.
                 String actionKey = cardNumber + ".Submit";
 
-                Type AuditServiceProxytype = Type.GetTypeFromProgID("UFIDA.U8.Audit.ServiceProxy.AuditServiceProxy");
+                Type AuditServiceProxytype = NormalDAL.CreateComTypeFromString("UFIDA.U8.Audit.ServiceProxy.AuditServiceProxy");
 
 
                 var classMembers = AuditServiceProxytype.GetMethods();
@@ -883,7 +883,7 @@ namespace EVVIVO.Api.CO.Bus
                 }
 
                 //初始化
-                Type type = Type.GetTypeFromProgID("USERPCO.VoucherCO");
+                Type type = NormalDAL.CreateComTypeFromString("USERPCO.VoucherCO");
                 Object objVouchCO = Activator.CreateInstance(type);
                 object[] objPara = new object[] { u8login, sErrorMsg };
                 bResult = (Boolean)type.InvokeMember("IniLogin", BindingFlags.InvokeMethod,
@@ -911,7 +911,7 @@ namespace EVVIVO.Api.CO.Bus
                 String cardNumber = VouchCardNumber.OtherInVouch;
                 String actionKey = cardNumber + ".Submit";
 
-                Type AuditServiceProxytype = Type.GetTypeFromProgID("UFIDA.U8.Audit.ServiceProxy.AuditServiceProxy");
+                Type AuditServiceProxytype = NormalDAL.CreateComTypeFromString("UFIDA.U8.Audit.ServiceProxy.AuditServiceProxy");
 
 
                 var classMembers = AuditServiceProxytype.GetMethods();
@@ -1005,10 +1005,10 @@ namespace EVVIVO.Api.CO.Bus
                 }
 
                 //初始化
-                Type type = Type.GetTypeFromProgID("U8Login.clsLogin");
+                Type type = NormalDAL.CreateComTypeFromString("U8Login.clsLogin");
                 // The voucher component is created fresh per call, and it needs IniLogin with the
                 // caller's login before Delete.
-                Type typeVouchCO = Type.GetTypeFromProgID("USERPCO.VoucherCO");
+                Type typeVouchCO = NormalDAL.CreateComTypeFromString("USERPCO.VoucherCO");
                 Object objVouchCO = Activator.CreateInstance(typeVouchCO);
                 object[] objPara = new object[] { u8login, sErrorMsg };
                 Result = (Boolean)typeVouchCO.InvokeMember("IniLogin", BindingFlags.InvokeMethod,

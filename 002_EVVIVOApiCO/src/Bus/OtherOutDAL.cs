@@ -8,7 +8,7 @@ using MSXML2;
 using System.Data;
 using EVVIVO.Api.CO.Tool;
 using EVVIVO.Api.Model.Common;
-using EVVIVO.Api.Model.ST.OtherOut;
+using static EVVIVO.Api.Model.ST.OtherOut;
 using EVVIVO.Api.Model.ST;
 using System.Diagnostics;
 
@@ -73,7 +73,7 @@ namespace EVVIVO.Api.CO.Bus
                 // The voucher component is late-bound through its ProgID, so every call goes
                 // through InvokeMember and its argument order must match the component's parameter
                 // list exactly.
-                ObjectType = Type.GetTypeFromProgID("USERPCO.VoucherCO");
+                ObjectType = NormalDAL.CreateComTypeFromString("USERPCO.VoucherCO");
                 ObjectValue = Activator.CreateInstance(ObjectType);
                 ArgName = new string[] { "oLogin", "errMsg" };
                 ArgValue = new object[] { u8login, errMsg };
@@ -292,7 +292,7 @@ namespace EVVIVO.Api.CO.Bus
                 ParameterModifier[] ArgModifiers;
 
 
-                ObjectType = Type.GetTypeFromProgID("USERPCO.VoucherCO");
+                ObjectType = NormalDAL.CreateComTypeFromString("USERPCO.VoucherCO");
                 ObjectValue = Activator.CreateInstance(ObjectType);
                 ArgValue = new object[] { u8login, errMsg };
                 // No modifiers are passed here, so errMsg is not written back from IniLogin in
@@ -421,7 +421,7 @@ namespace EVVIVO.Api.CO.Bus
                 ParameterModifier[] ArgModifiers;
 
 
-                ObjectType = Type.GetTypeFromProgID("USERPCO.VoucherCO");
+                ObjectType = NormalDAL.CreateComTypeFromString("USERPCO.VoucherCO");
                 ObjectValue = Activator.CreateInstance(ObjectType);
                 ArgName = new string[] { "oLogin", "errMsg" };
                 ArgValue = new object[] { u8login, errMsg };
@@ -508,8 +508,8 @@ namespace EVVIVO.Api.CO.Bus
 
                 Type ObjectTypeLogin;
                 // ObjectTypeLogin is resolved here and not used after this point.
-                ObjectTypeLogin = Type.GetTypeFromProgID("U8Login.clsLogin");
-                Type ObjectType = Type.GetTypeFromProgID("USERPCO.VoucherCO");
+                ObjectTypeLogin = NormalDAL.CreateComTypeFromString("U8Login.clsLogin");
+                Type ObjectType = NormalDAL.CreateComTypeFromString("USERPCO.VoucherCO");
                 object ObjectValue = Activator.CreateInstance(ObjectType);
 
                 //初始化登陆对象

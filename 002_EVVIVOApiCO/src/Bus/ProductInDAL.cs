@@ -45,7 +45,7 @@ namespace EVVIVO.Api.CO.Bus
                 DOMDocument DomBody = new DOMDocumentClass();
                 var domMsg = new DOMDocumentClass();
 
-                Type LoginType = Type.GetTypeFromProgID("USERPCO.VoucherCO");
+                Type LoginType = NormalDAL.CreateComTypeFromString("USERPCO.VoucherCO");
                 object TempObject;
                 TempObject = Activator.CreateInstance(LoginType);
 
@@ -255,7 +255,7 @@ namespace EVVIVO.Api.CO.Bus
             return strRetValue;
         }
 
-        public string[] Update(BriroRen.Models.Rdrecord10 rd, object u8login, Connection cnnFrom)
+        public string[] Update(Model.ST.ProductIn rd, object u8login, Connection cnnFrom)
         {
             string VouchId = "";
             string cCode = "";
@@ -297,13 +297,13 @@ namespace EVVIVO.Api.CO.Bus
                     // table columns that Add joins in.
                     string strsql = "select '' as editprop,m.* from RecordInQ m with(nolock) where 1=2"; 
                     domHead = DBhelper.ExecuteAdodbXML(cnnFrom, strsql);
-                    U8APIHelper.ConvertU8HeadXML<BriroRen.Models.Rdrecord10.Head>(domHead, rd.iHead);
+                    U8APIHelper.ConvertU8HeadXML<Model.ST.ProductIn.Head>(domHead, rd.iHead);
 
                     strsql = "select '' as editprop,d.* from RecordInSQ d with(nolock) where 1=2";
                     domBody = DBhelper.ExecuteAdodbXML(cnnFrom, strsql);
-                    U8APIHelper.ConvertU8BodyXML<BriroRen.Models.Rdrecord10.Body>(domBody, rd.iBody);
+                    U8APIHelper.ConvertU8BodyXML<Model.ST.ProductIn.Body>(domBody, rd.iBody);
 
-                    Type LoginType = Type.GetTypeFromProgID("USERPCO.VoucherCO");
+                    Type LoginType = NormalDAL.CreateComTypeFromString("USERPCO.VoucherCO");
                     var TempObject = Activator.CreateInstance(LoginType);
 
                     var strOuterMsg = "";
@@ -402,7 +402,7 @@ namespace EVVIVO.Api.CO.Bus
                     cnnFrom.Open("", "", "", -1);
                 }
 
-                Type LoginType = Type.GetTypeFromProgID("USERPCO.VoucherCO");
+                Type LoginType = NormalDAL.CreateComTypeFromString("USERPCO.VoucherCO");
                 object TempObject = Activator.CreateInstance(LoginType);
 
                 object[] oPara = new object[] { u8login, strOuterMsg };
@@ -478,7 +478,7 @@ namespace EVVIVO.Api.CO.Bus
                 {
                     cnnFrom.Open("", "", "", -1);
                 }
-                Type LoginType = Type.GetTypeFromProgID("USERPCO.VoucherCO");
+                Type LoginType = NormalDAL.CreateComTypeFromString("USERPCO.VoucherCO");
 
                 object TempObject = Activator.CreateInstance(LoginType);
 
@@ -565,8 +565,8 @@ namespace EVVIVO.Api.CO.Bus
                     cnnFrom.Open("", "", "", -1);
                 }
                 //登录组件
-                Type oU8Login = System.Type.GetTypeFromProgID("U8Login.clsLogin");
-                Type LoginType = System.Type.GetTypeFromProgID("USERPCO.VoucherCO");
+                Type oU8Login = NormalDAL.CreateComTypeFromString("U8Login.clsLogin");
+                Type LoginType = NormalDAL.CreateComTypeFromString("USERPCO.VoucherCO");
                 object TempObject = Activator.CreateInstance(LoginType);
 
                 object[] oPara = new object[2] { u8login, strOuterMsg };

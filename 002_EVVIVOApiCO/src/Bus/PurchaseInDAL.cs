@@ -5,7 +5,7 @@ using System.Linq;
 using System.Text;
 using ADODB;
 using EVVIVO.Api.CO.Tool;
-using EVVIVO.Api.Model.ST.PurchaseIn;
+using static EVVIVO.Api.Model.ST.PurchaseIn;
 using EVVIVO.Api.Model.Common;
 using MSXML2;
 using System.ComponentModel.DataAnnotations;
@@ -178,7 +178,7 @@ namespace EVVIVO.Api.CO.Bus
                 domBody = new DOMDocumentClass();                   // 单据XML表体
                 domMsg = new DOMDocumentClass();                    // 定位XML
 
-                typeCO = Type.GetTypeFromProgID("USERPCO.VoucherCO");
+                typeCO = NormalDAL.CreateComTypeFromString("USERPCO.VoucherCO");
                 objCO = Activator.CreateInstance(typeCO);
 
                 // 初始化登录信息
@@ -435,7 +435,7 @@ namespace EVVIVO.Api.CO.Bus
                 string cardNumber = VouchCardNumber.PurchaseIn;                                             // 单据卡片编码
                 string businessType = cardNumber + ".Submit";                                               // 业务动作类型
 
-                Type type = Type.GetTypeFromProgID("UFIDA.U8.Audit.ServiceProxy.AuditServiceProxy");
+                Type type = NormalDAL.CreateComTypeFromString("UFIDA.U8.Audit.ServiceProxy.AuditServiceProxy");
                 Object obj = Activator.CreateInstance(type);
 
                 object[] parameters = new object[] { cardNumber, businessType, userToken, errMsg };
@@ -450,7 +450,7 @@ namespace EVVIVO.Api.CO.Bus
 
                 #region 初始化创建组件
 
-                Type typeCO = Type.GetTypeFromProgID("USERPCO.VoucherCO");
+                Type typeCO = NormalDAL.CreateComTypeFromString("USERPCO.VoucherCO");
                 Object objCO = Activator.CreateInstance(typeCO);
 
                 // 初始化登录信息
@@ -559,7 +559,7 @@ namespace EVVIVO.Api.CO.Bus
                 string cardNumber = VouchCardNumber.PurchaseIn;                                             // 单据卡片编码
                 string businessType = cardNumber + ".Submit";                                               // 业务动作类型
 
-                Type type = Type.GetTypeFromProgID("UFIDA.U8.Audit.ServiceProxy.AuditServiceProxy");
+                Type type = NormalDAL.CreateComTypeFromString("UFIDA.U8.Audit.ServiceProxy.AuditServiceProxy");
                 Object obj = Activator.CreateInstance(type);
 
                 object[] parameters = new object[] { cardNumber, businessType, userToken, errMsg };
@@ -574,7 +574,7 @@ namespace EVVIVO.Api.CO.Bus
 
                 #region 初始化创建组件
 
-                Type typeCO = Type.GetTypeFromProgID("USERPCO.VoucherCO");
+                Type typeCO = NormalDAL.CreateComTypeFromString("USERPCO.VoucherCO");
                 Object objCO = Activator.CreateInstance(typeCO);
 
                 // 初始化登录信息
@@ -689,8 +689,8 @@ namespace EVVIVO.Api.CO.Bus
             {
                 #region "初始化创建组件"
 
-                Type typeLogin = Type.GetTypeFromProgID("U8Login.clsLogin");
-                Type typeCO = Type.GetTypeFromProgID("USERPCO.VoucherCO");
+                Type typeLogin = NormalDAL.CreateComTypeFromString("U8Login.clsLogin");
+                Type typeCO = NormalDAL.CreateComTypeFromString("USERPCO.VoucherCO");
                 Object objCO = Activator.CreateInstance(typeCO);
 
                 // 初始化登录信息

@@ -28,18 +28,18 @@ namespace EVVIVO.Api.CO.Bus
                 {
                     throw new Exception("用户登录失败");
                 }
-                Type clientLogType = Type.GetTypeFromProgID("U8Login.clsLogin");
+                Type clientLogType = NormalDAL.CreateComTypeFromString("U8Login.clsLogin");
                 object logStateObj = clientLogType.InvokeMember("LogState", BindingFlags.GetProperty, null, u8login, null);
                 // A login state other than "0" is treated as not logged in.
                 if (!logStateObj.ToString().Equals("0"))
                 {
                     throw new Exception("用户登录失败");
                 }
-                Type cssaClientType = Type.GetTypeFromProgID("USSAServer.clsSystem");
+                Type cssaClientType = NormalDAL.CreateComTypeFromString("USSAServer.clsSystem");
                 object cssaClientObj = Activator.CreateInstance(cssaClientType);
                 cssaClientType.InvokeMember("Init", BindingFlags.InvokeMethod, null, cssaClientObj, new object[] { u8login });
                 cssaClientType.InvokeMember("INIMySAInfor", BindingFlags.InvokeMethod, null, cssaClientObj, null);
-                Type clientType = Type.GetTypeFromProgID("VoucherCO_Sa.ClsVoucherCO_SA");
+                Type clientType = NormalDAL.CreateComTypeFromString("VoucherCO_Sa.ClsVoucherCO_SA");
                 object clientObj = Activator.CreateInstance(clientType);
                 String strErrMsg = "";
                 clientType.InvokeMember("Init", BindingFlags.InvokeMethod, null, clientObj, new object[] { intLogFlag, u8login, conn, "CS", cssaClientObj });

@@ -1,6 +1,6 @@
 using ADODB;
 using EVVIVO.Api.CO.Tool;
-using EVVIVO.Api.Model.ST.SaleOut;
+using static EVVIVO.Api.Model.ST.SaleOut;
 using MSXML2;
 using System;
 using System.Collections.Generic;
@@ -43,7 +43,7 @@ namespace EVVIVO.Api.CO.Bus
 
 
                 DOMDocument domMsg = new DOMDocumentClass();
-                Type type = Type.GetTypeFromProgID("USERPCO.VoucherCO");
+                Type type = NormalDAL.CreateComTypeFromString("USERPCO.VoucherCO");
                 Object voucherCo = Activator.CreateInstance(type);
                 string[] sParamNames = new String[] { "oLogin", "errMsg" };
                 // errMsg is passed by value, so the component's message comes back only in
@@ -222,7 +222,7 @@ namespace EVVIVO.Api.CO.Bus
                 string szID = normalDal.InvokeProperty(u8login, "userToken");
                 string szCardNumber = Model.Common.VouchCardNumber.SaleOut;
                 string szRelationID = szCardNumber + ".Submit";
-                Type clientType = Type.GetTypeFromProgID("UFIDA.U8.Audit.ServiceProxy.AuditServiceProxy");
+                Type clientType = NormalDAL.CreateComTypeFromString("UFIDA.U8.Audit.ServiceProxy.AuditServiceProxy");
                 object clientObj = Activator.CreateInstance(clientType);
                 object[] args = new object[] { szCardNumber, szRelationID, szID, errMsg };
                 // True means approval must go through the workflow, so direct approval is
@@ -230,7 +230,7 @@ namespace EVVIVO.Api.CO.Bus
                 result = (bool)clientType.InvokeMember("IsFlowEnabled2",
                     System.Reflection.BindingFlags.InvokeMethod, null, clientObj, args);
                 if (result) { throw new Exception("单据已启用审批流,不能使用当前接口审核单据!"); }
-                Type type = Type.GetTypeFromProgID("USERPCO.VoucherCO");
+                Type type = NormalDAL.CreateComTypeFromString("USERPCO.VoucherCO");
                 Object voucherCo = Activator.CreateInstance(type);
                 object[] sParamValues = { u8login, errMsg };
                 // Called without parameter modifiers, so errMsg is not written back from this
@@ -316,13 +316,13 @@ namespace EVVIVO.Api.CO.Bus
                 string szID = normalDal.InvokeProperty(u8login, "userToken");
                 string szCardNumber = Model.Common.VouchCardNumber.SaleOut;
                 string szRelationID = szCardNumber + ".Submit";
-                Type clientType = Type.GetTypeFromProgID("UFIDA.U8.Audit.ServiceProxy.AuditServiceProxy");
+                Type clientType = NormalDAL.CreateComTypeFromString("UFIDA.U8.Audit.ServiceProxy.AuditServiceProxy");
                 object clientObj = Activator.CreateInstance(clientType);
                 object[] args = new object[] { szCardNumber, szRelationID, szID, errMsg };
                 result = (bool)clientType.InvokeMember("IsFlowEnabled2",
                     System.Reflection.BindingFlags.InvokeMethod, null, clientObj, args);
                 if (result) { throw new Exception("单据已启用审批流,不能使用当前接口弃审单据!"); }
-                Type type = Type.GetTypeFromProgID("USERPCO.VoucherCO");
+                Type type = NormalDAL.CreateComTypeFromString("USERPCO.VoucherCO");
                 Object voucherCo = Activator.CreateInstance(type);
                 string[] sParamNames = new String[] { "oLogin", "errMsg" };
                 object[] sParamValues = { u8login, errMsg };
@@ -382,8 +382,8 @@ namespace EVVIVO.Api.CO.Bus
                 {
                     cnnFrom.Open();
                 }
-                Type loginType = Type.GetTypeFromProgID("U8Login.clsLogin");
-                Type type = Type.GetTypeFromProgID("USERPCO.VoucherCO");
+                Type loginType = NormalDAL.CreateComTypeFromString("U8Login.clsLogin");
+                Type type = NormalDAL.CreateComTypeFromString("USERPCO.VoucherCO");
                 Object voucherCo = Activator.CreateInstance(type);
                 object[] sParamValues = { u8login, errMsg };
                 result = (bool)type.InvokeMember("IniLogin", BindingFlags.InvokeMethod, null, voucherCo, sParamValues);

@@ -9,7 +9,7 @@ using System.Reflection;
 
 
 using EVVIVO.Api.Model.Common;
-using EVVIVO.Api.Model.ST.AssemVouch;
+using static EVVIVO.Api.Model.ST.AssemVouch;
 using EVVIVO.Api.CO.Tool;
 using MSXML2;
 
@@ -66,7 +66,7 @@ namespace EVVIVO.Api.CO.Bus
 
                
 
-                Type oClass = Type.GetTypeFromProgID("USERPCO.VoucherCO");
+                Type oClass = NormalDAL.CreateComTypeFromString("USERPCO.VoucherCO");
                 object objClass = Activator.CreateInstance(oClass);
 
 
@@ -248,7 +248,7 @@ namespace EVVIVO.Api.CO.Bus
                 }
 
 
-                Type oClass = Type.GetTypeFromProgID("USERPCO.VoucherCO");
+                Type oClass = NormalDAL.CreateComTypeFromString("USERPCO.VoucherCO");
                 object objClass = Activator.CreateInstance(oClass);
                 object[] args = new object[] { u8login, strMsg };
 
@@ -343,7 +343,7 @@ namespace EVVIVO.Api.CO.Bus
                 }
 
 
-                Type oClass = Type.GetTypeFromProgID("USERPCO.VoucherCO");
+                Type oClass = NormalDAL.CreateComTypeFromString("USERPCO.VoucherCO");
                 object objClass = Activator.CreateInstance(oClass);
 
 
@@ -452,7 +452,7 @@ namespace EVVIVO.Api.CO.Bus
                     cnnFrom.Open("", "", "", -1);
                 }
 
-                Type oClass = Type.GetTypeFromProgID("USERPCO.VoucherCO");
+                Type oClass = NormalDAL.CreateComTypeFromString("USERPCO.VoucherCO");
                 object objClass = Activator.CreateInstance(oClass);
                 object[] args = new object[] { u8login, strMsg };
 

@@ -1,5 +1,5 @@
 using ADODB;
-using EVVIVO.Api.Model.ST.WhTrans;
+using EVVIVO.Api.Model.ST;
 using MSXML2;
 using System;
 using System.Collections.Generic;
@@ -67,7 +67,7 @@ namespace EVVIVO.Api.CO.Bus
                 DOMDocument OutDomXml = new DOMDocumentClass(); //保存单据返回的错误XML
 
                 //2.初始化保存单据组件
-                Type objType = Type.GetTypeFromProgID("USERPCO.VoucherCO");
+                Type objType = NormalDAL.CreateComTypeFromString("USERPCO.VoucherCO");
                 object COObj = Activator.CreateInstance(objType);
 
                 //初始化
@@ -259,12 +259,12 @@ namespace EVVIVO.Api.CO.Bus
                 }
                 // A closed connection is reopened with empty arguments, so it relies on the
                 // connection string already set on the object.
-                if (cnnFrom.State == Convert.ToInt32(ObjectState.adStateClosed))
+                if (cnnFrom.State == Convert.ToInt32(ObjectStateEnum.adStateClosed))
                 {
                     cnnFrom.Open("", "", "", -1);
                 }
                 //2.初始化保存单据组件
-                Type objType = Type.GetTypeFromProgID("USERPCO.VoucherCO");
+                Type objType = NormalDAL.CreateComTypeFromString("USERPCO.VoucherCO");
                 object COObj = Activator.CreateInstance(objType);
 
                 //初始化
@@ -340,12 +340,12 @@ namespace EVVIVO.Api.CO.Bus
                 {
                     throw new Exception("数据库尚未初始化!");
                 }
-                if (cnnFrom.State == Convert.ToInt32(ObjectState.adStateClosed))
+                if (cnnFrom.State == Convert.ToInt32(ObjectStateEnum.adStateClosed))
                 {
                     cnnFrom.Open("", "", "", -1);
                 }
                 //2.初始化保存单据组件
-                Type objType = Type.GetTypeFromProgID("USERPCO.VoucherCO");
+                Type objType = NormalDAL.CreateComTypeFromString("USERPCO.VoucherCO");
                 object COObj = Activator.CreateInstance(objType);
 
                 //初始化
@@ -427,16 +427,16 @@ namespace EVVIVO.Api.CO.Bus
                 {
                     throw new Exception("数据库尚未初始化!");
                 }
-                if (cnnFrom.State == Convert.ToInt32(ObjectState.adStateClosed))
+                if (cnnFrom.State == Convert.ToInt32(ObjectStateEnum.adStateClosed))
                 {
                     cnnFrom.Open("", "", "", -1);
                 }
 
                 //构建U8的登录对象
-                Type UFDBtype = Type.GetTypeFromProgID("U8Login.clsLogin");
+                Type UFDBtype = NormalDAL.CreateComTypeFromString("U8Login.clsLogin");
 
                 //2.初始化保存单据组件
-                Type objType = Type.GetTypeFromProgID("USERPCO.VoucherCO");
+                Type objType = NormalDAL.CreateComTypeFromString("USERPCO.VoucherCO");
                 object COObj = Activator.CreateInstance(objType);
 
                 //初始化

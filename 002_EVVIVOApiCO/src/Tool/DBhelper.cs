@@ -27,17 +27,39 @@ namespace EVVIVO.Api.CO.Tool
          private static DataTable ConvertRs2DTb(Recordset recordsetData)
          {
              try{
-                 using (OleDbDataAdapter adapter = new OleDbDataAdapter())
-                 {
-                     DataTable dtb = new DataTable();
-                     adapter.Fill(dtb, recordsetData);
+                     DataTable dtb = FillFromRecordset(recordsetData, "Table");
                      bool isEmpty = dtb.Rows.Count <= 0 ? false : true;
                      return dtb;
-                 }
              }
              catch (Exception err){
                  throw err;
              }
+         }
+         /// <summary>
+         /// 由记录集的字段填充DataTable(Mono 未实现 OleDb,代替 OleDbDataAdapter.Fill),列类型取自字段值
+         /// </summary>
+         private static DataTable FillFromRecordset(Recordset recordsetData, string tableName)
+         {
+             DataTable dtb = new DataTable(tableName);
+             List<object[]> rows = new List<object[]>();
+             int count = recordsetData.Fields.Count;
+             while (count > 0 && !recordsetData.EOF)
+             {
+                 object[] row = new object[count];
+                 for (int i = 0; i < count; i++)
+                     row[i] = recordsetData.Fields[i].Value ?? DBNull.Value;
+                 rows.Add(row);
+                 recordsetData.MoveNext();
+             }
+             for (int i = 0; i < count; i++)
+             {
+                 string name = string.IsNullOrEmpty(recordsetData.Fields[i].Name) ? "Column" + (i + 1) : recordsetData.Fields[i].Name;
+                 object sample = rows.Select(r => r[i]).FirstOrDefault(v => v != DBNull.Value);
+                 dtb.Columns.Add(dtb.Columns.Contains(name) ? name + i : name, sample == null ? typeof(string) : sample.GetType());
+             }
+             foreach (object[] row in rows)
+                 dtb.Rows.Add(row);
+             return dtb;
          }
          /// <summary>
          /// 执行SQL返回DataTable
@@ -77,12 +99,12 @@ namespace EVVIVO.Api.CO.Tool
          {
              try
              {
-                 using (OleDbDataAdapter adapter = new OleDbDataAdapter())
-                 {
                      DataSet ds = new DataSet();
-                     adapter.Fill(ds, recordsetData, "DataTable");
+                     object recaffected;
+                     // 每个结果集一张表:DataTable, DataTable1, ...
+                     for (Recordset rs = recordsetData; rs != null && rs.State != (int)ObjectStateEnum.adStateClosed; rs = rs.NextRecordset(out recaffected))
+                         ds.Tables.Add(FillFromRecordset(rs, ds.Tables.Count == 0 ? "DataTable" : "DataTable" + ds.Tables.Count));
                      return ds;
-                 }
              }
              catch (Exception err)
              {
