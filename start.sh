@@ -7,7 +7,7 @@ RUN=$ROOT/.run
 SITE=$ROOT/001_BriroRen
 HTTP_PORT=${HTTP_PORT:-8089}
 FCGI_PORT=${FCGI_PORT:-9091}
-REDIS_PORT=6391          # the port Web.config's Redis setting names
+REDIS_PORT=${REDIS_PORT:-6391}   # the port of Web.config's Redis setting
 export MONO_IOMAP=all     # the code writes paths with backslashes
 mkdir -p "$RUN"
 

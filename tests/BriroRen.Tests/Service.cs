@@ -57,7 +57,7 @@ namespace BriroRen.Tests
         /// <summary>Runs a command on the service's Redis (port of Web.config's Redis setting).</summary>
         public static void Redis(string command)
         {
-            System.Diagnostics.Process.Start("redis-cli", "-p 6391 " + command).WaitForExit();
+            System.Diagnostics.Process.Start("redis-cli", "-p " + (Environment.GetEnvironmentVariable("REDIS_PORT") ?? "6391") + " " + command).WaitForExit();
         }
 
         public static JObject Parse(HttpResponseMessage response)

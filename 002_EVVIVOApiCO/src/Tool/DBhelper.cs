@@ -160,18 +160,20 @@ namespace EVVIVO.Api.CO.Tool
              List<SqlParameter> bound = new List<SqlParameter>();
              for (int pindex = 0; pindex < parms.Length; pindex++)
              {
-                 Match m = new Regex(parms[pindex].ParameterName).Match(SafeSQL);
-                 if (!m.Success)
-                     continue;
-                 SafeSQL = SafeSQL.Substring(0, m.Index) + "?" + SafeSQL.Substring(m.Index + m.Length);
-                 int shift = m.Length - 1;
-                 for (int k = 0; k < positions.Count; k++)
+                 // Every use of the name is bound: a name may stand more than once in the SQL.
+                 Regex name = new Regex(parms[pindex].ParameterName + @"(?!\w)");
+                 for (Match m = name.Match(SafeSQL); m.Success; m = name.Match(SafeSQL))
                  {
-                     if (positions[k] > m.Index)
-                         positions[k] -= shift;
+                     SafeSQL = SafeSQL.Substring(0, m.Index) + "?" + SafeSQL.Substring(m.Index + m.Length);
+                     int shift = m.Length - 1;
+                     for (int k = 0; k < positions.Count; k++)
+                     {
+                         if (positions[k] > m.Index)
+                             positions[k] -= shift;
+                     }
+                     positions.Add(m.Index);
+                     bound.Add(parms[pindex]);
                  }
-                 positions.Add(m.Index);
-                 bound.Add(parms[pindex]);
              }
 
              foreach (int k in Enumerable.Range(0, bound.Count).OrderBy(i => positions[i]))
