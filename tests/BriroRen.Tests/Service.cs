@@ -70,13 +70,15 @@ namespace BriroRen.Tests
     public class Account
     {
         private static int next = new Random().Next(100, 800);
-        public readonly string Id, DbName, UserId, Password = "pw1";
+        public readonly string Id, DbName, UserId, Password;
 
-        public Account()
+        /// <summary>A new account; id/user/password name a fixed one, e.g. Web.config's DefaultLoginInfo ("001", "demo", "demo").</summary>
+        public Account(string id = null, string userId = null, string password = "pw1")
         {
-            Id = Interlocked.Increment(ref next).ToString("000");
+            Id = id ?? Interlocked.Increment(ref next).ToString("000");
             DbName = "UFDATA_" + Id + "_2020";
-            UserId = "u" + Id;
+            UserId = userId ?? "u" + Id;
+            Password = password;
             StandIn.CreateCatalog(DbName, Path.Combine(Service.Root, "stubs", "U8", "schema", "UFDATA.sql"),
                 Path.Combine(Service.Root, "001_BriroRen", "Sql", "Schema.sql"));
             StandIn.ExecuteScript("UFSystem", $@"
