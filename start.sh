@@ -8,12 +8,14 @@ SITE=$ROOT/001_BriroRen
 HTTP_PORT=${HTTP_PORT:-8089}
 FCGI_PORT=${FCGI_PORT:-9091}
 REDIS_PORT=${REDIS_PORT:-6391}   # the port of Web.config's Redis setting
+PRINT_PORT=${PRINT_PORT:-8095}   # the port of Web.config's print service endpoint
 export MONO_IOMAP=all     # the code writes paths with backslashes
 mkdir -p "$RUN"
 
 stop() {
     [ -f "$RUN/nginx.pid" ] && kill "$(cat "$RUN/nginx.pid")" 2>/dev/null || true
     [ -f "$RUN/fastcgi.pid" ] && kill "$(cat "$RUN/fastcgi.pid")" 2>/dev/null || true
+    [ -f "$RUN/print.pid" ] && kill "$(cat "$RUN/print.pid")" 2>/dev/null || true
     redis-cli -p $REDIS_PORT shutdown nosave >/dev/null 2>&1 || true
     rm -f "$RUN"/*.pid
 }
@@ -21,6 +23,7 @@ if [ "${1:-}" = stop ]; then stop; exit 0; fi
 stop
 
 dotnet build "$SITE/BriroRen.csproj" -v q -nologo >"$RUN/build.log" 2>&1 || { cat "$RUN/build.log"; exit 1; }
+dotnet build "$ROOT/stubs/PrintService/PrintService.csproj" -v q -nologo >>"$RUN/build.log" 2>&1 || { cat "$RUN/build.log"; exit 1; }
 
 redis-server --port $REDIS_PORT --bind 127.0.0.1 --daemonize yes --save "" --appendonly no \
     --dir "$RUN" --pidfile "$RUN/redis.pid" --logfile "$RUN/redis.log"
@@ -29,6 +32,11 @@ redis-server --port $REDIS_PORT --bind 127.0.0.1 --daemonize yes --save "" --app
 DATA=$SITE/App_Data/SqlServer
 mkdir -p "$DATA"
 [ -f "$DATA/ufsystem.db" ] || mono "$SITE/bin/SqlServerStandIn.exe" "$DATA" UFSystem "$ROOT/stubs/U8/schema/UFSystem.sql"
+
+# The label print service's stand-in records each print job in .run/prints.txt.
+setsid mono "$ROOT/stubs/PrintService/bin/PrintServiceStandIn.exe" http://127.0.0.1:$PRINT_PORT/ "$RUN/prints.txt" \
+    >"$RUN/print.log" 2>&1 < /dev/null &
+echo $! > "$RUN/print.pid"
 
 setsid fastcgi-mono-server4 /applications=/:"$SITE" /socket=tcp:127.0.0.1:$FCGI_PORT /printlog=false \
     >"$RUN/fastcgi.log" 2>&1 < /dev/null &

@@ -291,7 +291,7 @@ namespace BriroRen.Controllers
                             fileType = localFileName.Split('.')[1];
                             fileName = localFileName.Split('.')[0];
                             System.IO.Stream stream = file.InputStream;
-                            bool bFlag = false;
+                            bool bFlag = SaveFileFromStream(stream, fileType, out string filePath, fileName);
                             if (!bFlag)
                             {
                                 
@@ -300,7 +300,7 @@ namespace BriroRen.Controllers
                                 apiResult.Data = "";
                                 return apiResult;
                             }
-                            fileServerPathlist.Add("");
+                            fileServerPathlist.Add(filePath);
                         }
                         apiResult.Data = fileServerPathlist;
                     }
