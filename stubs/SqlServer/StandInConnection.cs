@@ -489,7 +489,24 @@ namespace SqlServerStandIn
 
         private Dictionary<string, string> columnTypes;
 
-        /// <summary>Declared type of a column name in the open catalogs (the first table that has it).</summary>
+        // Numeric types by SQL Server's precedence: an arithmetic result takes the highest of its columns'.
+        private static readonly string[] Precedence = { "float", "real", "decimal", "numeric", "money", "smallmoney", "bigint", "int", "smallint", "tinyint", "bit" };
+
+        /// <summary>Type of a select item that ItemTypes named: "=col" that column's, "~col,col.." the highest numeric of them.</summary>
+        private string ItemType(string item)
+        {
+            if (item.StartsWith("="))
+                return ColumnType(item.Substring(1));
+            if (!item.StartsWith("~"))
+                return item;
+            var types = item.Substring(1).Split(',').Select(ColumnType).ToList();
+            return Precedence.Select(n => types.FirstOrDefault(t => Regex.Match(t, @"^\w+").Value == n)).FirstOrDefault(t => t != null) ?? "";
+        }
+
+        /// <summary>
+        /// Declared type of a column in the open catalogs: "table.col" that table's or view's, else (or for a bare name) the first
+        /// table that has it.
+        /// </summary>
         private string ColumnType(string column)
         {
             if (columnTypes == null)
@@ -500,26 +517,29 @@ namespace SqlServerStandIn
                     var tables = new List<string>();
                     using (var cmd = con.CreateCommand())
                     {
-                        cmd.CommandText = "SELECT name FROM \"" + schema + "\".sqlite_master WHERE type='table' AND name NOT LIKE 'sqlite%'";
+                        cmd.CommandText = "SELECT name, type FROM \"" + schema + "\".sqlite_master WHERE type IN ('table','view') AND name NOT LIKE 'sqlite%'";
                         using (var r = cmd.ExecuteReader())
-                            while (r.Read()) tables.Add(r.GetString(0));
+                            while (r.Read()) tables.Add((r.GetString(1) == "view" ? "." : "") + r.GetString(0));
                     }
                     foreach (string t in tables)
                         using (var cmd = con.CreateCommand())
                         {
-                            cmd.CommandText = "PRAGMA \"" + schema + "\".table_info(\"" + t.Replace("\"", "\"\"") + "\")";
+                            cmd.CommandText = "PRAGMA \"" + schema + "\".table_info(\"" + t.TrimStart('.').Replace("\"", "\"\"") + "\")";
                             using (var r = cmd.ExecuteReader())
                                 while (r.Read())
                                 {
                                     string name = Convert.ToString(r["name"]), type = Convert.ToString(r["type"]).ToLowerInvariant();
                                     if (type == "integer") { string it; type = identityTypes.TryGetValue(name.ToLowerInvariant(), out it) ? it : ""; }
-                                    if (!columnTypes.ContainsKey(name)) columnTypes[name] = type;
+                                    if (!columnTypes.ContainsKey(name) && !t.StartsWith(".")) columnTypes[name] = type;
+                                    if (!columnTypes.ContainsKey(t.TrimStart('.') + "." + name)) columnTypes[t.TrimStart('.') + "." + name] = type;
                                 }
                         }
                 }
             }
             string decl;
-            return columnTypes.TryGetValue(column, out decl) ? decl : "";
+            if (columnTypes.TryGetValue(column, out decl) && decl != "")
+                return decl;
+            return columnTypes.TryGetValue(Regex.Replace(column, @"^.*\.", ""), out decl) ? decl : "";
         }
 
         private ResultSet RunSql(Protected p, string code, Dictionary<string, Var> vars, ref int affected, Dictionary<string, string> itemTypes = null)
@@ -550,7 +570,7 @@ namespace SqlServerStandIn
                     {
                         string name = r.GetName(i), decl = r.GetDataTypeName(i), item;
                         if (string.IsNullOrEmpty(decl) && itemTypes != null && itemTypes.TryGetValue(name, out item))
-                            decl = item.StartsWith("=") ? ColumnType(item.Substring(1)) : item;
+                            decl = ItemType(item);
                         rs.Columns.Add(ResultColumn.Describe(name, decl, identityTypes));
                     }
                     while (r.Read())

@@ -204,11 +204,25 @@ namespace SqlServerStandIn
 
         /// <summary>
         /// Types of select items that SQLite reports without a declared type: "CAST(x AS T) [AS] a" and "CONVERT(T, x) a" give
-        /// a -> T; "ISNULL(t.col, ..) [AS] a" gives a -> "=col" (the column's own type).
+        /// a -> T; "ISNULL(t.col, ..) [AS] a" gives a -> "=table.col" (the column's own type; table from t's FROM/JOIN);
+        /// an arithmetic item "x - y [AS] a" gives a -> "~table.x,table.y" (the numeric type of highest precedence among them).
         /// </summary>
         public static Dictionary<string, string> ItemTypes(string code)
         {
             var d = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+            var tables = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+            foreach (Match t in Regex.Matches(code, @"\b(?:FROM|JOIN)\s+(?:\[?\w*\]?\s*\.\s*)*\[?(\w+)\]?(?:\s+(?:AS\s+)?(\w+))?", I))
+            {
+                tables[t.Groups[1].Value] = t.Groups[1].Value;
+                if (t.Groups[2].Success && !NotAlias.Contains(t.Groups[2].Value) && !t.Groups[2].Value.Equals("WITH", StringComparison.OrdinalIgnoreCase))
+                    tables[t.Groups[2].Value] = t.Groups[1].Value;
+            }
+            Func<string, string> column = c =>
+            {
+                var q = Regex.Match(c, @"^(\w+)\.\[?(\w+)\]?$");
+                string table;
+                return q.Success && tables.TryGetValue(q.Groups[1].Value, out table) ? table + "." + q.Groups[2].Value : Regex.Replace(c, @"^\w+\.", "").Trim('[', ']');
+            };
             foreach (Match m in Regex.Matches(code, @"(?<![\w.])(CAST|CONVERT|ISNULL)\s*\(", I))
             {
                 int open = m.Index + m.Length - 1;
@@ -228,13 +242,36 @@ namespace SqlServerStandIn
                 else
                 {
                     var col = Regex.Match(SplitTopLevel(inner)[0].Trim(), @"^(?:\w+\.)?\[?(\w+)\]?$");
-                    if (col.Success) type = "=" + col.Groups[1].Value;
+                    if (col.Success) type = "=" + column(col.Value);
                 }
                 if (type != null)
                     d[a.Groups[1].Value.Trim('[', ']', '"')] = Regex.Replace(type.Trim(), @"\(\s*max\s*\)", "", I).ToLowerInvariant();
             }
+            foreach (Match s in Regex.Matches(code, @"\bSELECT(\s+DISTINCT)?(\s+TOP\s*\(?\s*\d+\s*\)?)?\s", I))
+            {
+                int start = s.Index + s.Length, depth = 0, end = code.Length;
+                for (int i = start; i < code.Length && end == code.Length; i++)
+                {
+                    if (code[i] == '(') depth++;
+                    else if (code[i] == ')' && --depth < 0) end = i;
+                    else if (depth == 0 && !IsWord(code[i - 1]) && FromWord.IsMatch(code, i)) end = i;
+                }
+                foreach (string item in SplitTopLevel(code.Substring(start, end - start)))
+                {
+                    var m = Regex.Match(item.Trim(), @"^(.+?)\s+(?:AS\s+)?([A-Za-z_]\w*)$", I | RegexOptions.Singleline);
+                    if (!m.Success || NotAlias.Contains(m.Groups[2].Value) || d.ContainsKey(m.Groups[2].Value)
+                        || !Regex.IsMatch(m.Groups[1].Value, @"[-+*/]") || Regex.IsMatch(m.Groups[1].Value, @"[-+*/%=<>,(]\s*$"))
+                        continue;
+                    var cols = Regex.Matches(m.Groups[1].Value, @"(?<![\w.@#\x01])(?:\w+\.)?\[?[A-Za-z_]\w*\]?(?![\w.]|\s*\()").Cast<Match>()
+                        .Select(c => column(c.Value)).ToList();
+                    if (cols.Count > 0)
+                        d[m.Groups[2].Value] = "~" + string.Join(",", cols).ToLowerInvariant();
+                }
+            }
             return d;
         }
+
+        private static readonly Regex FromWord = new Regex(@"\GFROM\b", I);
 
         internal static string FirstWord(string s)
         {
@@ -343,6 +380,10 @@ namespace SqlServerStandIn
                 : p.Add("'" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture) + "'"), I);
             foreach (var r in Table)
                 code = Regex.Replace(code, r[0], r[1], I);
+            // T UNPIVOT (v FOR a IN (c1, c2)) -> (SELECT *, c1 AS v, 'c1' AS a FROM T WHERE c1 IS NOT NULL UNION ALL ...)
+            code = Regex.Replace(code, @"([\w.""\[\]]+)\s+UNPIVOT\s*\(\s*(\w+)\s+FOR\s+(\w+)\s+IN\s*\(([^)]*)\)\s*\)", m => "(" + string.Join(" UNION ALL ",
+                m.Groups[4].Value.Split(',').Select(c => c.Trim()).Select(c => "SELECT *, " + c + " AS " + m.Groups[2].Value + ", "
+                    + p.Add("'" + c.Trim('[', ']') + "'") + " AS " + m.Groups[3].Value + " FROM " + m.Groups[1].Value + " WHERE " + c + " IS NOT NULL")) + ")", I);
             code = RewriteCall(code, "LEFT", a => a.Count == 2 ? "substr(" + a[0] + ",1," + a[1] + ")" : null);
             code = RewriteCall(code, "RIGHT", a => a.Count == 2 ? "substr(" + a[0] + ",-(" + a[1] + "))" : null);
             code = RewriteCall(code, "CHARINDEX", a => a.Count == 2 ? "instr(" + a[1] + "," + a[0] + ")" : null);
