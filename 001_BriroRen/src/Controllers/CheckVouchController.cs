@@ -73,7 +73,7 @@ namespace BriroRen.Controllers
                     BEGIN
                         SELECT 'NG' AS cFlag,'盘点单不存在请检查!' AS cResult;
                     END    
-                    ELSE IF NOT EXISTS(SELECT 1 FROM dbo.CheckVouch WHERE dveridate IS NOT NULL)
+                    ELSE IF EXISTS(SELECT 1 FROM dbo.CheckVouch WHERE cCVCode=@cCode AND dveridate IS NOT NULL)
                     BEGIN
                         SELECT 'NG' AS cFlag,'盘点单已审核请检查!' AS cResult;
                     END              
