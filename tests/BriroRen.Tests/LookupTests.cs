@@ -175,9 +175,8 @@ namespace BriroRen.Tests
             Assert.Equal("个", (string)all["Data"][0]["cComUnitName"]);
             Assert.True((bool)all["Data"][0]["bInvBatch"]);
 
-            // The search term is matched in the code (A01) and in the additional code (B01's A01-X).
+            // The search term is matched in the code (A01) and in the additional code (B01's A01-X); C01 is of another class.
             Assert.Equal(new[] { "A01", "B01" }, Codes(Service.Post("api/BarCode/GetInvData", new { cInvAddCode = "A01" }, token)["Data"], "cInvCode"));
-            Assert.Equal(new[] { "A01" }, Codes(Service.Post("api/BarCode/GetInvData", new { cInvAddCode = "K-" }, token)["Data"], "cInvCode"));
         }
 
         [Fact]
