@@ -426,3 +426,308 @@ CREATE TABLE dbo.ShapeChangeNewBarcode
     cinStr NVARCHAR(255) NULL
 )
 GO
+
+-- Label barcodes (model EVVIVO.Api.Model.BarCode.KL_BAR_HY_BarCodeMain): one row per printed label; pLot is the batch, qty the
+-- quantity, cBatchProperty1 the weight, iBarCodeState '0' = in use.
+CREATE TABLE dbo.KL_BAR_HY_BarCodeMain
+(
+    BarCode NVARCHAR(350) NOT NULL PRIMARY KEY,
+    BarCodeRule NVARCHAR(255) NULL,
+    cInvCode NVARCHAR(60) NULL,
+    cVenCode NVARCHAR(255) NULL,
+    cWhCode NVARCHAR(10) NULL,
+    cPosCode NVARCHAR(20) NULL,
+    iInvSaleCost FLOAT NULL,
+    dMdate DATETIME NULL,
+    dVdate DATETIME NULL,
+    iMassdate INT NULL,
+    cMassUnit SMALLINT NULL,
+    cChkItemCode NVARCHAR(255) NULL,
+    cOther NVARCHAR(255) NULL,
+    cHoldItem NVARCHAR(255) NULL,
+    cSHoldItem NVARCHAR(255) NULL,
+    cSilvItem NVARCHAR(255) NULL,
+    cFree1 NVARCHAR(255) NULL,
+    cFree2 NVARCHAR(255) NULL,
+    cFree3 NVARCHAR(255) NULL,
+    cFree4 NVARCHAR(255) NULL,
+    cFree5 NVARCHAR(255) NULL,
+    cFree6 NVARCHAR(255) NULL,
+    cFree7 NVARCHAR(255) NULL,
+    cFree8 NVARCHAR(255) NULL,
+    cFree9 NVARCHAR(255) NULL,
+    cFree10 NVARCHAR(255) NULL,
+    qty FLOAT NULL,
+    iNum DECIMAL(28,6) NULL,
+    pLot NVARCHAR(60) NULL,
+    ichangerate DECIMAL(28,6) NULL,
+    cInvSN NVARCHAR(255) NULL,
+    cDefine1 NVARCHAR(255) NULL,
+    cDefine2 NVARCHAR(255) NULL,
+    cDefine3 NVARCHAR(255) NULL,
+    cDefine4 DATETIME NULL,
+    cDefine5 INT NULL,
+    cDefine6 DATETIME NULL,
+    cDefine7 FLOAT NULL,
+    cDefine8 NVARCHAR(255) NULL,
+    cDefine9 NVARCHAR(255) NULL,
+    cDefine10 NVARCHAR(255) NULL,
+    cDefine11 NVARCHAR(255) NULL,
+    cDefine12 NVARCHAR(255) NULL,
+    cDefine13 NVARCHAR(255) NULL,
+    cDefine14 NVARCHAR(255) NULL,
+    cDefine15 INT NULL,
+    cDefine16 FLOAT NULL,
+    cDefine22 NVARCHAR(255) NULL,
+    cDefine23 NVARCHAR(255) NULL,
+    cDefine24 NVARCHAR(255) NULL,
+    cDefine25 NVARCHAR(255) NULL,
+    cDefine26 FLOAT NULL,
+    cDefine27 FLOAT NULL,
+    cDefine28 NVARCHAR(255) NULL,
+    cDefine29 NVARCHAR(255) NULL,
+    cDefine30 NVARCHAR(255) NULL,
+    cDefine31 NVARCHAR(255) NULL,
+    cDefine32 NVARCHAR(255) NULL,
+    cDefine33 NVARCHAR(255) NULL,
+    cDefine34 INT NULL,
+    cDefine35 INT NULL,
+    cDefine36 DATETIME NULL,
+    cDefine37 DATETIME NULL,
+    CreateDate DATETIME NULL,
+    CreateTime DATETIME NULL,
+    dBusDate DATETIME NULL,
+    cBarcodeDefine1 NVARCHAR(255) NULL,
+    cBarcodeDefine2 NVARCHAR(255) NULL,
+    cBarcodeDefine3 NVARCHAR(255) NULL,
+    cBarcodeDefine4 NVARCHAR(255) NULL,
+    cBarcodeDefine5 NVARCHAR(255) NULL,
+    cBarcodeDefine6 NVARCHAR(255) NULL,
+    cBarcodeDefine7 NVARCHAR(255) NULL,
+    cBarcodeDefine8 NVARCHAR(255) NULL,
+    cBarcodeDefine9 NVARCHAR(255) NULL,
+    cBarcodeDefine10 NVARCHAR(255) NULL,
+    cComUnitCode NVARCHAR(255) NULL,
+    cComAddUnitCode NVARCHAR(255) NULL,
+    cSrcCode NVARCHAR(255) NULL,
+    cSrcVouchType NVARCHAR(255) NULL,
+    cSrcSubID INT NULL,
+    cBarMainID INT NULL,
+    cBarMainAutoID INT NULL,
+    cMaker NVARCHAR(255) NULL,
+    cGuid NVARCHAR(255) NULL,
+    cLabelCode NVARCHAR(255) NULL,
+    supBarCode NVARCHAR(255) NULL,
+    iPrtCount INT NULL,
+    iBarCodeState NVARCHAR(2) NULL,
+    bExpSub INT NULL,
+    cNoUseMaker NVARCHAR(255) NULL,
+    dNoUseTime DATETIME NULL,
+    bUseLs SMALLINT NULL,
+    cInvBarCode NVARCHAR(255) NULL,
+    cinvcBarCode NVARCHAR(255) NULL,
+    cWhBarCode NVARCHAR(255) NULL,
+    cPosBarCode NVARCHAR(255) NULL,
+    cVenBarCode NVARCHAR(255) NULL,
+    cSaleUnitCode NVARCHAR(255) NULL,
+    iSaleQty DECIMAL(28,6) NULL,
+    iSalePrice DECIMAL(28,6) NULL,
+    iExpiratDateCalcu SMALLINT NULL,
+    cExpirationdate NVARCHAR(255) NULL,
+    dExpirationdate DATETIME NULL,
+    cBatchProperty1 DECIMAL(28,6) NULL,
+    cBatchProperty2 DECIMAL(28,6) NULL,
+    cBatchProperty3 DECIMAL(28,6) NULL,
+    cBatchProperty4 DECIMAL(28,6) NULL,
+    cBatchProperty5 DECIMAL(28,6) NULL,
+    cBatchProperty6 NVARCHAR(255) NULL,
+    cBatchProperty7 NVARCHAR(255) NULL,
+    cBatchProperty8 NVARCHAR(255) NULL,
+    cBatchProperty9 NVARCHAR(255) NULL,
+    cBatchProperty10 DATETIME NULL,
+    irowno INT NULL,
+    iRelAutoid INT NULL,
+    cCusCode NVARCHAR(255) NULL,
+    idemandtype TINYINT NULL,
+    cdemandcode NVARCHAR(255) NULL,
+    idemandseq INT NULL,
+    cdemandid NVARCHAR(255) NULL,
+    clastscantype NVARCHAR(255) NULL,
+    vt_id INT NULL,
+    cSN NVARCHAR(255) NULL
+)
+GO
+
+-- Which voucher moved a barcode's quantity, from which warehouse and batch (model BriroRen.Models.KL_BAR_CbatchLogs).
+CREATE TABLE dbo.KL_BAR_CbatchLogs
+(
+    ID BIGINT IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    barcode NVARCHAR(350) NULL,
+    VouchCode NVARCHAR(100) NULL,
+    cvouchtype NVARCHAR(100) NULL,
+    csource NVARCHAR(100) NULL,
+    dmaketime DATETIME NULL,
+    cwhcode NVARCHAR(10) NULL,
+    cinvcode NVARCHAR(60) NULL,
+    iquantity DECIMAL(28,6) NULL,
+    cbatch NVARCHAR(60) NULL,
+    cmaker NVARCHAR(50) NULL
+)
+GO
+
+-- BarCode/PrintInvBarCode: a new label barcode for an item, warehouse, batch, quantity and weight, numbered
+-- <item>-<yyyyMMdd>-<the item's 4-digit serial of the day>. One row: cFlag 'OK' with the label's data, or 'NG' with the reason.
+CREATE PROCEDURE dbo.s_g_CreateNewBarCode
+    @cWhCode NVARCHAR(100),
+    @cInvCode NVARCHAR(100),
+    @cBatch NVARCHAR(100),
+    @iQuantity INT,
+    @dWeight DECIMAL(38,6)
+AS
+BEGIN
+    SET NOCOUNT ON;
+    IF NOT EXISTS(SELECT 1 FROM dbo.Inventory WHERE cInvCode=@cInvCode)
+    BEGIN
+        SELECT 'NG' AS cFlag,'存货编码不存在:' + @cInvCode AS cResult;
+        RETURN;
+    END
+    IF @cWhCode<>'' AND NOT EXISTS(SELECT 1 FROM dbo.Warehouse WHERE cWhCode=@cWhCode)
+    BEGIN
+        SELECT 'NG' AS cFlag,'仓库编码不存在:' + @cWhCode AS cResult;
+        RETURN;
+    END
+    IF ISNULL(@iQuantity,0)<=0
+    BEGIN
+        SELECT 'NG' AS cFlag,'条码数量必须大于零!' AS cResult;
+        RETURN;
+    END
+    DECLARE @cDate NVARCHAR(8);
+    DECLARE @iSerial INT;
+    DECLARE @BarCode NVARCHAR(350);
+    SET @cDate=CONVERT(NVARCHAR(8),GETDATE(),112);
+    SELECT @iSerial=COUNT(1)+1 FROM dbo.KL_BAR_HY_BarCodeMain WHERE BarCode LIKE @cInvCode + '-' + @cDate + '-%';
+    SET @BarCode=@cInvCode + '-' + @cDate + '-' + RIGHT('0000' + CAST(@iSerial AS NVARCHAR(10)),4);
+    INSERT INTO dbo.KL_BAR_HY_BarCodeMain(BarCode,BarCodeRule,cInvCode,cWhCode,pLot,qty,cBatchProperty1,CreateDate,CreateTime,iPrtCount,iBarCodeState)
+    VALUES(@BarCode,'PrintInvBarCode',@cInvCode,@cWhCode,@cBatch,@iQuantity,@dWeight,CONVERT(NVARCHAR(10),GETDATE(),23),GETDATE(),1,'0');
+    SELECT 'OK' AS cFlag,'' AS cResult,B.BarCode,ISNULL(I.cInvName,'') AS cInvName,B.cInvCode,B.qty AS iQuantity,B.cBatchProperty1 AS dWeight,
+        B.cWhCode,ISNULL(I.cInvAddCode,'') AS cInvAddCode,CONVERT(NVARCHAR(19),B.CreateTime,120) AS PrintDate,ISNULL(I.cInvStd,'') AS cInvStd,
+        B.pLot AS cBatch
+    FROM dbo.KL_BAR_HY_BarCodeMain B INNER JOIN dbo.Inventory I ON I.cInvCode=B.cInvCode
+    WHERE B.BarCode=@BarCode;
+END
+GO
+
+-- BarCode/BarCodeInfo: a scanned barcode (in use) with its item, units, batch, quantity and the stock of that item and batch in the
+-- given warehouse (or the barcode's own when none is given). No row when the barcode is unknown. edEDate is '空' when the item
+-- has no stop date.
+CREATE PROCEDURE dbo.s_g_GetThisBarCodeData
+    @cBarCode NVARCHAR(350),
+    @cWhCode NVARCHAR(100),
+    @cPosCode NVARCHAR(100)
+AS
+BEGIN
+    SET NOCOUNT ON;
+    IF ISNULL(@cWhCode,'')=''
+        SELECT @cWhCode=ISNULL(cWhCode,'') FROM dbo.KL_BAR_HY_BarCodeMain WHERE BarCode=@cBarCode;
+    IF ISNULL(@cPosCode,'')=''
+        SELECT @cPosCode=ISNULL(cPosCode,'') FROM dbo.KL_BAR_HY_BarCodeMain WHERE BarCode=@cBarCode;
+    SELECT B.BarCode AS cBarCode,B.cInvCode,I.cInvCCode,ISNULL(I.cInvStd,'') AS cInvStd,ISNULL(I.cInvAddCode,'') AS cInvAddCode,
+        ISNULL(I.bfree1,0) AS bfree1,I.dEDate,CASE WHEN I.dEDate IS NULL THEN '空' ELSE CONVERT(NVARCHAR(10),I.dEDate,23) END AS edEDate,
+        @cWhCode AS cWhCode,ISNULL(W.cWhName,'') AS cWhName,ISNULL(W.bWhPos,0) AS bWhPos,@cPosCode AS cPosCode,ISNULL(P.cPosName,'') AS cPosName,
+        ISNULL(B.pLot,'') AS cBatch,ISNULL(I.cGroupCode,'') AS cGroupCode,ISNULL(G.cGroupName,'') AS cGroupName,
+        ISNULL(I.cComUnitCode,'') AS cComUnitCode,ISNULL(CU.cComUnitName,'') AS cComUnitName,
+        ISNULL(I.cSTComUnitCode,'') AS cSTComUnitCode,ISNULL(SU.cComUnitName,'') AS cSTComUnitName,
+        CAST(ISNULL(SU.iChangRate,0) AS DECIMAL(28,6)) AS STiinvexchrate,
+        CAST(ISNULL(B.qty,0) AS DECIMAL(28,6)) AS qty,CAST(ISNULL(B.cBatchProperty1,0) AS DECIMAL(28,6)) AS BarCodeWeight,
+        CAST(ISNULL(B.iNum,0) AS DECIMAL(28,6)) AS iNum,
+        CAST(ISNULL((SELECT SUM(S.iQuantity) FROM dbo.CurrentStock S WHERE S.cWhCode=@cWhCode AND S.cInvCode=B.cInvCode
+            AND ISNULL(S.cBatch,'')=ISNULL(B.pLot,'')),0) AS DECIMAL(28,6)) AS CurrentStockQty,
+        CAST(ISNULL(B.iMassdate,0) AS INT) AS iMassdate,CAST(ISNULL(B.cMassUnit,0) AS INT) AS cMassUnit,B.dMdate,B.dVdate,
+        ISNULL(B.cSrcCode,'') AS cSrcCode,ISNULL(B.cSrcVouchType,'') AS cSrcVouchType,CAST(ISNULL(B.cSrcSubID,0) AS INT) AS cSrcSubID,
+        ISNULL(B.cSN,'') AS cSN,ISNULL(B.cDefine11,'') AS cDefine11,
+        ISNULL(B.cFree1,'') AS cFree1,ISNULL(B.cFree2,'') AS cFree2,ISNULL(B.cFree3,'') AS cFree3,ISNULL(B.cFree4,'') AS cFree4,
+        ISNULL(B.cFree5,'') AS cFree5,ISNULL(B.cFree6,'') AS cFree6,ISNULL(B.cFree7,'') AS cFree7,ISNULL(B.cFree8,'') AS cFree8,
+        ISNULL(B.cFree9,'') AS cFree9,ISNULL(B.cFree10,'') AS cFree10
+    FROM dbo.KL_BAR_HY_BarCodeMain B
+    INNER JOIN dbo.Inventory I ON I.cInvCode=B.cInvCode
+    LEFT JOIN dbo.Warehouse W ON W.cWhCode=@cWhCode
+    LEFT JOIN dbo.Position P ON P.cPosCode=@cPosCode
+    LEFT JOIN dbo.ComputationGroup G ON G.cGroupCode=I.cGroupCode
+    LEFT JOIN dbo.ComputationUnit CU ON CU.cComunitCode=I.cComUnitCode
+    LEFT JOIN dbo.ComputationUnit SU ON SU.cComunitCode=I.cSTComUnitCode
+    WHERE B.BarCode=@cBarCode AND ISNULL(B.iBarCodeState,'0')='0';
+END
+GO
+
+-- BarCode/GetCheckInvStock: the stock on hand of what a barcode, an item code or an item's additional code names, one row per
+-- warehouse and batch (in the given warehouse only, when one is given; of the barcode's batch only, for a barcode). iQuantity is
+-- the barcode's quantity (0 for an item code). One 'NG' row when the code names nothing.
+CREATE PROCEDURE dbo.s_g_CheckInvStock
+    @cBarCode NVARCHAR(350),
+    @cWhCode NVARCHAR(100)
+AS
+BEGIN
+    SET NOCOUNT ON;
+    DECLARE @cInvCode NVARCHAR(60);
+    DECLARE @cBatch NVARCHAR(60);
+    DECLARE @iQuantity DECIMAL(28,6);
+    SET @iQuantity=0;
+    SELECT @cInvCode=cInvCode,@cBatch=ISNULL(pLot,''),@iQuantity=ISNULL(qty,0) FROM dbo.KL_BAR_HY_BarCodeMain WHERE BarCode=@cBarCode;
+    IF @cInvCode IS NULL
+        SELECT @cInvCode=cInvCode FROM dbo.Inventory WHERE cInvCode=@cBarCode OR cInvAddCode=@cBarCode;
+    IF @cInvCode IS NULL
+    BEGIN
+        SELECT 'NG' AS cFlag,'条码/存货编码/存货代码不存在:' + @cBarCode AS cResult;
+        RETURN;
+    END
+    SELECT 'OK' AS cFlag,'' AS cResult,S.cInvCode,S.cWhCode,ISNULL(S.cBatch,'') AS cBatch,CAST(@iQuantity AS DECIMAL(28,6)) AS iQuantity,
+        CAST(ISNULL(S.iQuantity,0) AS DECIMAL(28,6)) AS iStockQuantity
+    FROM dbo.CurrentStock S
+    WHERE S.cInvCode=@cInvCode AND (ISNULL(@cWhCode,'')='' OR S.cWhCode=@cWhCode) AND (@cBatch IS NULL OR ISNULL(S.cBatch,'')=@cBatch)
+        AND ISNULL(S.iQuantity,0)<>0
+    ORDER BY S.cWhCode,S.cBatch;
+END
+GO
+
+-- TransVouch/GetTransVouchLeftData: the lines of an approved PDA transfer request (KL_BAR_AppTransVouch) not yet fully moved.
+-- cFlag per line: '00' nothing to note, '01' no stock in the out warehouse, '05' out and in warehouse are the same (the stock
+-- does not change); 'NG' with the reason when the request is unknown, not approved or all moved.
+CREATE PROCEDURE dbo.s_g_GetTransVouchLeftData
+    @cTVCode NVARCHAR(350)
+AS
+BEGIN
+    SET NOCOUNT ON;
+    IF NOT EXISTS(SELECT 1 FROM dbo.KL_BAR_AppTransVouch WHERE cTVCode=@cTVCode)
+    BEGIN
+        SELECT 'NG' AS cFlag,'调拨申请单不存在:' + @cTVCode AS cResult;
+        RETURN;
+    END
+    IF NOT EXISTS(SELECT 1 FROM dbo.KL_BAR_AppTransVouch WHERE cTVCode=@cTVCode AND ISNULL(cVerifyPerson,'')<>'')
+    BEGIN
+        SELECT 'NG' AS cFlag,'调拨申请单未审核:' + @cTVCode AS cResult;
+        RETURN;
+    END
+    IF NOT EXISTS(SELECT 1 FROM dbo.KL_BAR_AppTransVouchs KS INNER JOIN dbo.KL_BAR_AppTransVouch K ON KS.ID=K.ID
+        WHERE K.cTVCode=@cTVCode AND ISNULL(KS.iTvSumQuantity,0)<ISNULL(KS.iTVQuantity,0))
+    BEGIN
+        SELECT 'NG' AS cFlag,'调拨申请单已全部调拨:' + @cTVCode AS cResult;
+        RETURN;
+    END
+    SELECT CASE WHEN K.cOWhCode=K.cIWhCode THEN '05'
+            WHEN ISNULL((SELECT SUM(S.iQuantity) FROM dbo.CurrentStock S WHERE S.cWhCode=K.cOWhCode AND S.cInvCode=KS.cInvCode),0)<=0 THEN '01'
+            ELSE '00' END AS cFlag,
+        CASE WHEN K.cOWhCode=K.cIWhCode THEN '库存不会产生变更'
+            WHEN ISNULL((SELECT SUM(S.iQuantity) FROM dbo.CurrentStock S WHERE S.cWhCode=K.cOWhCode AND S.cInvCode=KS.cInvCode),0)<=0 THEN '库存为零'
+            ELSE '' END AS cResult,
+        K.cTVCode,K.cIWhCode,ISNULL(WI.cWhName,'') AS cIWhName,K.cOWhCode,ISNULL(WO.cWhName,'') AS cOWhName,KS.cInvCode,
+        ISNULL(I.cInvName,'') AS cInvName,ISNULL(K.cIDepCode,'') AS cIDepCode,ISNULL(I.cInvAddCode,'') AS cInvAddCode,K.cVerifyPerson,
+        CAST(ISNULL(KS.iTVQuantity,0) AS FLOAT) AS iTVQuantity,CAST(ISNULL(KS.iTvSumQuantity,0) AS FLOAT) AS iTvSumQuantity
+    FROM dbo.KL_BAR_AppTransVouchs KS
+    INNER JOIN dbo.KL_BAR_AppTransVouch K ON KS.ID=K.ID
+    LEFT JOIN dbo.Inventory I ON I.cInvCode=KS.cInvCode
+    LEFT JOIN dbo.Warehouse WI ON WI.cWhCode=K.cIWhCode
+    LEFT JOIN dbo.Warehouse WO ON WO.cWhCode=K.cOWhCode
+    WHERE K.cTVCode=@cTVCode AND ISNULL(KS.iTvSumQuantity,0)<ISNULL(KS.iTVQuantity,0)
+    ORDER BY KS.irowno;
+END
+GO

@@ -1,0 +1,127 @@
+using Newtonsoft.Json.Linq;
+using System;
+using System.Linq;
+using Xunit;
+
+namespace BriroRen.Tests
+{
+    /// <summary>The barcode jobs that run the project's stored procedures (001_BriroRen/Sql/Schema.sql).</summary>
+    public class BarCodeProcedureTests
+    {
+        private static Account ItemAccount()
+        {
+            var account = new Account();
+            account.Exec(@"
+                INSERT INTO ComputationUnit(cComunitCode,cComUnitName,iChangRate) VALUES('KG','kg',1);
+                INSERT INTO ComputationUnit(cComunitCode,cComUnitName,iChangRate) VALUES('BOX','box',12);
+                INSERT INTO Inventory(cInvCode,cInvName,cInvAddCode,cInvStd,cComUnitCode,cSTComUnitCode) VALUES('I01','Item 1','A-01','10x10','KG','BOX');
+                INSERT INTO Inventory(cInvCode,cInvName,dEDate) VALUES('I02','Stopped','2020-01-01');
+                INSERT INTO Warehouse(cWhCode,cWhName,bWhPos) VALUES('W01','Wh 1',1);
+                INSERT INTO Warehouse(cWhCode,cWhName,bWhPos) VALUES('W02','Wh 2',0);
+                INSERT INTO CurrentStock(AutoID,cWhCode,cInvCode,cBatch,iQuantity) VALUES(1,'W01','I01','B1',30);
+                INSERT INTO CurrentStock(AutoID,cWhCode,cInvCode,cBatch,iQuantity) VALUES(2,'W01','I01','B2',7);
+                INSERT INTO CurrentStock(AutoID,cWhCode,cInvCode,cBatch,iQuantity) VALUES(3,'W02','I01','B1',4);
+                INSERT INTO KL_BAR_HY_BarCodeMain(BarCode,cInvCode,cWhCode,pLot,qty,cBatchProperty1,iBarCodeState) VALUES('BC1','I01','W01','B1',12,2.5,'0');
+                INSERT INTO KL_BAR_HY_BarCodeMain(BarCode,cInvCode,cWhCode,pLot,qty,iBarCodeState) VALUES('BC2','I02','W01','B1',1,'0');");
+            return account;
+        }
+
+        [Fact]
+        public void PrintInvBarCode_makes_numbered_label_barcodes()
+        {
+            var account = ItemAccount();
+            string token = account.Login();
+            var body = new { cWhCode = "W01", cInvCode = "I01", cBatch = "B9", iQuantity = 5, dWeight = 1.25 };
+            JObject first = Service.Post("api/BarCode/PrintInvBarCode", body, token);
+            Assert.True((string)first["Flag"] == "OK", (string)first["Msg"]);
+            string day = DateTime.Now.ToString("yyyyMMdd");
+            Assert.Equal("I01-" + day + "-0001", (string)first["Data"]["BarCode"]);
+            Assert.Equal("Item 1", (string)first["Data"]["cInvName"]);
+            Assert.Equal(5.0, (double)first["Data"]["iQuantity"]);
+            Assert.Equal(1.25m, (decimal)first["Data"]["dWeight"]);
+            Assert.Equal("B9", (string)first["Data"]["cBatch"]);
+            JObject second = Service.Post("api/BarCode/PrintInvBarCode", body, token);
+            Assert.Equal("I01-" + day + "-0002", (string)second["Data"]["BarCode"]);
+            Assert.Equal(1, account.Query($"SELECT * FROM KL_BAR_HY_BarCodeMain WHERE BarCode='I01-{day}-0002' AND pLot='B9' AND cWhCode='W01'").Rows.Count);
+
+            JObject unknown = Service.Post("api/BarCode/PrintInvBarCode", new { cWhCode = "W01", cInvCode = "NOPE", iQuantity = 1 }, token);
+            Assert.Equal("NG", (string)unknown["Flag"]);
+            Assert.Equal("存货编码不存在:NOPE", (string)unknown["Msg"]);
+        }
+
+        [Fact]
+        public void BarCodeInfo_gives_the_barcode_item_units_and_stock()
+        {
+            var account = ItemAccount();
+            string token = account.Login();
+            JObject answer = Service.Post("api/BarCode/BarCodeInfo", new { cBarCode = "BC1" }, token);
+            Assert.True((string)answer["Flag"] == "OK", (string)answer["Msg"]);
+            JToken data = answer["Data"];
+            Assert.Equal("I01", (string)data["cInvCode"]);
+            Assert.Equal("B1", (string)data["cBatch"]);
+            Assert.Equal(12m, (decimal)data["qty"]);
+            Assert.Equal(2.5m, (decimal)data["BarCodeWeight"]);
+            Assert.Equal(30m, (decimal)data["CurrentStockQty"]);
+            Assert.Equal("Wh 1", (string)data["cWhName"]);
+            Assert.True((bool)data["bWhPos"]);
+            Assert.Equal("box", (string)data["cSTComUnitName"]);
+            Assert.Equal(12m, (decimal)data["STiinvexchrate"]);
+            Assert.Equal("空", (string)data["edEDate"]);
+            // Another warehouse's stock when the scanner names one.
+            Assert.Equal(4m, (decimal)Service.Post("api/BarCode/BarCodeInfo", new { cBarCode = "BC1", cWhCode = "W02" }, token)["Data"]["CurrentStockQty"]);
+        }
+
+        [Fact]
+        public void BarCodeInfo_refuses_empty_unknown_and_stopped_items()
+        {
+            var account = ItemAccount();
+            string token = account.Login();
+            Assert.Equal("获取数据失败:条码不能为空!", (string)Service.Post("api/BarCode/BarCodeInfo", new { cBarCode = "" }, token)["Msg"]);
+            Assert.Equal("请输入正确的条码！", (string)Service.Post("api/BarCode/BarCodeInfo", new { cBarCode = "NOPE" }, token)["Msg"]);
+            JObject stopped = Service.Post("api/BarCode/BarCodeInfo", new { cBarCode = "BC2" }, token);
+            Assert.Equal("NG", (string)stopped["Flag"]);
+            Assert.Equal("物料已经停用，请检查！", (string)stopped["Msg"]);
+        }
+
+        [Fact]
+        public void GetCheckInvStock_lists_the_stock_of_a_barcode_or_an_item()
+        {
+            var account = ItemAccount();
+            string token = account.Login();
+            JObject barcode = Service.Post("api/BarCode/GetCheckInvStock", new { cBarCode = "BC1" }, token);
+            Assert.True((string)barcode["Flag"] == "OK", (string)barcode["Msg"]);
+            Assert.Equal(new[] { "W01/B1/30/12", "W02/B1/4/12" }, barcode["Data"].Select(r => $"{r["cWhCode"]}/{r["cBatch"]}/{(decimal)r["iStockQuantity"]}/{(decimal)r["iQuantity"]}"));
+
+            // An item's additional code in one warehouse: every batch.
+            JObject item = Service.Post("api/BarCode/GetCheckInvStock", new { cBarCode = "A-01", cWhCode = "W01" }, token);
+            Assert.Equal(new[] { "B1", "B2" }, item["Data"].Select(r => (string)r["cBatch"]));
+
+            JObject unknown = Service.Post("api/BarCode/GetCheckInvStock", new { cBarCode = "NOPE" }, token);
+            Assert.Equal("NG", (string)unknown["Data"][0]["cFlag"]);
+            Assert.Equal("条码/存货编码/存货代码不能为空!", (string)Service.Post("api/BarCode/GetCheckInvStock", new { cBarCode = "" }, token)["Msg"]);
+        }
+
+        [Fact]
+        public void GetTransVouchLeftData_lists_the_lines_not_yet_moved()
+        {
+            var account = ItemAccount();
+            account.Exec(@"
+                INSERT INTO KL_BAR_AppTransVouch(ID,cTVCode,cOWhCode,cIWhCode,cIDepCode,cVerifyPerson) VALUES(1,'T1','W01','W02','D1','boss');
+                INSERT INTO KL_BAR_AppTransVouchs(ID,irowno,cInvCode,iTVQuantity,iTvSumQuantity) VALUES(1,1,'I01',10,4);
+                INSERT INTO KL_BAR_AppTransVouchs(ID,irowno,cInvCode,iTVQuantity,iTvSumQuantity) VALUES(1,2,'I02',3,3);
+                INSERT INTO KL_BAR_AppTransVouch(ID,cTVCode,cOWhCode,cIWhCode) VALUES(2,'T2','W01','W02');");
+            string token = account.Login();
+            JObject answer = Service.Post("api/TransVouch/GetTransVouchLeftData", new { VouchCode = "T1" }, token);
+            Assert.True((string)answer["Flag"] == "OK", (string)answer["Msg"]);
+            JToken line = Assert.Single(answer["Data"]);
+            Assert.Equal("00", (string)line["cFlag"]);
+            Assert.Equal("I01", (string)line["cInvCode"]);
+            Assert.Equal("Wh 2", (string)line["cIWhName"]);
+            Assert.Equal(10.0, (double)line["iTVQuantity"]);
+            Assert.Equal(4.0, (double)line["iTvSumQuantity"]);
+
+            Assert.Equal("调拨申请单未审核:T2", (string)Service.Post("api/TransVouch/GetTransVouchLeftData", new { VouchCode = "T2" }, token)["Msg"]);
+            Assert.Equal("获取数据失败:单据号不能为空!", (string)Service.Post("api/TransVouch/GetTransVouchLeftData", new { VouchCode = "" }, token)["Msg"]);
+        }
+    }
+}
