@@ -731,3 +731,154 @@ BEGIN
     ORDER BY KS.irowno;
 END
 GO
+
+-- ControllerHelper.HandleBarCode (Adjust/AddByPDA, CheckVouch/UpdatedByPDA): records the barcodes scanned for a saved voucher
+-- (<Xml><BarCodes><Details cBarCode iQuantity iRowNo LineKey/>..</BarCodes><SourceDatas>..</SourceDatas></Xml>) in
+-- KL_BAR_CbatchLogs, with the warehouse, item and batch of each label. One row: cFlag 'OK', or 'NG' naming an unknown barcode.
+CREATE PROCEDURE dbo.s_g_HandleBarCode
+    @AllXML XML,
+    @VouchName NVARCHAR(100),
+    @VouchId NVARCHAR(100)
+AS
+BEGIN
+    SET NOCOUNT ON;
+    DECLARE @cBarCode NVARCHAR(350);
+    DROP TABLE IF EXISTS #BarCodes;
+    SELECT T.c.value('@cBarCode','NVARCHAR(350)') AS cBarCode,T.c.value('@iQuantity','DECIMAL(28,6)') AS iQuantity,
+        T.c.value('@iRowNo','INT') AS iRowNo
+    INTO #BarCodes FROM @AllXML.nodes('/Xml/BarCodes/Details') AS T(c);
+    SELECT @cBarCode=T.cBarCode FROM #BarCodes T WHERE NOT EXISTS(SELECT 1 FROM dbo.KL_BAR_HY_BarCodeMain B WHERE B.BarCode=T.cBarCode);
+    IF @cBarCode IS NOT NULL
+    BEGIN
+        DROP TABLE #BarCodes;
+        SELECT 'NG' AS cFlag,'条码不存在:' + @cBarCode AS cResult;
+        RETURN;
+    END
+    INSERT INTO dbo.KL_BAR_CbatchLogs(barcode,VouchCode,cvouchtype,csource,dmaketime,cwhcode,cinvcode,iquantity,cbatch)
+    SELECT T.cBarCode,@VouchId,@VouchName,'HandleBarCode',GETDATE(),B.cWhCode,B.cInvCode,T.iQuantity,B.pLot
+    FROM #BarCodes T INNER JOIN dbo.KL_BAR_HY_BarCodeMain B ON B.BarCode=T.cBarCode;
+    DROP TABLE #BarCodes;
+    SELECT 'OK' AS cFlag,'条码处理成功' AS cResult;
+END
+GO
+
+-- CheckVouch/UpdatedByPDA: the PDA's JSON of vouchers (a List<MP_SaveVouchDatas<..>>); [0].Inum names the voucher. 'CheckVouch':
+-- the counted quantity and number of each line (iBody AutoID) of the unapproved stock count [0].Data.iHead.cCVCode. One row:
+-- cFlag 'OK' with cResult '<Inum>:<code>:<ID>', or 'NG' with the reason.
+CREATE PROCEDURE dbo.s_g_AllInterFaces
+    @JsonData NVARCHAR(MAX)
+AS
+BEGIN
+    SET NOCOUNT ON;
+    DECLARE @Inum NVARCHAR(50);
+    DECLARE @cCVCode NVARCHAR(30);
+    DECLARE @ID INT;
+    DECLARE @iAutoID INT;
+    SET @Inum=JSON_VALUE(@JsonData,'$[0].Inum');
+    IF ISNULL(@Inum,'')<>'CheckVouch'
+    BEGIN
+        SELECT 'NG' AS cFlag,'不支持的单据接口:' + ISNULL(@Inum,'') AS cResult;
+        RETURN;
+    END
+    SET @cCVCode=JSON_VALUE(@JsonData,'$[0].Data.iHead.cCVCode');
+    SELECT @ID=ID FROM dbo.CheckVouch WHERE cCVCode=@cCVCode;
+    IF @ID IS NULL
+    BEGIN
+        SELECT 'NG' AS cFlag,'盘点单不存在:' + ISNULL(@cCVCode,'') AS cResult;
+        RETURN;
+    END
+    IF EXISTS(SELECT 1 FROM dbo.CheckVouch WHERE ID=@ID AND dveridate IS NOT NULL)
+    BEGIN
+        SELECT 'NG' AS cFlag,'盘点单已审核:' + @cCVCode AS cResult;
+        RETURN;
+    END
+    DROP TABLE IF EXISTS #CheckLines;
+    SELECT AutoID,iQuantity,iNum INTO #CheckLines
+    FROM OPENJSON(@JsonData,'$[0].Data.iBody') WITH (AutoID INT '$.AutoID',iQuantity DECIMAL(28,6) '$.iQuantity',iNum DECIMAL(28,6) '$.iNum') AS J;
+    SELECT @iAutoID=L.AutoID FROM #CheckLines L WHERE NOT EXISTS(SELECT 1 FROM dbo.CheckVouchs S WHERE S.ID=@ID AND S.autoID=L.AutoID);
+    IF @iAutoID IS NOT NULL
+    BEGIN
+        DROP TABLE #CheckLines;
+        SELECT 'NG' AS cFlag,'盘点单行不存在:' + CAST(@iAutoID AS NVARCHAR(20)) AS cResult;
+        RETURN;
+    END
+    UPDATE dbo.CheckVouchs SET iCVCQuantity=(SELECT SUM(L.iQuantity) FROM #CheckLines L WHERE L.AutoID=CheckVouchs.autoID),
+        iCVCNum=(SELECT SUM(L.iNum) FROM #CheckLines L WHERE L.AutoID=CheckVouchs.autoID)
+    WHERE ID=@ID AND autoID IN (SELECT AutoID FROM #CheckLines);
+    DROP TABLE #CheckLines;
+    SELECT 'OK' AS cFlag,@Inum + ':' + @cCVCode + ':' + CAST(@ID AS NVARCHAR(20)) AS cResult;
+END
+GO
+
+-- OtherOut/VerifyByPDA: checks the scanned lines (<Voucher><Details autoid cposcode VouchId cBarCode iQuantity iRowNo/>..</Voucher>)
+-- against the other-out voucher before it is approved: each scanned line is a line of its voucher, and each line of the voucher
+-- is scanned in full. Then the scanned position goes to the line and each barcode to KL_BAR_CbatchLogs. A mismatch raises an
+-- error (the caller reads no result).
+CREATE PROCEDURE dbo.s_g_VerifyByPDA
+    @VerifyDatas XML,
+    @VouchName NVARCHAR(100)
+AS
+BEGIN
+    SET NOCOUNT ON;
+    DECLARE @msg NVARCHAR(400);
+    DROP TABLE IF EXISTS #Scans;
+    SELECT T.c.value('@autoid','BIGINT') AS autoid,T.c.value('@cposcode','NVARCHAR(60)') AS cposcode,T.c.value('@VouchId','BIGINT') AS VouchId,
+        T.c.value('@cBarCode','NVARCHAR(350)') AS cBarCode,T.c.value('@iQuantity','DECIMAL(28,6)') AS iQuantity
+    INTO #Scans FROM @VerifyDatas.nodes('/Voucher/Details') AS T(c);
+    SELECT @msg='扫描行不属于单据:' + CAST(S.autoid AS NVARCHAR(20)) FROM #Scans S
+    WHERE NOT EXISTS(SELECT 1 FROM dbo.rdrecords09 B WHERE B.autoid=S.autoid AND B.id=S.VouchId);
+    IF @msg IS NULL
+        SELECT @msg='第' + CAST(B.irowno AS NVARCHAR(10)) + '行扫描数量与单据数量不符' FROM dbo.rdrecords09 B
+        WHERE B.id IN (SELECT VouchId FROM #Scans)
+            AND ISNULL((SELECT SUM(S.iQuantity) FROM #Scans S WHERE S.autoid=B.autoid),0)<>ISNULL(B.iquantity,0);
+    IF @msg IS NOT NULL
+    BEGIN
+        DROP TABLE #Scans;
+        RAISERROR(@msg,16,1);
+        RETURN;
+    END
+    UPDATE dbo.rdrecords09 SET cposition=(SELECT MAX(S.cposcode) FROM #Scans S WHERE S.autoid=rdrecords09.autoid)
+    WHERE autoid IN (SELECT autoid FROM #Scans WHERE ISNULL(cposcode,'')<>'');
+    INSERT INTO dbo.KL_BAR_CbatchLogs(barcode,VouchCode,cvouchtype,csource,dmaketime,cwhcode,cinvcode,iquantity,cbatch)
+    SELECT S.cBarCode,H.ccode,@VouchName,'VerifyByPDA',GETDATE(),H.cwhcode,B.cinvcode,S.iQuantity,B.cbatch
+    FROM #Scans S INNER JOIN dbo.rdrecords09 B ON B.autoid=S.autoid INNER JOIN dbo.RdRecord09 H ON H.id=B.id
+    WHERE ISNULL(S.cBarCode,'')<>'';
+    DROP TABLE #Scans;
+    SELECT 'OK' AS cFlag,'' AS cResult;
+END
+GO
+
+-- OtherIn/VerifyByPDA: as s_g_VerifyByPDA, for the other-in voucher (RdRecord08/rdrecords08).
+CREATE PROCEDURE dbo.s_g_VerifyRds08ByPDA
+    @VerifyDatas XML,
+    @VouchName NVARCHAR(100)
+AS
+BEGIN
+    SET NOCOUNT ON;
+    DECLARE @msg NVARCHAR(400);
+    DROP TABLE IF EXISTS #Scans;
+    SELECT T.c.value('@autoid','BIGINT') AS autoid,T.c.value('@cposcode','NVARCHAR(60)') AS cposcode,T.c.value('@VouchId','BIGINT') AS VouchId,
+        T.c.value('@cBarCode','NVARCHAR(350)') AS cBarCode,T.c.value('@iQuantity','DECIMAL(28,6)') AS iQuantity
+    INTO #Scans FROM @VerifyDatas.nodes('/Voucher/Details') AS T(c);
+    SELECT @msg='扫描行不属于单据:' + CAST(S.autoid AS NVARCHAR(20)) FROM #Scans S
+    WHERE NOT EXISTS(SELECT 1 FROM dbo.rdrecords08 B WHERE B.autoid=S.autoid AND B.id=S.VouchId);
+    IF @msg IS NULL
+        SELECT @msg='第' + CAST(B.irowno AS NVARCHAR(10)) + '行扫描数量与单据数量不符' FROM dbo.rdrecords08 B
+        WHERE B.id IN (SELECT VouchId FROM #Scans)
+            AND ISNULL((SELECT SUM(S.iQuantity) FROM #Scans S WHERE S.autoid=B.autoid),0)<>ISNULL(B.iquantity,0);
+    IF @msg IS NOT NULL
+    BEGIN
+        DROP TABLE #Scans;
+        RAISERROR(@msg,16,1);
+        RETURN;
+    END
+    UPDATE dbo.rdrecords08 SET cposition=(SELECT MAX(S.cposcode) FROM #Scans S WHERE S.autoid=rdrecords08.autoid)
+    WHERE autoid IN (SELECT autoid FROM #Scans WHERE ISNULL(cposcode,'')<>'');
+    INSERT INTO dbo.KL_BAR_CbatchLogs(barcode,VouchCode,cvouchtype,csource,dmaketime,cwhcode,cinvcode,iquantity,cbatch)
+    SELECT S.cBarCode,H.ccode,@VouchName,'VerifyByPDA',GETDATE(),H.cwhcode,B.cinvcode,S.iQuantity,B.cbatch
+    FROM #Scans S INNER JOIN dbo.rdrecords08 B ON B.autoid=S.autoid INNER JOIN dbo.RdRecord08 H ON H.id=B.id
+    WHERE ISNULL(S.cBarCode,'')<>'';
+    DROP TABLE #Scans;
+    SELECT 'OK' AS cFlag,'' AS cResult;
+END
+GO

@@ -27,6 +27,11 @@ namespace SqlServerStandIn
             public object Value;
         }
 
+        static StandInConnection()
+        {
+            SqliteFunction.RegisterFunction(typeof(XmlNodes));
+        }
+
         public StandInConnection(string connectionString)
         {
             ConnectionString = connectionString ?? "";
@@ -326,6 +331,15 @@ namespace SqlServerStandIn
             if (Regex.IsMatch(stmt, @"^BEGIN\s+TRAN(SACTION)?\b", I)) { BeginTrans(); return true; }
             if (Regex.IsMatch(stmt, @"^COMMIT\b", I)) { if (TransactionLevel > 0) CommitTrans(); return true; }
             if (Regex.IsMatch(stmt, @"^ROLLBACK\b", I)) { if (TransactionLevel > 0) RollbackTrans(); return true; }
+            m = Regex.Match(stmt, @"^RAISERROR\s*\((.*)\)(\s*WITH\s+\w+)?$", I);
+            if (m.Success)
+            {
+                // severity 11 and above is an error that ends the batch; 10 and below only a message
+                var args = TSql.SplitTopLevel(m.Groups[1].Value);
+                if (args.Count < 2 || Convert.ToInt32(Eval(p, args[1], vars)) > 10)
+                    throw new Exception(Convert.ToString(Eval(p, args[0], vars), CultureInfo.InvariantCulture));
+                return true;
+            }
             if (Regex.IsMatch(stmt, @"^(WHILE|GOTO)\b", I))
                 throw new NotSupportedException("The SQL Server stand-in does not run T-SQL control flow: " + First(p.Restore(stmt)));
             if (Regex.IsMatch(stmt, @"^DECLARE\b", I))

@@ -317,6 +317,7 @@ namespace SqlServerStandIn
             new[] { @"(?<![\w.])CEILING\s*\(", "ceil(" },
             new[] { @"(?<![\w.])SUBSTRING\s*\(", "substr(" },
             new[] { @"(?<![\w.])NEWID\s*\(\s*\)", "lower(hex(randomblob(16)))" },
+            new[] { @"(?<![\w.])JSON_VALUE\s*\(", "json_extract(" },
             new[] { @"\(\s*max\s*\)", "" },
             new[] { @"(?<![\w""#\]])#(\w+)", "\"#$1\"" },
             new[] { @"(\x01\d+\x02)\s*\+", "$1 ||" },
@@ -329,6 +330,7 @@ namespace SqlServerStandIn
         /// </summary>
         public static string Rewrite(Protected p, string code, string current, ISet<string> catalogs, bool ddl)
         {
+            code = Shred(p, code);
             // three-part names: X..T, X.dbo.T -> X.T (or T when X is the current catalog)
             code = Regex.Replace(code, @"(?<![\w\].@])\[?(\w+)\]?\s*\.\s*(?:\[?dbo\]?)?\s*\.(?=\s*[\[\w])", m =>
             {
@@ -350,6 +352,52 @@ namespace SqlServerStandIn
             code = Top(code);
             code = Regex.Replace(code, @"@(\w+)", m => "@" + m.Groups[1].Value.ToLowerInvariant());
             return code;
+        }
+
+        /// <summary>
+        /// XML and JSON shredding: "@x.nodes('path') [AS] T(c)" -> "json_each(xml_nodes(@x,'path')) AS T" (XmlNodes.cs), and then
+        /// "[T.]c.value('@attr' or '(@attr)[1]', 'type')" -> "CAST(json_extract(T.value,'$.attr') AS type)";
+        /// "OPENJSON(json[, 'path']) WITH (col type ['$.path'], ...)" -> "(SELECT CAST(json_extract(value,'$.path') AS type) AS col, ...
+        /// FROM json_each(json[, 'path']))" (date types are not cast: SQLite would make them numbers).
+        /// </summary>
+        private static string Shred(Protected p, string code)
+        {
+            var rows = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+            code = Regex.Replace(code, @"(@\w+)\.nodes\s*\(\s*(\x01\d+\x02)\s*\)\s*(?:AS\s+)?(\w+)\s*\(\s*(\w+)\s*\)", m =>
+            {
+                rows[m.Groups[4].Value] = m.Groups[3].Value;
+                return "json_each(xml_nodes(" + m.Groups[1].Value + "," + m.Groups[2].Value + ")) AS " + m.Groups[3].Value;
+            }, I);
+            code = Regex.Replace(code, @"(?<![\w.])(?:\w+\.)?(\w+)\.value\s*\(\s*(\x01\d+\x02)\s*,\s*(\x01\d+\x02)\s*\)", m =>
+            {
+                string table;
+                if (!rows.TryGetValue(m.Groups[1].Value, out table)) return m.Value;
+                string attr = Regex.Replace(p.LiteralText(m.Groups[2].Value).Trim(), @"^\(?@(\w+)\)?(\[1\])?$", "$1");
+                return JsonCast(table + ".value," + p.Add("'$." + attr + "'"), p.LiteralText(m.Groups[3].Value));
+            }, I);
+            var open = new Regex(@"(?<![\w.])OPENJSON\s*\(", I);
+            for (var m = open.Match(code); m.Success; m = open.Match(code))
+            {
+                int close = Closing(code, m.Index + m.Length - 1);
+                var with = Regex.Match(code.Substring(close + 1), @"^\s*WITH\s*\(", I);
+                string source = "json_each(" + code.Substring(m.Index + m.Length, close - m.Index - m.Length) + ")";
+                if (!with.Success) { code = code.Substring(0, m.Index) + source + code.Substring(close + 1); continue; }
+                int wOpen = close + with.Length, wClose = Closing(code, wOpen);
+                var cols = SplitTopLevel(code.Substring(wOpen + 1, wClose - wOpen - 1)).Select(c =>
+                {
+                    var cm = Regex.Match(c.Trim(), @"^(\w+)\s+(.+?)(?:\s+(\x01\d+\x02))?$", RegexOptions.Singleline);
+                    string path = cm.Groups[3].Success ? cm.Groups[3].Value : p.Add("'$." + cm.Groups[1].Value + "'");
+                    return JsonCast("value," + path, cm.Groups[2].Value) + " AS " + cm.Groups[1].Value;
+                });
+                code = code.Substring(0, m.Index) + "(SELECT " + string.Join(", ", cols) + " FROM " + source + ")" + code.Substring(wClose + 1);
+            }
+            return code;
+        }
+
+        private static string JsonCast(string args, string type)
+        {
+            string value = "json_extract(" + args + ")";
+            return Regex.IsMatch(type, @"^\s*(date|datetime|smalldatetime|datetime2)\b", I) ? value : "CAST(" + value + " AS " + type.Trim() + ")";
         }
 
         private static string Convert(Protected p, List<string> a)

@@ -1,5 +1,6 @@
 using Newtonsoft.Json.Linq;
 using System;
+using System.Data;
 using System.Linq;
 using Xunit;
 
@@ -122,6 +123,50 @@ namespace BriroRen.Tests
 
             Assert.Equal("调拨申请单未审核:T2", (string)Service.Post("api/TransVouch/GetTransVouchLeftData", new { VouchCode = "T2" }, token)["Msg"]);
             Assert.Equal("获取数据失败:单据号不能为空!", (string)Service.Post("api/TransVouch/GetTransVouchLeftData", new { VouchCode = "" }, token)["Msg"]);
+        }
+        private static object CheckVouchBody(string code, string barcode, int autoId = 11)
+        {
+            return new[] { new { Inum = "CheckVouch", Data = new {
+                iHead = new { cCVCode = code, cWhCode = "W01", ALLBarCodes = barcode == null ? new object[0] : new object[] { new { cBarCode = barcode, iQuantity = 12, iRowNo = 1 } } },
+                iBody = new[] { new { AutoID = autoId, cInvCode = "I01", iQuantity = 12.5, iNum = 2, iRowNo = 1 } } } } };
+        }
+
+        private static Account CheckVouchAccount()
+        {
+            var account = ItemAccount();
+            account.Exec(@"
+                INSERT INTO CheckVouch(ID,cCVCode,cWhCode) VALUES(5,'CV1','W01');
+                INSERT INTO CheckVouchs(autoID,ID,irowno,cInvCode,cCVBatch,iCVQuantity) VALUES(11,5,1,'I01','B1',30);
+                INSERT INTO CheckVouch(ID,cCVCode,cWhCode,dveridate) VALUES(6,'CV2','W01','2020-05-01');");
+            return account;
+        }
+
+        [Fact]
+        public void UpdatedByPDA_saves_the_counted_quantities_and_the_barcodes()
+        {
+            var account = CheckVouchAccount();
+            string token = account.Login();
+            JObject answer = Service.Post("api/CheckVouch/UpdatedByPDA", CheckVouchBody("CV1", "BC1"), token);
+            Assert.True((string)answer["Flag"] == "OK", (string)answer["Msg"]);
+            Assert.Equal(12.5m, account.Query("SELECT iCVCQuantity FROM CheckVouchs WHERE autoID=11").Rows[0][0]);
+            DataRow log = account.Query("SELECT * FROM KL_BAR_CbatchLogs").Rows.Cast<DataRow>().Single();
+            Assert.Equal("BC1/5/盘点单/I01/B1/12", $"{log["barcode"]}/{log["VouchCode"]}/{log["cvouchtype"]}/{log["cinvcode"]}/{log["cbatch"]}/{(decimal)log["iquantity"]}");
+        }
+
+        [Fact]
+        public void UpdatedByPDA_answers_NG_when_the_procedure_refuses_and_rolls_back_an_unknown_barcode()
+        {
+            var account = CheckVouchAccount();
+            string token = account.Login();
+            JObject approved = Service.Post("api/CheckVouch/UpdatedByPDA", CheckVouchBody("CV2", "BC1"), token);
+            Assert.Equal("NG", (string)approved["Flag"]);
+            Assert.Equal("盘点单已审核:CV2", (string)approved["Msg"]);
+            Assert.Equal("盘点单行不存在:99", (string)Service.Post("api/CheckVouch/UpdatedByPDA", CheckVouchBody("CV1", "BC1", 99), token)["Msg"]);
+
+            JObject badCode = Service.Post("api/CheckVouch/UpdatedByPDA", CheckVouchBody("CV1", "NOPE"), token);
+            Assert.Equal("保存盘点单失败:条码不存在:NOPE", (string)badCode["Msg"]);
+            Assert.Equal(DBNull.Value, account.Query("SELECT iCVCQuantity FROM CheckVouchs WHERE autoID=11").Rows[0][0]);
+            Assert.Equal("保存盘点单失败:数据传入错误!", (string)Service.Post("api/CheckVouch/UpdatedByPDA", CheckVouchBody("CV1", null), token)["Msg"]);
         }
     }
 }

@@ -227,8 +227,8 @@ namespace BriroRen.Controllers
                     {
                         throw new Exception(dt.Rows[0]["cResult"].ToString());
                     }
+                    apiResult.Flag = _OK;
                 }
-                apiResult.Flag = _OK;
 
                 cHelper.SaveTxtData(sJsonData, _busCode + "-" + _OK);
 

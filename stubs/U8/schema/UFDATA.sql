@@ -235,7 +235,7 @@ CREATE TABLE dbo.CheckVouch
 )
 GO
 
--- Stock count lines.
+-- Stock count lines; iCVCQuantity/iCVCNum are the counted quantity and number.
 CREATE TABLE dbo.CheckVouchs
 (
     autoID INT NOT NULL PRIMARY KEY,
@@ -254,7 +254,8 @@ CREATE TABLE dbo.CheckVouchs
     cFree7 NVARCHAR(60) NULL,
     cFree8 NVARCHAR(60) NULL,
     cFree9 NVARCHAR(60) NULL,
-    cFree10 NVARCHAR(60) NULL
+    cFree10 NVARCHAR(60) NULL,
+    iCVCQuantity DECIMAL(28,6) NULL
 )
 GO
 
