@@ -1,5 +1,6 @@
 // Stand-in for the ERP's login component (ProgID U8Login.clsLogin): checks user and account in the UFSystem catalog of the database stand-in.
 using System;
+using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using ADODB;
 
@@ -17,6 +18,8 @@ namespace U8Login
         /// <summary>ADODB connection string of the account's catalog UFDATA_acc_year.</summary>
         public string UfDbName { get; private set; } = "";
         public string userToken { get; private set; } = "";
+        /// <summary>The login date (sDate, yyyy-MM-dd): the business date the voucher components write.</summary>
+        public string CurDate { get; private set; } = "";
         /// <summary>0 while logged in (the project's callers require "0"); 1 before login, after a failed login and after ShutDown.</summary>
         public int LogState { get; private set; } = 1;
 
@@ -73,8 +76,10 @@ namespace U8Login
             cAcc_Id = sAccId;
             cIYear = sYear;
             UfDbName = ufDbName;
+            CurDate = sDate ?? "";
             userToken = Guid.NewGuid().ToString("N");
             LogState = 0;
+            lock (ByToken) ByToken[userToken] = this;
             return true;
         }
 
@@ -86,8 +91,18 @@ namespace U8Login
         /// <summary>Logs out: the token is dropped and LogState no longer reads 0.</summary>
         public void ShutDown()
         {
+            lock (ByToken) ByToken.Remove(userToken);
             userToken = "";
             LogState = 1;
+        }
+
+        /// <summary>The live logins by userToken: the audit service finds the caller's account through the token.</summary>
+        static readonly Dictionary<string, clsLogin> ByToken = new Dictionary<string, clsLogin>();
+
+        internal static clsLogin FromToken(string token)
+        {
+            clsLogin login;
+            lock (ByToken) return ByToken.TryGetValue(token ?? "", out login) ? login : null;
         }
 
         bool Fail(string reason)

@@ -1619,14 +1619,15 @@ CREATE TABLE dbo.DispatchList
     cmemo NVARCHAR(255) NULL,
     cmaker NVARCHAR(60) NULL,
     cverifier NVARCHAR(60) NULL,
-    ufts TIMESTAMP NULL
+    ufts TIMESTAMP NULL,
+    dverifydate DATETIME NULL
 )
 GO
 
 CREATE VIEW dbo.Sales_FHD_T AS
 SELECT dlid, cdlcode, ddate, cbustype, cstcode, ccuscode, ccusabbname, ccusname, cdepcode, cdepname, cpersoncode,
     cpersonname, csocode, cshipaddress, caddcode, cinvoicecompany, bneedbill, breturnflag, cmemo, cmaker, cverifier,
-    CAST(ufts AS NVARCHAR(30)) AS ufts
+    CAST(ufts AS NVARCHAR(30)) AS ufts, dverifydate
 FROM dbo.DispatchList
 GO
 
@@ -2004,4 +2005,24 @@ CREATE TABLE dbo.SO_SODetails
     cSOCode NVARCHAR(30) NULL,
     iRowNo INT NULL
 )
+GO
+
+-- Sales orders: header (approved through VoucherCO_Sa.ClsVoucherCO_SA; SaleOrderQ shows it).
+CREATE TABLE dbo.SO_SOMain
+(
+    ID INT NOT NULL PRIMARY KEY,
+    cSOCode NVARCHAR(30) NULL,
+    dDate DATETIME NULL,
+    cCusCode NVARCHAR(20) NULL,
+    cMaker NVARCHAR(20) NULL,
+    cVerifier NVARCHAR(20) NULL,
+    dverifydate DATETIME NULL,
+    ufts TIMESTAMP NULL
+)
+GO
+
+CREATE VIEW dbo.SaleOrderQ AS
+SELECT ID AS id, cSOCode AS csocode, dDate AS ddate, cCusCode AS ccuscode, cMaker AS cmaker, cVerifier AS cverifier, dverifydate,
+    CAST(ufts AS NVARCHAR(30)) AS ufts
+FROM dbo.SO_SOMain
 GO
