@@ -168,5 +168,55 @@ namespace BriroRen.Tests
             Assert.Equal(DBNull.Value, account.Query("SELECT iCVCQuantity FROM CheckVouchs WHERE autoID=11").Rows[0][0]);
             Assert.Equal("保存盘点单失败:数据传入错误!", (string)Service.Post("api/CheckVouch/UpdatedByPDA", CheckVouchBody("CV1", null), token)["Msg"]);
         }
+        private static Account StockVoucherAccount(string rd)
+        {
+            var account = ItemAccount();
+            account.Exec($@"
+                INSERT INTO RdRecord{rd}(id,ccode,cwhcode) VALUES(7,'V7','W01');
+                INSERT INTO rdrecords{rd}(autoid,id,irowno,cinvcode,cbatch,iquantity) VALUES(71,7,1,'I01','B1',12);
+                INSERT INTO rdrecords{rd}(autoid,id,irowno,cinvcode,cbatch,iquantity) VALUES(72,7,2,'I01','B2',5);");
+            return account;
+        }
+
+        private static object[] Scans(params long[] autoids)
+        {
+            return autoids.Select(a => (object)new { autoid = a, cposcode = a == 71 ? "P1" : "", VouchId = 7, cBarCode = a == 71 ? "BC1" : "", iQuantity = a == 71 ? 12 : 5, iRowNo = (int)(a - 70) }).ToArray();
+        }
+
+        [Fact]
+        public void OtherOut_VerifyByPDA_checks_the_scans_then_approves()
+        {
+            var account = StockVoucherAccount("09");
+            string token = account.Login();
+            JObject answer = Service.Post("api/OtherOut/VerifyByPDA", Scans(71, 72), token);
+            Assert.True((string)answer["Flag"] == "OK", (string)answer["Msg"]);
+            Assert.Equal("审核其他出库单成功!", (string)answer["Msg"]);
+            Assert.Equal("User " + account.Id, account.Query("SELECT chandler FROM RdRecord09 WHERE id=7").Rows[0][0]);
+            Assert.Equal("P1", account.Query("SELECT cposition FROM rdrecords09 WHERE autoid=71").Rows[0][0]);
+            Assert.Equal("V7/OtherOut/W01/B1", account.Query("SELECT VouchCode||'/'||cvouchtype||'/'||cwhcode||'/'||cbatch FROM KL_BAR_CbatchLogs").Rows.Cast<DataRow>().Single()[0]);
+        }
+
+        [Fact]
+        public void OtherOut_VerifyByPDA_refuses_scans_that_do_not_match_the_voucher()
+        {
+            var account = StockVoucherAccount("09");
+            string token = account.Login();
+            Assert.Equal("审核其他出库单失败:第2行扫描数量与单据数量不符", (string)Service.Post("api/OtherOut/VerifyByPDA", Scans(71), token)["Msg"]);
+            Assert.Equal("审核其他出库单失败:扫描行不属于单据:99", (string)Service.Post("api/OtherOut/VerifyByPDA", Scans(71, 72, 99), token)["Msg"]);
+            Assert.Equal("审核其他出库单失败:传入数据不能为空!", (string)Service.Post("api/OtherOut/VerifyByPDA", new object[0], token)["Msg"]);
+            Assert.Equal(DBNull.Value, account.Query("SELECT chandler FROM RdRecord09 WHERE id=7").Rows[0][0]);
+        }
+
+        [Fact]
+        public void OtherIn_VerifyByPDA_checks_the_scans_then_approves()
+        {
+            var account = StockVoucherAccount("08");
+            string token = account.Login();
+            JObject answer = Service.Post("api/OtherIn/VerifyByPDA", Scans(71, 72), token);
+            Assert.True((string)answer["Flag"] == "OK", (string)answer["Msg"]);
+            Assert.Equal("审核其他入库单成功!", (string)answer["Msg"]);
+            Assert.Equal("User " + account.Id, account.Query("SELECT chandler FROM RdRecord08 WHERE id=7").Rows[0][0]);
+            Assert.Equal("P1", account.Query("SELECT cposition FROM rdrecords08 WHERE autoid=71").Rows[0][0]);
+        }
     }
 }
