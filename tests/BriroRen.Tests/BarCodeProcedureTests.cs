@@ -218,5 +218,29 @@ namespace BriroRen.Tests
             Assert.Equal("User " + account.Id, account.Query("SELECT chandler FROM RdRecord08 WHERE id=7").Rows[0][0]);
             Assert.Equal("P1", account.Query("SELECT cposition FROM rdrecords08 WHERE autoid=71").Rows[0][0]);
         }
+        private static object AdjustBody(string barcode)
+        {
+            return new[] { new { Inum = "PosAdjust", Data = new {
+                iHead = new { cWhCode = "W01", cFunctionType = "货位调整单", ALLBarCodes = new[] { new { cBarCode = barcode, iQuantity = 12, iRowNo = 1 } } },
+                iBody = new[] {
+                    new { cInvCode = "I01", cBatch = "B1", cBPosCode = "P1", cAPosCode = "P2", iQuantity = 12, irowno = 1 },
+                    new { cInvCode = "I01", cBatch = "B2", cBPosCode = "P1", cAPosCode = "P2", iQuantity = 5, irowno = 2 } } } } };
+        }
+
+        [Fact]
+        public void Adjust_AddByPDA_saves_the_voucher_and_its_barcodes()
+        {
+            var account = ItemAccount();
+            string token = account.Login();
+            JObject answer = Service.Post("api/Adjust/AddByPDA", AdjustBody("BC1"), token);
+            Assert.True((string)answer["Flag"] == "OK", (string)answer["Msg"]);
+            long id = (long)answer["Data"][0]["VouchId"];
+            Assert.Equal(2, account.Query("SELECT * FROM AdjustPVouchs WHERE ID=" + id).Rows.Count);
+            Assert.Equal(id + "/货位调整单/BC1", account.Query("SELECT VouchCode||'/'||cvouchtype||'/'||barcode FROM KL_BAR_CbatchLogs").Rows.Cast<DataRow>().Single()[0]);
+
+            JObject unknown = Service.Post("api/Adjust/AddByPDA", AdjustBody("NOPE"), token);
+            Assert.Equal("新增货位调整单失败:条码不存在:NOPE", (string)unknown["Msg"]);
+            Assert.Equal(1, account.Query("SELECT * FROM AdjustPVouch").Rows.Count);
+        }
     }
 }
