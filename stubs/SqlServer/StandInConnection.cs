@@ -63,7 +63,9 @@ namespace SqlServerStandIn
             string path = StandIn.CatalogPath(Catalog);
             if (!File.Exists(path))
                 throw new Exception("Cannot open database \"" + Catalog + "\" requested by the login. The login failed.");
-            var c = new SqliteConnection("Data Source=" + path + ";Default Timeout=10");
+            // Journal Mode: Mono.Data.Sqlite would otherwise switch the catalog back to DELETE on every open, and then a reader
+            // holding a transaction (a DAL that read before calling a component on its own connection) blocks that writer.
+            var c = new SqliteConnection("Data Source=" + path + ";Default Timeout=10;Journal Mode=WAL");
             c.Open();
             con = c;
             Raw("PRAGMA busy_timeout=10000");

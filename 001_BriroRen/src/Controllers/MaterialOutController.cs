@@ -157,7 +157,7 @@ namespace BriroRen.Controllers
                 conn.BeginTrans();
                 WorkFlowDAL workFlowDal = new WorkFlowDAL();
                 string guid = string.Empty;
-                bool isFlowEnabled = workFlowDal.IsFlowEnabled(conn, VouchCardNumber.OtherInVouch, ref guid);
+                bool isFlowEnabled = workFlowDal.IsFlowEnabled(conn, VouchCardNumber.MaterialOut, ref guid);
                 if (isFlowEnabled)
                 {
                     throw new Exception("单据已启用审批流,不能使用当前接口审核单据!");
@@ -213,7 +213,7 @@ namespace BriroRen.Controllers
                 conn.BeginTrans();
                 WorkFlowDAL workFlowDal = new WorkFlowDAL();
                 string guid = string.Empty;
-                bool isFlowEnabled = workFlowDal.IsFlowEnabled(conn, VouchCardNumber.OtherInVouch, ref guid);
+                bool isFlowEnabled = workFlowDal.IsFlowEnabled(conn, VouchCardNumber.MaterialOut, ref guid);
                 if (isFlowEnabled)
                 {
                     throw new Exception("单据已启用审批流,不能使用当前接口弃审单据!");
