@@ -23,9 +23,9 @@ namespace BriroRen.Tests
                 + (verifier == null ? "" : $"UPDATE {head} SET {verifierColumn}='{verifier}' WHERE ID={id};"));
         }
 
-        private static DataRow Head(Account account, string head, int id)
+        private static DataRow Head(Account account, string head, int id, string key = "ID")
         {
-            DataTable rows = account.Query($"SELECT * FROM {head} WHERE ID={id}");
+            DataTable rows = account.Query($"SELECT * FROM {head} WHERE {key}={id}");
             return rows.Rows.Count == 0 ? null : rows.Rows[0];
         }
 
@@ -160,11 +160,6 @@ namespace BriroRen.Tests
             Assert.Equal(DBNull.Value, Head(account, "SO_SOMain", 21)["cVerifier"]);
 
             Assert.Equal("单据不存在(voucher not found)", (string)Service.Post("api/SaleOrder/Verify", new { VouchId = 22 })["Msg"]);
-        }
-
-        private static DataRow Head(Account account, string view, int id, string key)
-        {
-            return account.Query($"SELECT * FROM {view} WHERE {key}={id}").Rows[0];
         }
 
         [Fact]
