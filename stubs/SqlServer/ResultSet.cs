@@ -92,6 +92,8 @@ namespace SqlServerStandIn
                 }
                 if (DataType == typeof(byte[]))
                     return raw is string ? System.Text.Encoding.UTF8.GetBytes((string)raw) : raw;
+                if (raw is string && ((string)raw).Trim().Length == 0 && DataType != typeof(decimal))
+                    return System.Convert.ChangeType(0, DataType, CultureInfo.InvariantCulture); // SQL Server reads '' as 0 for int and float
                 if (raw is string)
                     raw = decimal.Parse(((string)raw).Trim(), NumberStyles.Float, CultureInfo.InvariantCulture);
                 return System.Convert.ChangeType(raw, DataType, CultureInfo.InvariantCulture);

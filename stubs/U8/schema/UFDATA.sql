@@ -3138,3 +3138,12 @@ CREATE TABLE dbo.OM_MOMaterials
     cInvCode NVARCHAR(60) NULL
 )
 GO
+
+-- Free fields of dispatch list lines (SaleOut/AddByPDA reads cbdefine8/9).
+CREATE TABLE dbo.DispatchLists_extradefine
+(
+    iDLsID INT NOT NULL PRIMARY KEY,
+    cbdefine8 NVARCHAR(120) NULL,
+    cbdefine9 NVARCHAR(120) NULL
+)
+GO
