@@ -61,10 +61,12 @@ namespace BriroRen.Tests
         }
 
         [Fact]
-        public void OtherOut_Add_refuses_red_positive_blue_negative_empty_and_workflow_vouchers()
+        public void OtherOut_Add_refuses_no_data_red_positive_blue_negative_empty_and_workflow_vouchers()
         {
             var account = new Account();
             string token = account.Login();
+            JObject none = Save("api/OtherOut/Add", "OtherOut", null, token);
+            Assert.Equal("新增其他出库单失败:保存其他出库单失败:请输入正确的单据数据!", (string)none["Msg"]);
             JObject red = Save("api/OtherOut/Add", "OtherOut", new { iHead = new { cWhCode = "01", bIsRedVouch = true }, iBody = TwoLines }, token);
             Assert.Equal("新增其他出库单失败:当前保存的单据是红单,表体数量不能为正数!", (string)red["Msg"]);
             JObject blue = Save("api/OtherOut/Add", "OtherOut", new { iHead = new { cWhCode = "01" }, iBody = new[] { new { cInvCode = "A1", iQuantity = -1m } } }, token);
@@ -242,6 +244,7 @@ namespace BriroRen.Tests
             DataTable lines = account.Query("SELECT * FROM RecordOutSQ WHERE id = " + (long)saved["VouchId"] + " ORDER BY irowno");
             Assert.Equal(new[] { "MO3", "MO3" }, Column(lines, "cmocode"));
             Assert.Equal(new[] { "0010", "0020" }, Column(lines, "iopseq"));
+            Assert.Equal("MaterialOut", account.Query("SELECT BusCode FROM KL_BAR_WebApiLogs").Rows[0]["BusCode"]);
         }
 
         [Fact]

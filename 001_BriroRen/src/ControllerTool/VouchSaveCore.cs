@@ -758,7 +758,7 @@ namespace BriroRen.ControllerTool
                 Controller = ControllerName,
                 Action = ActionName,
                 ActionParms = strVouchDatas,
-                BusCode = "OtherOut",
+                BusCode = "MaterialOut",
                 BusName = "材料出库单",
                 ExecCostTime = TotalMinutes,
                 ExecStartTime = execStartTime,
