@@ -189,7 +189,10 @@ namespace USERPCO
             return columns;
         }
 
-        /// <summary>The row's attributes that are columns of the table (key columns and rowversion left out), by column name.</summary>
+        /// <summary>
+        /// The row's attributes that are columns of the table (key columns and rowversion left out), by column name; of two
+        /// attributes naming one column in different case, the one spelt as the column wins.
+        /// </summary>
         static Dictionary<string, string> SaveValues(XmlElement row, Dictionary<string, Field> columns, params string[] keys)
         {
             var values = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
@@ -199,6 +202,8 @@ namespace USERPCO
                 if (a.Prefix == "xmlns" || a.Name == "xmlns" || !columns.TryGetValue(a.LocalName, out f) || f.Name.Equals("ufts", StringComparison.OrdinalIgnoreCase))
                     continue;
                 if (Array.Exists(keys, k => k.Equals(f.Name, StringComparison.OrdinalIgnoreCase)))
+                    continue;
+                if (values.ContainsKey(f.Name) && a.LocalName != f.Name)
                     continue;
                 values[f.Name] = a.Value;
             }
