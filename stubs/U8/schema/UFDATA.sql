@@ -3161,3 +3161,11 @@ SELECT ID AS id, cSOCode AS csocode, dDate AS ddate, cCusCode AS ccuscode, cMake
 FROM dbo.SO_SOMain
 GO
 
+-- Free fields of dispatch list lines (SaleOut/AddByPDA reads cbdefine8/9).
+CREATE TABLE dbo.DispatchLists_extradefine
+(
+    iDLsID INT NOT NULL PRIMARY KEY,
+    cbdefine8 NVARCHAR(120) NULL,
+    cbdefine9 NVARCHAR(120) NULL
+)
+GO
