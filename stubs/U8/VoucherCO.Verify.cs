@@ -1,5 +1,6 @@
 // Stand-in for the ERP's stock voucher component (ProgID USERPCO.VoucherCO), its approval part: Verify and UnVerify set or clear the
-// verifier and verify date on the voucher's head row, Delete removes its head and body rows, in the database stand-in.
+// verifier and verify date on the voucher's head row (for transfers and shape changes also writing or removing their other-in/out vouchers,
+// VoucherCO.StockVouchers.cs), Delete removes its head and body rows, in the database stand-in.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -116,10 +117,14 @@ namespace USERPCO
                         date = DateTime.Today;
                     con.Execute("UPDATE " + head + " SET " + verifier + " = ?, " + verifyDate + " = ?, ufts = ISNULL(ufts, 0) + 1 WHERE ID = ?",
                         login.cUserName, date.Date, id);
+                    WriteStockVouchers(con, login, sVouchType, id);
                     break;
                 case ApprovalChange.UnVerify:
                     if (!verified)
                         return "单据尚未审核(not approved)";
+                    string refused = RemoveStockVouchers(con, sVouchType, id);
+                    if (refused != "")
+                        return refused;
                     con.Execute("UPDATE " + head + " SET " + verifier + " = NULL, " + verifyDate + " = NULL, ufts = ISNULL(ufts, 0) + 1 WHERE ID = ?", id);
                     break;
                 case ApprovalChange.Delete:

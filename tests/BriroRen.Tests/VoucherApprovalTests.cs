@@ -111,14 +111,19 @@ namespace BriroRen.Tests
         public void VerifyAll_approves_the_transfer_and_its_other_in_and_out_vouchers(string controller)
         {
             var account = new Account();
-            account.Exec("INSERT INTO TransVouch(ID,cTVCode) VALUES(3,'T001'); INSERT INTO TransVouch(ID,cTVCode) VALUES(4,'T002');"
-                + "INSERT INTO RdRecord08(ID,cCode,cBusCode) VALUES(30,'I030','T002'); INSERT INTO RdRecord08(ID,cCode,cBusCode) VALUES(31,'I031','T001');"
-                + "INSERT INTO RdRecord09(ID,cCode,cBusCode) VALUES(40,'O040','T001');");
-            AssertOk(Service.Post($"api/{controller}/VerifyAll", new { VouchId = 3 }, account.Login()), "审核调拨单成功!");
+            // Approving transfer 3 writes its other-in (31) and other-out (40) vouchers.
+            account.Exec("INSERT INTO TransVouch(ID,cTVCode,cOWhCode,cIWhCode) VALUES(3,'T001','01','02'); INSERT INTO TransVouchs(autoID,ID,cInvCode,iTVQuantity) VALUES(1,3,'A1',2);"
+                + "INSERT INTO TransVouch(ID,cTVCode) VALUES(4,'T002'); INSERT INTO RdRecord08(ID,cCode,cBusCode) VALUES(30,'I030','T002');"
+                + "INSERT INTO RdRecord09(ID,cCode,cBusCode) VALUES(39,'O039','T002');");
+            string token = account.Login();
+            AssertOk(Service.Post($"api/{controller}/VerifyAll", new { VouchId = 3 }, token), "审核调拨单成功!");
             Assert.Equal("User " + account.Id, Head(account, "TransVouch", 3)["cVerifyPerson"]);
             Assert.Equal("User " + account.Id, Head(account, "RdRecord08", 31)["cHandler"]);
             Assert.Equal("User " + account.Id, Head(account, "RdRecord09", 40)["cHandler"]);
+            Assert.Equal("02", Head(account, "RdRecord08", 31)["cWhCode"]);
             Assert.Equal(DBNull.Value, Head(account, "RdRecord08", 30)["cHandler"]);
+            Assert.Equal("弃审调拨单失败:其他出入库单已审核,不能弃审(its other-in/out vouchers are approved)",
+                (string)Service.Post($"api/{controller}/UnVerify", new { VouchId = 3 }, token)["Msg"]);
         }
 
         [Fact]

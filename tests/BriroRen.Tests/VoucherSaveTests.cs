@@ -294,12 +294,16 @@ namespace BriroRen.Tests
             Assert.Equal(new[] { "2.000000", "3.000000" }, Column(account.Query("SELECT itvquantity FROM TransD WHERE id = " + (long)saved["VouchId"] + " ORDER BY irowno"), "itvquantity").Select(q => decimal.Parse(q).ToString("0.000000")).ToArray());
         }
 
-        [Fact(Skip = "TransVouch/AddByPDA approves the transfer and its other-out voucher: needs VoucherCO.Verify (issue 6)")]
+        [Fact]
         public void TransVouch_AddByPDA_saves_and_approves_a_transfer()
         {
             var account = new Account("001", "demo", "demo");
             JToken saved = Saved(Save("api/TransVouch/AddByPDA", "TransVouch", Transfer("TR3")));
             Assert.NotEqual(DBNull.Value, account.Query("SELECT dverifydate FROM TransVouch WHERE id = " + (long)saved["VouchId"]).Rows[0]["dverifydate"]);
+            DataRow issue = account.Query("SELECT * FROM RdRecord09 WHERE cbuscode = 'TR3' AND cbustype = '调拨出库'").Rows[0];
+            Assert.Equal(new object[] { "01", "User 001" }, new[] { issue["cwhcode"], issue["chandler"] });
+            Assert.Equal(new[] { "A1", "A2" }, Column(account.Query("SELECT cinvcode FROM rdrecords09 WHERE id = " + issue["id"] + " ORDER BY autoid"), "cinvcode"));
+            Assert.Equal("02", account.Query("SELECT cwhcode FROM RdRecord08 WHERE cbuscode = 'TR3' AND cbustype = '调拨入库'").Rows[0]["cwhcode"]);
         }
 
         [Fact]
@@ -311,7 +315,7 @@ namespace BriroRen.Tests
             Assert.Equal(2L, Count(account, "SELECT COUNT(*) FROM TransVouchs WHERE id = " + (long)saved["VouchId"]));
         }
 
-        [Fact(Skip = "ShapeChange/AddByPDA approves the voucher and its other-in/out vouchers: needs VoucherCO.Verify (issue 6)")]
+        [Fact]
         public void ShapeChange_AddByPDA_saves_and_approves_a_shape_change()
         {
             var account = new Account("001", "demo", "demo");
@@ -319,6 +323,8 @@ namespace BriroRen.Tests
             JToken saved = Saved(Save("api/ShapeChange/AddByPDA", "ShapeChange", new { iHead = new { cAVCode = "XT1", dAVDate = "2020-06-03 00:00:00" },
                 iBody = new[] { new { cInvCode = "A1", bAVType = "转换前", iAVQuantity = 2m, cWhCode = "01" }, new { cInvCode = "A2", bAVType = "转换后", iAVQuantity = 2m, cWhCode = "01" } } }));
             Assert.Equal(2L, Count(account, "SELECT COUNT(*) FROM AssemVouchs WHERE ID = " + (long)saved["VouchId"]));
+            Assert.Equal("A1", account.Query("SELECT b.cinvcode FROM RdRecord09 h JOIN rdrecords09 b ON b.id = h.id WHERE h.cbuscode = 'XT1' AND h.chandler = 'User 001'").Rows[0]["cinvcode"]);
+            Assert.Equal("A2", account.Query("SELECT b.cinvcode FROM RdRecord08 h JOIN rdrecords08 b ON b.id = h.id WHERE h.cbuscode = 'XT1' AND h.chandler = 'User 001'").Rows[0]["cinvcode"]);
         }
 
         [Fact]
