@@ -307,6 +307,15 @@ namespace BriroRen.Tests
         }
 
         [Fact]
+        public void TransVouch_AddByPDA_refuses_a_transfer_without_its_function_name()
+        {
+            var account = new Account("001", "demo", "demo");
+            JObject answer = Save("api/TransVouch/AddByPDA", "TransVouch", new { iHead = new { cTVCode = "TR5", cOWhCode = "01", cIWhCode = "02" }, iBody = TwoLines });
+            Assert.Equal("新增调拨单失败:传入数据错误,功能名称不能为空!", (string)answer["Msg"]);
+            Assert.Equal(0L, Count(account, "SELECT COUNT(*) FROM TransVouch"));
+        }
+
+        [Fact]
         public void ShapeChange_Add_saves_a_transfer_as_written()
         {
             var account = new Account();
@@ -319,10 +328,14 @@ namespace BriroRen.Tests
         public void ShapeChange_AddByPDA_saves_and_approves_a_shape_change()
         {
             var account = new Account("001", "demo", "demo");
-            account.Exec("INSERT INTO Inventory(cInvCode,cSTComUnitCode,bInvBatch,bInvQuality,bfree1) VALUES('A1','PCS',0,0,0); INSERT INTO Inventory(cInvCode,cSTComUnitCode,bInvBatch,bInvQuality,bfree1) VALUES('A2','PCS',0,0,0);");
+            account.Exec("INSERT INTO Inventory(cInvCode,cSTComUnitCode,bInvBatch,bInvQuality,bfree1) VALUES('A1','PCS',0,0,0); INSERT INTO Inventory(cInvCode,cSTComUnitCode,bInvBatch,bInvQuality,bfree1) VALUES('A2','BOX',1,0,1);");
             JToken saved = Saved(Save("api/ShapeChange/AddByPDA", "ShapeChange", new { iHead = new { cAVCode = "XT1", dAVDate = "2020-06-03 00:00:00" },
-                iBody = new[] { new { cInvCode = "A1", bAVType = "转换前", iAVQuantity = 2m, cWhCode = "01" }, new { cInvCode = "A2", bAVType = "转换后", iAVQuantity = 2m, cWhCode = "01" } } }));
-            Assert.Equal(2L, Count(account, "SELECT COUNT(*) FROM AssemVouchs WHERE ID = " + (long)saved["VouchId"]));
+                iBody = new[] { new { cInvCode = "A1", bAVType = "转换前", iAVQuantity = 2m, cWhCode = "01", cAVBatch = "B1", cFree1 = "F1" },
+                    new { cInvCode = "A2", bAVType = "转换后", iAVQuantity = 2m, cWhCode = "01", cAVBatch = "B2", cFree1 = "F2" } } }));
+            // The stock unit comes from the item; batch and free item are kept only for items that carry them.
+            DataTable lines = account.Query("SELECT cAssUnit, cAVBatch, cFree1 FROM AssemVouchs WHERE ID = " + (long)saved["VouchId"] + " ORDER BY autoID");
+            Assert.Equal(new[] { "PCS", "", "" }, lines.Rows[0].ItemArray.Select(Convert.ToString));
+            Assert.Equal(new[] { "BOX", "B2", "F2" }, lines.Rows[1].ItemArray.Select(Convert.ToString));
             Assert.Equal("A1", account.Query("SELECT b.cinvcode FROM RdRecord09 h JOIN rdrecords09 b ON b.id = h.id WHERE h.cbuscode = 'XT1' AND h.chandler = 'User 001'").Rows[0]["cinvcode"]);
             Assert.Equal("A2", account.Query("SELECT b.cinvcode FROM RdRecord08 h JOIN rdrecords08 b ON b.id = h.id WHERE h.cbuscode = 'XT1' AND h.chandler = 'User 001'").Rows[0]["cinvcode"]);
         }
