@@ -24,38 +24,10 @@ namespace EVVIVO.Api.Model.ST
         }
 
         /// <summary>
-        /// 其他出库单-表头
+        /// 其他出库单-表头(与其他入库单表头同列)
         /// </summary>
-        public class Head
+        public class Head : OtherIn.Head
         {
-            /// <summary>
-            /// 是否即时审核
-            /// </summary>
-            [NotMapped]
-            public bool IsVerify { get; set; }
-            /// <summary>
-            /// 是否红字单据
-            /// </summary>
-            [NotMapped]
-            public bool bIsRedVouch { get; set; }
-
-            public string bWireless { set; get; }
-            public byte bRdFlag { set; get; }
-            public string cBusType { set; get; }
-            public string cSource { set; get; }
-            public string cBusCode { set; get; }
-            public string cWhCode { set; get; }
-            public DateTime dDate { set; get; }
-            public string cCode { set; get; }
-            public string cRdCode { set; get; }
-            public string cDepCode { set; get; }
-            public string cPersonCode { set; get; }
-            public string cHandler { set; get; }
-            public string cMemo { set; get; }
-            public string cMaker { set; get; }
-            public string cDefine3 { set; get; }
-            public int? VT_ID { set; get; }
-            public int? iswfcontrolled { set; get; }
         }
 
         /// <summary>
