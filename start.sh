@@ -28,10 +28,13 @@ dotnet build "$ROOT/stubs/PrintService/PrintService.csproj" -v q -nologo >>"$RUN
 redis-server --port $REDIS_PORT --bind 127.0.0.1 --daemonize yes --save "" --appendonly no \
     --dir "$RUN" --pidfile "$RUN/redis.pid" --logfile "$RUN/redis.log"
 
-# The ERP's system catalog (stubs/U8/schema) is made once; account catalogs are added as the README says.
+# The ERP's system catalog and the account database of Web.config's DefaultLoginInfo (UFDATA_001_2020: the ERP's
+# schema from stubs/U8/schema and the project's own) are made once; more accounts are added as the README says.
 DATA=$SITE/App_Data/SqlServer
 mkdir -p "$DATA"
 [ -f "$DATA/ufsystem.db" ] || mono "$SITE/bin/SqlServerStandIn.exe" "$DATA" UFSystem "$ROOT/stubs/U8/schema/UFSystem.sql"
+[ -f "$DATA/ufdata_001_2020.db" ] || mono "$SITE/bin/SqlServerStandIn.exe" "$DATA" UFDATA_001_2020 \
+    "$ROOT/stubs/U8/schema/UFDATA.sql" "$SITE/Sql/Schema.sql"
 
 # The label print service's stand-in records each print job in .run/prints.txt.
 setsid mono "$ROOT/stubs/PrintService/bin/PrintServiceStandIn.exe" http://127.0.0.1:$PRINT_PORT/ "$RUN/prints.txt" \
