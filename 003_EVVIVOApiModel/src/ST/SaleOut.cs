@@ -19,50 +19,19 @@ namespace EVVIVO.Api.Model.ST
         }
 
         /// <summary>
-        /// 销售出库单-表头
+        /// 销售出库单-表头(其他入库单表头的列,另加销售出库的列)
         /// </summary>
-        public class Head
+        public class Head : OtherIn.Head
         {
-            /// <summary>
-            /// 是否即时审核
-            /// </summary>
-            [NotMapped]
-            public bool IsVerify { get; set; }
-            /// <summary>
-            /// 是否红字单据
-            /// </summary>
-            [NotMapped]
-            public bool bIsRedVouch { get; set; }
-
-            public string bWireless { set; get; }
-            public byte bRdFlag { set; get; }
-            public string cBusType { set; get; }
-            /// <summary>
-            /// 来源,"发货单"时 cDLCode 必填
-            /// </summary>
-            public string cSource { set; get; }
-            public string cBusCode { set; get; }
-            public string cWhCode { set; get; }
-            public DateTime dDate { set; get; }
-            public string cCode { set; get; }
-            public string cRdCode { set; get; }
-            public string cDepCode { set; get; }
-            public string cPersonCode { set; get; }
             public string cSTCode { set; get; }
             public string cCusCode { set; get; }
             /// <summary>
-            /// Despite the c prefix, this is the dispatch note's DLID.
+            /// Despite the c prefix, this is the dispatch note's DLID; required when cSource is "发货单".
             /// </summary>
             public long? cDLCode { set; get; }
-            public string cHandler { set; get; }
-            public string cMemo { set; get; }
-            public string cMaker { set; get; }
-            public string cDefine3 { set; get; }
             public string cShipAddress { set; get; }
             public string caddcode { set; get; }
             public string cinvoicecompany { set; get; }
-            public int? VT_ID { set; get; }
-            public int? iswfcontrolled { set; get; }
         }
 
         /// <summary>
