@@ -11,10 +11,7 @@ namespace U8Login
     {
         /// <summary>Why the last Login failed.</summary>
         public string ShareString { get; private set; } = "";
-        public string cUserId { get; private set; } = "";
         public string cUserName { get; private set; } = "";
-        public string cAcc_Id { get; private set; } = "";
-        public string cIYear { get; private set; } = "";
         /// <summary>ADODB connection string of the account's catalog UFDATA_acc_year.</summary>
         public string UfDbName { get; private set; } = "";
         public string userToken { get; private set; } = "";
@@ -71,10 +68,7 @@ namespace U8Login
                 return Fail("账套数据库不存在(account database missing): " + catalog);
             }
 
-            cUserId = sUserId;
             cUserName = userName;
-            cAcc_Id = sAccId;
-            cIYear = sYear;
             UfDbName = ufDbName;
             CurDate = sDate ?? "";
             userToken = Guid.NewGuid().ToString("N");

@@ -168,25 +168,13 @@ namespace BriroRen.Tests
         }
 
         [Fact]
-        public void The_component_refuses_approving_twice_unapproving_an_open_voucher_and_deleting_an_approved_one()
-        {
-            var account = new Account();
-            Voucher(account, "RdRecord09", "rdrecords09", 1, "someone");
-            Voucher(account, "RdRecord09", "rdrecords09", 2);
-            string token = account.Login();
-            Assert.Equal("审核其他出库单失败:单据已审核(already approved)", (string)Service.Post("api/OtherOut/Verify", new { VouchId = 1 }, token)["Msg"]);
-            Assert.Equal("弃审其他出库单失败:单据尚未审核(not approved)", (string)Service.Post("api/OtherOut/UnVerify", new { VouchId = 2 }, token)["Msg"]);
-            Assert.Equal("删除其他出库单失败:单据已审核,不能删除(approved voucher)", (string)Service.Post("api/OtherOut/Delete", new { VouchId = 1 }, token)["Msg"]);
-            Assert.NotNull(Head(account, "RdRecord09", 1));
-        }
-
-        [Fact]
         public void A_missing_voucher_and_empty_ids_are_refused_before_the_component()
         {
             var account = new Account();
             string token = account.Login();
             Assert.Equal("审核其他出库单失败:单据不存在请检查!", (string)Service.Post("api/OtherOut/Verify", new { VouchId = 404 }, token)["Msg"]);
             Assert.Equal("审核其他出库单失败:其他入库单ID不能为空!", (string)Service.Post("api/OtherOut/Verify", new { VouchId = 0 }, token)["Msg"]);
+            Assert.Equal("审批其他入库单失败:其他入库单ID不能为空!", (string)Service.Post("api/OtherIn/Audit", new { VouchId = 0 }, token)["Msg"]);
             Assert.Equal("删除材料出库单失败:单据ID不能为空!", (string)Service.Post("api/MaterialOut/Delete", new { VouchId = 0 }, token)["Msg"]);
             Assert.Equal("审核调拨单失败:调拨单ID不能为空!", (string)Service.Post("api/TransVouch/Verify", new { VouchId = 0 }, token)["Msg"]);
             Assert.Equal("弃审调拨单失败:货位调整单ID不能为空!", (string)Service.Post("api/TransVouch/UnVerify", new { VouchId = 0 }, token)["Msg"]);

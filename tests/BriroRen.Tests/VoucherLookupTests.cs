@@ -46,12 +46,14 @@ namespace BriroRen.Tests
         [Fact]
         public void GetOtherInData_reads_a_production_stock_voucher_with_its_lines()
         {
-            account.Exec(@"INSERT INTO Proc_Procedure_StockVoucher(id,VouchID,UWhCode) VALUES(7,'OI-1','W1');
-                INSERT INTO Proc_Procedure_StockVouchers(id,VouchID,InvCode,cInvStd) VALUES(7,'OI-1','I1','s1'),(7,'OI-1','I2','s2');");
+            account.Exec(@"INSERT INTO Proc_Procedure_StockVoucher(id,VouchID,UWhCode,DQty) VALUES(7,'OI-1','W1',12.5);
+                INSERT INTO Proc_Procedure_StockVouchers(id,VouchID,InvCode,WhCode,SQty) VALUES(7,'OI-1','I1','W1',4),(7,'OI-1','I2','W2',8.5);");
             JToken data = Ok("api/OtherIn/GetOtherInData", new { VouchCode = "OI-1" })["Data"];
-            Assert.Equal(7, (long)data["Header"]["id"]);
+            Assert.Equal("OI-1", (string)data["Header"]["VouchID"]);
+            Assert.Equal("W1", (string)data["Header"]["UWhCode"]);
+            Assert.Equal(12.5m, (decimal)data["Header"]["DQty"]);
             // @VouchID stands twice in the batch: both statements are bound, so the lines come back.
-            Assert.Equal(new[] { "s1", "s2" }, data["Body"].Select(l => (string)l["cinvstd"]));
+            Assert.Equal(new[] { "I1:W1:4", "I2:W2:8.5" }, data["Body"].Select(l => $"{l["InvCode"]}:{l["WhCode"]}:{(decimal)l["SQty"]:0.##}"));
         }
 
         [Fact]

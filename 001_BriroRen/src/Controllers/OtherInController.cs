@@ -119,9 +119,12 @@ namespace BriroRen.Controllers
                 conn.ConnectionString = sConn;
                 conn.ConnectionTimeout = 30;
                 conn.Open("", "", "", (int)ADODB.ConnectOptionEnum.adConnectUnspecified);
+                conn.BeginTrans();
 
                 var bus = new OtherInDAL();
                 bus.Audit(commonParms.VouchId, U8Login, conn, commonParms.opinion);
+
+                conn.CommitTrans();
                         
 
                 r.Msg = "审批其他入库单成功!";
@@ -486,9 +489,9 @@ namespace BriroRen.Controllers
             }
             else
             {
-                var Header = DBhelper.ConvertDtToModel<KCOtherInH>(ds.Tables[0]).FirstOrDefault();
+                var Header = DBhelper.ConvertDtToModel<Proc_Procedure_StockVoucher>(ds.Tables[0]).FirstOrDefault();
 
-                var Body = DBhelper.ConvertDtToModel<KCOtherInB>(ds.Tables[1]);
+                var Body = DBhelper.ConvertDtToModel<Proc_Procedure_StockVouchers>(ds.Tables[1]);
 
                 var result = new
                 {

@@ -35,35 +35,16 @@ namespace EVVIVO.Api.Model.ST
         }
 
         /// <summary>
-        /// 销售出库单-表体
+        /// 销售出库单-表体(其他入库单表体的列,另加销售出库的列)
         /// </summary>
-        public class Body
+        public class Body : OtherIn.Body
         {
-            public string cInvCode { set; get; }
-            public decimal? iNum { set; get; }
-            public decimal? iQuantity { set; get; }
-            public string cBatch { set; get; }
-            public string cPosition { set; get; }
-            public string cFree1 { set; get; }
-            public string cFree2 { set; get; }
-            public string cFree3 { set; get; }
-            public string cFree4 { set; get; }
-            public string cFree5 { set; get; }
-            public string cFree6 { set; get; }
-            public string cFree7 { set; get; }
-            public string cFree8 { set; get; }
-            public string cFree9 { set; get; }
-            public string cFree10 { set; get; }
             public double? cDefine26 { set; get; }
             public double? cDefine27 { set; get; }
             public string cDefine33 { set; get; }
             public string cBDefine8 { set; get; }
             public string cBDefine9 { set; get; }
             public string cbMemo { set; get; }
-            public decimal? iNQuantity { set; get; }
-            public decimal? iNNum { set; get; }
-            public string cAssUnit { set; get; }
-            public decimal? iinvexchrate { set; get; }
             /// <summary>
             /// 发货单行ID
             /// </summary>
@@ -79,8 +60,6 @@ namespace EVVIVO.Api.Model.ST
             public bool? bneedbill { set; get; }
             public bool? bIAcreatebill { set; get; }
             public bool? bsaleoutcreatebill { set; get; }
-            public int? irowno { set; get; }
-            public short? iposflag { set; get; }
         }
     }
 }
