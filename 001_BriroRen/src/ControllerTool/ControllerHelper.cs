@@ -157,6 +157,9 @@ namespace BriroRen.ControllerTool
         public int SaveLogs(ADODB.Connection con, KL_BAR_WebApiLogs apiLogs)
         {
             int iRetNum = 0;//返回写得条数
+            // A connection that never opened has no database to hold the row.
+            if (con == null || con.State != (int)ADODB.ObjectStateEnum.adStateOpen)
+                return iRetNum;
             // GETDATE() supplies the creation time on the server, and @@ROWCOUNT returns the
             // number of inserted rows to the caller.
             String strSql = $@"

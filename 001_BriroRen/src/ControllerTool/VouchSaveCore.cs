@@ -1360,6 +1360,9 @@ namespace BriroRen.ControllerTool
         public int SaveLogs(ADODB.Connection con, KL_BAR_WebApiLogs apiLogs)
         {
             int items = 0;
+            // A connection that never opened has no database to hold the row.
+            if (con == null || con.State != (int)ADODB.ObjectStateEnum.adStateOpen)
+                return items;
             // CreateDateTime comes from the database clock, while the start and end times come
             // from the web server clock, so the two can differ.
             var sql = String.Format(@"

@@ -26,7 +26,7 @@ namespace BriroRen.Controllers
     public class MaterialOutController : ApiController
     {
         public static object objLock = new object();
-        private static readonly VouchSaveCore vouchSaveCore = new VouchSaveCore();
+        private static readonly VouchSaveCore vouchSaveCore = AS.SystemController.vouchSaveCore;
         private static readonly JsonSerializerSettings jSetting = new JsonSerializerSettings()
         {
             NullValueHandling = NullValueHandling.Ignore,

@@ -338,7 +338,7 @@ namespace BriroRen.Controllers
             return r;
         }
 
-        private static readonly VouchSaveCore vouchSaveCore = new VouchSaveCore();
+        private static readonly VouchSaveCore vouchSaveCore = SystemController.vouchSaveCore;
 
         private static readonly JsonSerializerSettings jSetting = new JsonSerializerSettings
         {

@@ -27,10 +27,10 @@ namespace BriroRen.Controllers
     public class OtherOutController : ApiController
     {
         /// <summary>
-        /// One instance for the whole process. Add also uses it as the lock object, so saves
-        /// through Add run one at a time within this process.
+        /// SystemController's instance, shared by the whole process. Add and AddByPDA use it as
+        /// the lock object, so saves run one at a time within this process.
         /// </summary>
-        private static readonly VouchSaveCore vouchSaveCore = new VouchSaveCore();
+        private static readonly VouchSaveCore vouchSaveCore = SystemController.vouchSaveCore;
         /// <summary>
         /// Shared by every request: null members are left out of the logged JSON and dates are
         /// written as year-month-day hour:minute:second with a space between date and time.
@@ -571,9 +571,8 @@ namespace BriroRen.Controllers
                     ConnectionTimeout = 30
                 };
                 List<MP_SaveVouchResult> mP_SaveVouchResults = new List<MP_SaveVouchResult>();
-                // The lock object here is SystemController.vouchSaveCore, not this class's field.
-                // This method therefore serializes with code that locks that object, and not with
-                // Add.
+                // This class's vouchSaveCore is SystemController.vouchSaveCore, so this method
+                // serializes with Add and with every other save that locks that object.
                 lock (SystemController.vouchSaveCore)
                 {
                     // The connection is opened inside the lock and stays open for the whole batch.

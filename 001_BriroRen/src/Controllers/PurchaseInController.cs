@@ -22,7 +22,7 @@ namespace BriroRen.Controllers
     public class PurchaseInController : ApiController
     {
         #region " 0.1 静态变量 "
-        private static readonly VouchSaveCore vouchSaveCore = new VouchSaveCore();
+        private static readonly VouchSaveCore vouchSaveCore = SystemController.vouchSaveCore;
  
         private static readonly JsonSerializerSettings jSetting = new JsonSerializerSettings
         {

@@ -19,7 +19,7 @@ namespace BriroRen.Controllers
 {
     public class SaleOutController : ApiController
     {
-        private static readonly VouchSaveCore vouchSaveCore = new VouchSaveCore();
+        private static readonly VouchSaveCore vouchSaveCore = SystemController.vouchSaveCore;
         /// <summary>
         /// 创建销售出库单JOSN字符串格式统一调整
         /// </summary>
@@ -468,9 +468,8 @@ namespace BriroRen.Controllers
                 };
 
                 List<MP_SaveVouchResult> results = new List<MP_SaveVouchResult>();
-                // This locks SystemController.vouchSaveCore, not this class's static
-                // vouchSaveCore, so AddByPDA and Add do not block each other. The save itself
-                // still calls this class's instance.
+                // This class's vouchSaveCore is SystemController.vouchSaveCore, so AddByPDA and Add
+                // block each other.
                 lock (SystemController.vouchSaveCore)
                 {
                     // The connection is opened inside the lock, so a handheld waiting for the lock

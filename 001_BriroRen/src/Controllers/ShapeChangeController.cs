@@ -26,7 +26,7 @@ namespace BriroRen.Controllers
         /// <summary>
         /// 核心审核方法类(单例)
         /// </summary>
-        private static readonly VouchSaveCore vouchSaveCore = new VouchSaveCore();
+        private static readonly VouchSaveCore vouchSaveCore = BriroRen.Controllers.AS.SystemController.vouchSaveCore;
 
         /// <summary>
         /// 序列化配置
@@ -522,9 +522,9 @@ namespace BriroRen.Controllers
                 conn.ConnectionTimeout = 30;
 
                 List<MP_SaveVouchResult> resultList = new List<MP_SaveVouchResult>();
-                // This locks the SystemController instance of vouchSaveCore, not this class's own
-                // static one. It therefore serialises against whatever else locks that object, and
-                // the connection opens only once the lock is held.
+                // This class's vouchSaveCore is the SystemController instance, so this serialises
+                // against Add and whatever else locks that object, and the connection opens only
+                // once the lock is held.
                 lock (BriroRen.Controllers.AS.SystemController.vouchSaveCore)
                 {
                     conn.Open();

@@ -23,7 +23,7 @@ namespace BriroRen.Controllers
 {
     public class TransVouchController : ApiController
     {
-        static readonly VouchSaveCore vouchSaveCore = new VouchSaveCore();
+        static readonly VouchSaveCore vouchSaveCore = SystemController.vouchSaveCore;
         static readonly JsonSerializerSettings jSetting = new JsonSerializerSettings
         {
             //忽略空值的情况

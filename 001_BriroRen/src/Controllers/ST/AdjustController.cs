@@ -21,7 +21,7 @@ namespace BriroRen.Controllers.ST
 {
     public class AdjustController : ApiController
     {
-        private static readonly VouchSaveCore vouchSaveCore = new VouchSaveCore();
+        private static readonly VouchSaveCore vouchSaveCore = SystemController.vouchSaveCore;
         private static readonly JsonSerializerSettings jSetting = new JsonSerializerSettings()
         {
             NullValueHandling = NullValueHandling.Ignore,
