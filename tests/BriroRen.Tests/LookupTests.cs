@@ -1,7 +1,5 @@
 using Newtonsoft.Json.Linq;
 using System.Linq;
-using System.Net;
-using System.Net.Http;
 using Xunit;
 
 namespace BriroRen.Tests
@@ -235,14 +233,6 @@ namespace BriroRen.Tests
             Assert.Equal("OK", (string)Service.Post("api/CheckVouch/GetCheckVouchData", new { VouchCode = "CV1" }, token)["Flag"]);
             Assert.Equal("盘点单不存在请检查!", (string)Service.Post("api/CheckVouch/GetCheckVouchData", new { VouchCode = "CV9" }, token)["Msg"]);
             Assert.Equal("单据号不能为空", (string)Service.Post("api/CheckVouch/GetCheckVouchData", new { VouchCode = "" }, token)["Msg"]);
-        }
-
-        [Fact]
-        public void Lookups_refuse_an_unknown_token()
-        {
-            HttpResponseMessage response = Service.Send(HttpMethod.Post, "api/PurchaseReceipt/GetArrData", new { VouchCode = "ARR1" }, "no-such-token");
-            Assert.Equal(HttpStatusCode.InternalServerError, response.StatusCode);
-            Assert.Equal("当前登录用户已超时!", (string)Service.Parse(response)["Msg"]);
         }
     }
 }

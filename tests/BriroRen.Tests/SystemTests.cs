@@ -94,6 +94,17 @@ namespace BriroRen.Tests
         }
 
         [Fact]
+        public void A_job_that_needs_a_session_refuses_no_token_and_an_expired_one()
+        {
+            HttpResponseMessage none = Service.Send(HttpMethod.Post, "api/System/UserInfo", new { sUserId = "demo" });
+            Assert.Equal(HttpStatusCode.Unauthorized, none.StatusCode);
+            Assert.Equal("身份验证失败:无授权令牌或令牌授权时间已到!", (string)Service.Parse(none)["Msg"]);
+            HttpResponseMessage expired = Service.Send(HttpMethod.Post, "api/System/UserInfo", new { sUserId = "demo" }, "0123456789abcdef0123456789abcdef");
+            Assert.Equal(HttpStatusCode.Unauthorized, expired.StatusCode);
+            Assert.Equal("当前登录用户已超时!", (string)Service.Parse(expired)["Msg"]);
+        }
+
+        [Fact]
         public void Filters_log_calls_with_a_token_and_answer_errors_as_NG()
         {
             var account = new Account();

@@ -29,7 +29,18 @@ namespace BriroRen.Controllers
 
             try
             {
-
+                // [AllowAnonymous] actions (the login, the app update, the PDA jobs that log in with
+                // Web.config's DefaultLoginInfo) need no token; every other action needs the token
+                // of a live session, sent as the Authorization header's scheme.
+                if (actionContext.ActionDescriptor.GetCustomAttributes<AllowAnonymousAttribute>().Count > 0)
+                {
+                    return;
+                }
+                if (actionContext.Request.Headers.Authorization == null)
+                {
+                    throw new Exception(mpResult.Msg);
+                }
+                new ControllerHelper().GetCurrentUserData(actionContext.Request);
             }
             catch (Exception ex)
             {

@@ -149,6 +149,7 @@ namespace BriroRen.Controllers
         /// <param name="strFileName"></param>
         /// <returns></returns>
         [HttpGet]
+        [AllowAnonymous]
         public object GetUploadFile(string strFileName)
         {
             MP_ApiResult apiResult = new MP_ApiResult()
@@ -256,6 +257,7 @@ namespace BriroRen.Controllers
         /// </summary>
         /// <returns></returns>
         [HttpPost]
+        [AllowAnonymous]
         public MP_ApiResult PostUpLoadFiles()
         {
             MP_ApiResult apiResult = new MP_ApiResult() { Flag = "OK", Msg = "" };
@@ -972,6 +974,7 @@ namespace BriroRen.Controllers
         /// </summary>
         /// <returns></returns>
         [HttpPost]
+        [AllowAnonymous]
         public MP_ApiResult PrintByXmlOrJsonData([FromBody] MP_U8CommonParms commonParms)
         {
             MP_ApiResult apiResult = new MP_ApiResult() { Flag = "NG", Msg = "" };

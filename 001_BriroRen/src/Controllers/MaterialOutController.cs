@@ -783,6 +783,7 @@ namespace BriroRen.Controllers
         /// <param name="listVouchDatas"></param>
         /// <returns></returns>
         [HttpPost]
+        [AllowAnonymous]
         public MP_ApiResult AddByPDA([FromBody] List<MP_SaveVouchDatas<MaterialOut>> listVouchDatas)
         {
             string busCode = "MaterialOut";

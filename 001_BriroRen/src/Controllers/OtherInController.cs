@@ -629,6 +629,7 @@ namespace BriroRen.Controllers
         /// <param name="listVouchDatas"></param>
         /// <returns></returns>
         [HttpPost]
+        [AllowAnonymous]
         public MP_ApiResult AddByPDA([FromBody] List<MP_SaveVouchDatas<EVVIVO.Api.Model.ST.OtherIn>> listVouchDatas)
         {
             string inum = "OtherIn";
@@ -758,6 +759,7 @@ namespace BriroRen.Controllers
         /// <param name="listVouchDatas"></param>
         /// <returns></returns>
         [HttpPost]
+        [AllowAnonymous]
         public MP_ApiResult AddByPDATest([FromBody] List<MP_SaveVouchDatas<EVVIVO.Api.Model.ST.OtherIn>> listVouchDatas)
         {
             MP_ApiResult r = new MP_ApiResult { Flag = "1", Msg = "" };

@@ -541,6 +541,7 @@ namespace BriroRen.Controllers
         /// </remarks>
         /// <response code="200">{Code:404,Message:"返回信息!"}</response>  
         [HttpPost]
+        [AllowAnonymous]
         public MP_ApiResult AddByPDA([FromBody] List<MP_SaveVouchDatas<OtherOut>> listVouchDatas)
         {
             string inum = "OtherOut";

@@ -362,8 +362,8 @@ namespace BriroRen.Controllers
         /// </summary>
         /// <param name="listVouchDatas">串行化数据</param>
         /// <returns>MP_ApiResult</returns>
-        /// <remarks>需要做身份验证</remarks>
         [HttpPost]
+        [AllowAnonymous]
         public MP_ApiResult AddByPDA([FromBody]List<MP_SaveVouchDatas<PurchaseIn>> listVouchDatas)
         {
             string _busCode = "PurchaseIn";
@@ -530,6 +530,7 @@ namespace BriroRen.Controllers
 
         #region " 0.2 加载当前单据条码 AllBarCodeXML "
 
+        [AllowAnonymous]
         public string AllBarCodeXML(List<ALLBarCode> listBarCodes)
         {
             if (listBarCodes.Count<1)

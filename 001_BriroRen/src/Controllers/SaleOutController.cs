@@ -435,6 +435,7 @@ namespace BriroRen.Controllers
         /// <param name="listVouchDatas">销售出库单</param>
         /// <returns></returns>
         [HttpPost]
+        [AllowAnonymous]
         public MP_ApiResult AddByPDA([FromBody] List<MP_SaveVouchDatas<SaleOut>> listVouchDatas)
         {
             string controllerName = "SaleOut";

@@ -489,6 +489,7 @@ namespace BriroRen.Controllers
         /// </summary>
         /// <param name="listVouchDatas"></param>
         [HttpPost]
+        [AllowAnonymous]
         public MP_ApiResult AddByPDA([FromBody]List<MP_SaveVouchDatas<AssemVouch>> listVouchDatas)
         {
             string Inum = "ShapeChange";

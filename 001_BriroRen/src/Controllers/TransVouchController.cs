@@ -451,6 +451,7 @@ namespace BriroRen.Controllers
         }
 
         [HttpPost]
+        [AllowAnonymous]
         public MP_ApiResult VerifyOtherIn([FromBody] MP_U8CommonParms commonParms)
         {
             MP_ApiResult apiResult = new MP_ApiResult
@@ -588,6 +589,7 @@ namespace BriroRen.Controllers
 
 
         [HttpPost]
+        [AllowAnonymous]
         public MP_ApiResult CheckDeleteData([FromBody] MP_U8CommonParms commonParms)
         {
             MP_ApiResult apiResult = new MP_ApiResult
@@ -1189,6 +1191,7 @@ namespace BriroRen.Controllers
         /// <param name="listVouchDatas"></param>
         /// <returns></returns>
         [HttpPost]
+        [AllowAnonymous]
         public MP_ApiResult AddByPDA([FromBody] List<MP_SaveVouchDatas<WhTrans>> listVouchDatas)
         {
 

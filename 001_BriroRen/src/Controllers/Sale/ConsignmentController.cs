@@ -29,6 +29,7 @@ namespace BriroRen.Controllers.Sale
         /// <param name="commonParms"></param>
         /// <returns></returns>
         [HttpPost]
+        [AllowAnonymous]
         public MP_ApiResult Verify([FromBody]MP_U8CommonParms commonParms)
         {
             MP_ApiResult apiResult = new MP_ApiResult()
@@ -92,6 +93,7 @@ namespace BriroRen.Controllers.Sale
         /// <param name="commonParms"></param>
         /// <returns></returns>
         [HttpPost]
+        [AllowAnonymous]
         public MP_ApiResult UnVerify([FromBody]MP_U8CommonParms commonParms)
         {
             MP_ApiResult apiResult = new MP_ApiResult()

@@ -40,6 +40,7 @@ namespace BriroRen.Controllers.Sale
         /// <param name="commonParms"></param>
         /// <returns></returns>
         [HttpPost]
+        [AllowAnonymous]
         public MP_ApiResult Verify([FromBody] MP_U8CommonParms commonParms)
         {
             // Starts as a failure, so any path that does not reach the success branch reports
@@ -112,6 +113,7 @@ namespace BriroRen.Controllers.Sale
         /// </summary>
         /// <returns></returns>
         [HttpPost]
+        [AllowAnonymous]
         public MP_ApiResult UnVerify([FromBody] MP_U8CommonParms commonParms)
         {
             MP_ApiResult apiResult = new MP_ApiResult()
