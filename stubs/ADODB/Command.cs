@@ -41,7 +41,8 @@ namespace ADODB
                 }
             }
             catch (FormatException) { }
-            return v;
+            // Text longer than the declared Size is cut to it, as a varchar(Size) parameter is.
+            return Size > 0 && s.Length > Size ? s.Substring(0, Size) : v;
         }
     }
 

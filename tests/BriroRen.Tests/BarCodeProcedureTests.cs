@@ -241,6 +241,15 @@ namespace BriroRen.Tests
             JObject unknown = Service.Post("api/Adjust/AddByPDA", AdjustBody("NOPE"), token);
             Assert.Equal("新增货位调整单失败:条码不存在:NOPE", (string)unknown["Msg"]);
             Assert.Equal(1, account.Query("SELECT * FROM AdjustPVouch").Rows.Count);
+
+            // 150 barcodes make the procedure's XML longer than 8000 characters.
+            string[] many = Enumerable.Range(1, 150).Select(i => "LONG" + i.ToString("000")).ToArray();
+            account.Exec(string.Concat(many.Select(b => $"INSERT INTO KL_BAR_HY_BarCodeMain(BarCode,cInvCode,cWhCode,pLot,qty,iBarCodeState) VALUES('{b}','I01','W01','B1',1,'0');")));
+            JArray vouchers = JArray.FromObject(AdjustBody("BC1"));
+            vouchers[0]["Data"]["iHead"]["ALLBarCodes"] = JArray.FromObject(many.Select(b => new { cBarCode = b, iQuantity = 1, iRowNo = 1 }));
+            JObject longer = Service.Post("api/Adjust/AddByPDA", vouchers.ToString(), token);
+            Assert.True((string)longer["Flag"] == "OK", (string)longer["Msg"]);
+            Assert.Equal(151L, System.Convert.ToInt64(account.Query("SELECT COUNT(*) FROM KL_BAR_CbatchLogs").Rows[0][0]));
         }
     }
 }

@@ -284,13 +284,13 @@ namespace BriroRen.ControllerTool
 
             #region 创建存储过程
             List<ADODB.Parameter> listParms = new List<ADODB.Parameter>();
-            // Sent as a long varchar with a declared size of 8000.
+            // Sent as a long varchar whose declared size holds XML of any length.
             ADODB.Parameter pa = new ADODB.ParameterClass
             {
                 Name = "@AllXML",
                 Type = ADODB.DataTypeEnum.adLongVarChar,
                 Direction = ADODB.ParameterDirectionEnum.adParamInput,
-                Size = 8000,
+                Size = int.MaxValue,
                 Value = allDatas.ToString()
             };
 

@@ -573,7 +573,7 @@ namespace BriroRen.Controllers
                     Name = "@VerifyDatas",
                     Type = ADODB.DataTypeEnum.adLongVarChar,
                     Direction = ADODB.ParameterDirectionEnum.adParamInput,
-                    Size = 8000,
+                    Size = int.MaxValue,
                     Value = docDoc.OuterXml
                 };
                 ADODB.Parameter parm2 = new ADODB.ParameterClass()

@@ -474,15 +474,15 @@ namespace BriroRen.Controllers
                     xNode.AppendChild(Detail);
                 }
 
-                // The XML is passed to the procedure as one text parameter declared with size
-                // 8000.
+                // The XML is passed to the procedure as one text parameter whose declared size holds
+                // XML of any length.
                 List<ADODB.Parameter> parms = new List<ADODB.Parameter>();
                 ADODB.Parameter p1 = new ADODB.Parameter()
                 {
                     Name = "@VerifyDatas",
                     Type = ADODB.DataTypeEnum.adLongVarChar,
                     Direction = ADODB.ParameterDirectionEnum.adParamInput,
-                    Size = 8000,
+                    Size = int.MaxValue,
                     Value = xml.OuterXml
                 };
                 ADODB.Parameter p2 = new ADODB.Parameter()
