@@ -158,9 +158,13 @@ namespace BriroRen.Tests
         {
             var account = CheckVouchAccount();
             string token = account.Login();
+            string folder = System.IO.Path.Combine(Service.Root, "001_BriroRen", "UpLoad", "VoucherDatas");
+            Func<string, int> files = label => System.IO.Directory.Exists(folder) ? System.IO.Directory.GetFiles(folder, "CheckVouch-" + label + "-*").Length : 0;
+            int ok = files("OK"), ng = files("NG");
             JObject approved = Service.Post("api/CheckVouch/UpdatedByPDA", CheckVouchBody("CV2", "BC1"), token);
             Assert.Equal("NG", (string)approved["Flag"]);
             Assert.Equal("盘点单已审核:CV2", (string)approved["Msg"]);
+            Assert.Equal(new[] { ok, ng + 1 }, new[] { files("OK"), files("NG") });
             Assert.Equal("盘点单行不存在:99", (string)Service.Post("api/CheckVouch/UpdatedByPDA", CheckVouchBody("CV1", "BC1", 99), token)["Msg"]);
 
             JObject badCode = Service.Post("api/CheckVouch/UpdatedByPDA", CheckVouchBody("CV1", "NOPE"), token);

@@ -42,6 +42,11 @@ namespace BriroRen.Tests
             // A position added now is not seen: the list comes from Redis for 10 seconds.
             account.Exec($"INSERT INTO Position(cPosCode,cPosName,cWhCode,bPosEnd) VALUES('P3','Pos 3','{wh}',1);");
             Assert.Equal(2, Service.Post("api/Position/GetAllByWhCode", new { cWhCode = wh }, token)["Data"].Count());
+            // Another account's warehouse of the same code has its own positions, cached apart.
+            var other = new Account();
+            other.Exec($@"INSERT INTO Warehouse(cWhCode,cWhName) VALUES('{wh}','Wh');
+                INSERT INTO Position(cPosCode,cPosName,cWhCode,bPosEnd) VALUES('Q1','Pos 1','{wh}',1);");
+            Assert.Equal(new[] { "Q1" }, Codes(Service.Post("api/Position/GetAllByWhCode", new { cWhCode = wh }, other.Login())["Data"], "cPosCode"));
             Assert.Equal("获取数据失败:仓库编码不能为空!", (string)Service.Post("api/Position/GetAllByWhCode", new { cWhCode = "" }, token)["Msg"]);
         }
 

@@ -113,24 +113,28 @@ namespace BriroRen.Controllers
             ", commonParms.VouchCode.Replace("'", "''"));
 
             adoConn.Open("", "", "", -1);
-
-            List<m_objectCheckVouch> listResult = DBhelper.ExecuteReturnT<m_objectCheckVouch>(adoConn, cSQL);
-            if (listResult.Count < 1)
+            try
             {
-                apiResult.Msg = "未查询盘点单信息";
+                List<m_objectCheckVouch> listResult = DBhelper.ExecuteReturnT<m_objectCheckVouch>(adoConn, cSQL);
+                if (listResult.Count < 1)
+                {
+                    apiResult.Msg = "未查询盘点单信息";
+                }
+                else if (listResult[0].cFlag.Equals(MP_Const.NG))
+                {
+                    apiResult.Msg = listResult[0].cResult;
+                }
+                else
+                {
+                    apiResult.Data = listResult;
+                    apiResult.Msg = "";
+                    apiResult.Flag = MP_Const.OK;
+                }
             }
-            else if (listResult[0].cFlag.Equals(MP_Const.NG))
+            finally
             {
-                apiResult.Msg = listResult[0].cResult;
+                adoConn.Close();
             }
-            else
-            {
-                apiResult.Data = listResult;
-                apiResult.Msg = "";
-                apiResult.Flag = MP_Const.OK;
-            }
-
-            adoConn.Close();
 
             return apiResult;
         }
@@ -230,13 +234,13 @@ namespace BriroRen.Controllers
                     apiResult.Flag = _OK;
                 }
 
-                cHelper.SaveTxtData(sJsonData, _busCode + "-" + _OK);
+                cHelper.SaveTxtData(sJsonData, _busCode + "-" + apiResult.Flag);
 
-                adoConn.CommitTrans();
+                if (apiResult.Flag == _OK) adoConn.CommitTrans(); else adoConn.RollbackTrans();
             }
             catch (System.Exception ex)
             {
-                if (adoConn != null)
+                if (adoConn != null && adoConn.State == 1)
                 {
                     adoConn.RollbackTrans();
                 }
@@ -258,13 +262,13 @@ namespace BriroRen.Controllers
                     ExecEndTime = endTime,
                     ExecFlag = false,
                     ExecResult = apiResult.Msg,
-                    UserID = theCommonParms.sUserId,
+                    UserID = theCommonParms?.sUserId,
                     VouchCode = string.Empty,
                     VouchID = 0,
                     ExceptionType = string.Empty,
                     ExceptionMessage = string.Empty,
                     cMemo = "保存盘点单错误",
-                    DeviceMAC = string.IsNullOrEmpty(theCommonParms.DeviceMAC) ? "" : theCommonParms.DeviceMAC
+                    DeviceMAC = string.IsNullOrEmpty(theCommonParms?.DeviceMAC) ? "" : theCommonParms.DeviceMAC
                 };
                 vCore.SaveLogs(adoConn, apiLog);
             }

@@ -76,7 +76,7 @@ namespace BriroRen.Controllers.AS
             }
             catch (Exception ex)
             {
-                if (conn != null)
+                if (conn != null && conn.State == 1)
                 {
                     conn.RollbackTrans();
                 }
@@ -120,10 +120,11 @@ namespace BriroRen.Controllers.AS
                     throw new Exception("仓库编码不能为空!");
                 }
 
-                // Uses Redis database 0, and the key holds one entry per warehouse code.
+                // Uses Redis database 0, and the key holds one entry per account database and
+                // warehouse code.
                 var redisHelper = new RedisHelper(0);
 
-                var key = "BarCode-GetAllByWhCode-" + commonParms.cWhCode;
+                var key = "BarCode-GetAllByWhCode-" + apiBase.GetCurrentUserData(base.Request).U8DbName + "-" + commonParms.cWhCode;
 
                 //如果存在
                 if (redisHelper.KeyExists(key))
@@ -166,7 +167,7 @@ namespace BriroRen.Controllers.AS
             }
             catch (Exception ex)
             {
-                if (conn != null)
+                if (conn != null && conn.State == 1)
                 {
                     conn.RollbackTrans();
                 }
