@@ -142,6 +142,10 @@ namespace BriroRen.Tests
 
             account.Exec($"DELETE FROM KL_BAR_Department WHERE cVouchName='{menu}';");
             Assert.Equal(2, Service.Post("api/BarCode/GetDepByVouchName", new { VouchName = menu }, token)["Data"].Count());
+            var other = new Account();
+            other.Exec($@"INSERT INTO Department(cDepCode,cDepName) VALUES('D3','Dep 3');
+                INSERT INTO KL_BAR_Department(cVouchName,cDepCode) VALUES('{menu}','D3');");
+            Assert.Equal(new[] { "Dep 3" }, Codes(Service.Post("api/BarCode/GetDepByVouchName", new { VouchName = menu }, other.Login())["Data"], "cDepName"));
             Assert.Equal("获取数据失败:菜单名称不能为空!", (string)Service.Post("api/BarCode/GetDepByVouchName", new { VouchName = "" }, token)["Msg"]);
         }
 
@@ -160,6 +164,10 @@ namespace BriroRen.Tests
 
             account.Exec($"INSERT INTO KL_BAR_Warehouse(cVouchName,cWhCode) VALUES('{menu}','W3');");
             Assert.Equal(2, Service.Post("api/BarCode/GetWhsByVouchName", new { VouchName = menu }, token)["Data"].Count());
+            var other = new Account();
+            other.Exec($@"INSERT INTO Warehouse(cWhCode,cWhName,bWhPos) VALUES('W9','Wh 9',0);
+                INSERT INTO KL_BAR_Warehouse(cVouchName,cWhCode) VALUES('{menu}','W9');");
+            Assert.Equal(new[] { "W9" }, Codes(Service.Post("api/BarCode/GetWhsByVouchName", new { VouchName = menu }, other.Login())["Data"], "cWhCode"));
             Assert.Equal("获取数据失败:菜单名称不能为空!", (string)Service.Post("api/BarCode/GetWhsByVouchName", new { VouchName = "" }, token)["Msg"]);
         }
 

@@ -583,12 +583,12 @@ namespace BriroRen.Controllers
                 {
                     throw new Exception("菜单名称不能为空!");
                 }
-                // The key depends only on the menu name, not on the user or the database. Every
-                // caller shares one cached list for up to 10 seconds.
-                string sKey = "BarCode-GetDepByVouchName-" + commonParms.VouchName;
+                // The key is the token user's account database and the menu name: the callers of
+                // one database share one cached list for up to 10 seconds.
+                string sKey = "BarCode-GetDepByVouchName-" + baseHelper.GetCurrentUserData(this.Request).U8DbName + "-" + commonParms.VouchName;
                 List<KL_BAR_Department> dt = null;
-                // On a cache hit the database and the token user are never touched, so no
-                // connection is opened and the finally block has nothing to close.
+                // On a cache hit the database is never touched, so no connection is opened and the
+                // finally block has nothing to close.
                 if (helper.KeyExists(sKey))
                 {
                     dt = helper.StringGet<List<KL_BAR_Department>>(sKey);
@@ -646,9 +646,9 @@ namespace BriroRen.Controllers
                 {
                     throw new Exception("菜单名称不能为空!");
                 }
-                // Same cache rule as the departments: one key per menu name across all users, with
-                // a 10 second lifetime.
-                string sKey = "BarCode-GetWhsByVouchName-" + commonParms.VouchName;
+                // Same cache rule as the departments: one key per account database and menu name,
+                // with a 10 second lifetime.
+                string sKey = "BarCode-GetWhsByVouchName-" + baseHelper.GetCurrentUserData(this.Request).U8DbName + "-" + commonParms.VouchName;
                 List<KL_BAR_Warehouse> dt = null;
                 if (helper.KeyExists(sKey))
                 {
@@ -754,11 +754,9 @@ namespace BriroRen.Controllers
             }
             catch (Exception ex)
             {
-                if (conn != null)
+                // Open is followed by BeginTrans, so an open connection holds the transaction.
+                if (conn != null && conn.State == 1)
                 {
-                    // RollbackTrans is called whenever conn exists, including when the failure
-                    // happened before BeginTrans or Open. A throw from this call would escape the
-                    // catch.
                     conn.RollbackTrans();
                 }
                 apiResult.Msg = "获取数据失败:" + ex.Message;
@@ -851,7 +849,7 @@ namespace BriroRen.Controllers
             }
             catch (Exception ex)
             {
-                if (conn != null)
+                if (conn != null && conn.State == 1)
                 {
                     conn.RollbackTrans();
                 }
@@ -904,13 +902,18 @@ namespace BriroRen.Controllers
                 sqlParms = new SqlParameter[] { new SqlParameter("@cInvAddCode", commonParms.cInvAddCode) };
             }
             conn.Open();
+            try
+            {
+                List<m_InvenStory> dt = DBhelper.ExecuteReturnT<m_InvenStory>(conn, sql, sqlParms);
 
-            List<m_InvenStory> dt = DBhelper.ExecuteReturnT<m_InvenStory>(conn, sql, sqlParms);
-
-            apiResult.Data = dt;
-            apiResult.Msg = "";
-            apiResult.Flag = "OK";
-            conn.Close();
+                apiResult.Data = dt;
+                apiResult.Msg = "";
+                apiResult.Flag = "OK";
+            }
+            finally
+            {
+                conn.Close();
+            }
             return apiResult;
         }
 
@@ -1042,7 +1045,7 @@ namespace BriroRen.Controllers
             }
             catch (Exception ex)
             {
-                if (conn != null)
+                if (conn != null && conn.State == 1)
                 {
                     conn.RollbackTrans();
                 }
