@@ -74,11 +74,11 @@ namespace BriroRen.Controllers
                         if (mp != null)
                         {
                             // The response body must be JSON matching MP_ApiResult. Only a Flag of
-                            // exactly "OK" counts as success; any other value is logged as a
-                            // failure.
+                            // exactly "OK" counts as success; any other value, or no body, is logged
+                            // as a failure.
                             MP_ApiResult resultJson = JsonConvert.DeserializeObject<MP_ApiResult>(resultVal);
                             //执行进度结果:1 成功 0 失败
-                            int execFlag = resultJson.Flag.Equals("OK") ? 1 : 0;
+                            int execFlag = resultJson != null && resultJson.Flag.Equals("OK") ? 1 : 0;
                             //UFDATA_001_2015;DB_Type_ID=MP;
                             string connstring = mp.UfDbName + "password=" + ch.Decrypt(mp.UfDbPwd) + ";";
                             // The stored connection string is in OLE DB form. The provider keyword
@@ -147,6 +147,11 @@ namespace BriroRen.Controllers
         /// <returns></returns>
         public string GetResponseValues(HttpActionExecutedContext actionExecutedContext)
         {
+            // An answer with no content (204) has no body to read.
+            if (actionExecutedContext.Response.Content == null)
+            {
+                return string.Empty;
+            }
             Stream stream = actionExecutedContext.Response.Content.ReadAsStreamAsync().Result;
             Encoding encoding = Encoding.UTF8;
             // The response is read the same way as the request and then rewound so it can still be

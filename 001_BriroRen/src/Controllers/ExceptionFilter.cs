@@ -81,16 +81,29 @@ namespace BriroRen.Controllers
                         ConnectionString = dbstr,
                         ConnectionTimeout = 30
                     };
-                    conn.Open();
-                    String sql = String.Format(@"
+                    try
+                    {
+                        conn.Open();
+                        String sql = String.Format(@"
                     INSERT INTO dbo.KL_BAR_WebApiLogs
                     ( Controller, Action, ActionParms,CreateDateTime, UserID, ExecFlag,ExceptionMessage, ExceptionType, cMemo )
                     VALUES('{0}','{1}','{2}', GETDATE(),'{3}',0,'{4}','{5}','OnException');
                     SELECT @@ROWCOUNT AS rowcounts;
                     ", SqlText(Controller), SqlText(action), SqlText(reqData), SqlText(u8CommonParms.sUserId),
-                     actionExecutedContext.Exception.Message.Replace("'","") , errType);
-                    DBhelper.ExecuteReturnDt(conn, sql, null);
-                    conn.Close();
+                         actionExecutedContext.Exception.Message.Replace("'","") , errType);
+                        DBhelper.ExecuteReturnDt(conn, sql, null);
+                    }
+                    catch (Exception)
+                    {
+                        // The log row is lost; the error answer prepared above still goes out.
+                    }
+                    finally
+                    {
+                        if (conn.State == 1)
+                        {
+                            conn.Close();
+                        }
+                    }
                 }
             }
             //返回重写response
