@@ -23,6 +23,13 @@ namespace BriroRen.Tests
             return answer["Data"][0];
         }
 
+        /// <summary>An NG answer with the job's failure message, also written to the job's own error log row (cMemo).</summary>
+        static void Refused(Account account, JObject answer, string msg, string memo)
+        {
+            Assert.True((string)answer["Flag"] == "NG" && ((string)answer["Msg"]).StartsWith(msg), (string)answer["Msg"]);
+            Assert.Equal((string)answer["Msg"], account.Query("SELECT ExecResult FROM KL_BAR_WebApiLogs WHERE cMemo = '" + memo + "'").Rows[0]["ExecResult"]);
+        }
+
         static long Count(Account account, string sql)
         {
             return Convert.ToInt64(account.Query(sql).Rows[0][0]);
@@ -104,7 +111,7 @@ namespace BriroRen.Tests
         }
 
         [Fact]
-        public void OtherIn_AddByPDA_splits_pieces_by_the_items_unit_group()
+        public void OtherIn_AddByPDA_splits_pieces_by_the_items_unit_group_and_refuses_a_voucher_without_lines()
         {
             var account = new Account("001", "demo", "demo");
             account.Exec(@"INSERT INTO Inventory(cInvCode,cGroupCode,cSTComUnitCode) VALUES('A1','G1','BOX');
@@ -118,6 +125,8 @@ namespace BriroRen.Tests
             Assert.Equal(5m, lines.Rows[1]["inquantity"]);
             Assert.Equal(DBNull.Value, lines.Rows[1]["inum"]);
             Assert.Equal("PDA-1", account.Query("SELECT cdefine3 FROM RdRecord08").Rows[0]["cdefine3"]);
+            // No transaction has begun when the lines are read, so there is nothing to roll back.
+            Refused(account, Save("api/OtherIn/AddByPDA", "OtherIn", new { iHead = new { cWhCode = "01", cCode = "PDA-2" } }), "新增其他入库单失败:", "保存其他入库单错误");
         }
 
         /// <summary>An arrival note ARV1 (vendor V1, cost 5, order PO1) with lines 11 and 12.</summary>
@@ -164,7 +173,7 @@ namespace BriroRen.Tests
         }
 
         [Fact]
-        public void PurchaseIn_AddByPDA_computes_the_amounts_through_CheckBody()
+        public void PurchaseIn_AddByPDA_computes_the_amounts_through_CheckBody_and_refuses_an_unknown_item()
         {
             var account = new Account("001", "demo", "demo");
             Arrival(account);
@@ -172,6 +181,9 @@ namespace BriroRen.Tests
             JToken saved = Saved(Save("api/PurchaseIn/AddByPDA", "PurchaseIn", PurchaseIn(calCost: true)));
             DataTable lines = account.Query("SELECT iQuantity, iUnitCost, iPrice FROM rdrecords01 WHERE ID = " + (long)saved["VouchId"] + " ORDER BY irowno");
             Assert.Equal(new[] { "10", "15" }, lines.Rows.Cast<DataRow>().Select(r => ((decimal)r["iPrice"]).ToString("0")));
+            // The item's lookup fails before the voucher's transaction begins.
+            Refused(account, Save("api/PurchaseIn/AddByPDA", "PurchaseIn", new { iHead = new { cWhCode = "01", cCode = "CG0002" }, iBody = new[] { new { cInvCode = "ZZ", iQuantity = 1m } } }),
+                "新增采购入库单失败:", "保存采购入库单错误");
         }
 
         /// <summary>A dispatch note 7 (DL7) with lines 71 (item A1, ordered PE) and 72 (A2).</summary>
@@ -261,7 +273,7 @@ namespace BriroRen.Tests
         }
 
         [Fact]
-        public void MaterialOut_AddByPDA_issues_an_outsourcing_order()
+        public void MaterialOut_AddByPDA_issues_an_outsourcing_order_and_refuses_a_voucher_without_lines()
         {
             var account = new Account("001", "demo", "demo");
             account.Exec(@"INSERT INTO OM_MOMain(MOID,cCode,cVenCode) VALUES(4,'OM4','V4');
@@ -274,6 +286,7 @@ namespace BriroRen.Tests
             Assert.Equal("委外发料", head["cBusType"]);
             Assert.Equal("V4", head["cVenCode"]);
             Assert.Equal(new[] { "OM4", "OM4" }, Column(account.Query("SELECT comcode FROM rdrecords11 ORDER BY irowno"), "comcode"));
+            Refused(account, Save("api/MaterialOut/AddByPDA", "MaterialOut", new { iHead = new { cWhCode = "01", cCode = "CL3" } }), "新增材料出库单失败:", "保存材料出库单错误");
         }
 
         static object Transfer(string code)

@@ -87,7 +87,7 @@ namespace BriroRen.Controllers
             }
             catch (Exception ex)
             {
-                if (conn != null)
+                if (conn != null && conn.State == (int)ObjectStateEnum.adStateOpen)
                 {
                     conn.RollbackTrans();
                 }
@@ -171,7 +171,7 @@ namespace BriroRen.Controllers
             }
             catch (Exception ex)
             {
-                if (conn != null)
+                if (conn != null && conn.State == (int)ObjectStateEnum.adStateOpen)
                 {
                     conn.RollbackTrans();
                 }
@@ -226,7 +226,7 @@ namespace BriroRen.Controllers
             }
             catch (Exception ex)
             {
-                if (conn != null)
+                if (conn != null && conn.State == (int)ObjectStateEnum.adStateOpen)
                 {
                     conn.RollbackTrans();
                 }
@@ -275,7 +275,7 @@ namespace BriroRen.Controllers
             }
             catch (Exception ex)
             {
-                if (conn != null)
+                if (conn != null && conn.State == (int)ObjectStateEnum.adStateOpen)
                 {
                     conn.RollbackTrans();
                 }
@@ -800,6 +800,7 @@ namespace BriroRen.Controllers
             MP_U8CommonParms parms = null;
             NormalDAL normalDal = new NormalDAL();
             string sRequestJSON = JsonConvert.SerializeObject(listVouchDatas, jSetting);
+            bool inTrans = false;
             try
             {
                 parms = AS.SystemController.GetU8CommonParms();
@@ -837,9 +838,11 @@ namespace BriroRen.Controllers
                                 }
                             }
                             conn.BeginTrans();
+                            inTrans = true;
                             MP_SaveVouchResult saveResult = vouchSaveCore.MaterialOutAdd(u8Login, conn, dispatch, parms, busCode, action, sRequestJSON);
                             datas.Add(saveResult);
                             conn.CommitTrans();
+                            inTrans = false;
                         }
                     }
                 }
@@ -850,7 +853,7 @@ namespace BriroRen.Controllers
             }
             catch (Exception ex)
             {
-                if (conn != null)
+                if (inTrans)
                 {
                     conn.RollbackTrans();
                 }

@@ -71,7 +71,7 @@ namespace BriroRen.Controllers
             }
             catch (Exception ex)
             {
-                if (conn != null)
+                if (conn != null && conn.State == (int)ADODB.ObjectStateEnum.adStateOpen)
                 {
                     conn.RollbackTrans();
                 }
@@ -132,7 +132,7 @@ namespace BriroRen.Controllers
             }
             catch (Exception ex)
             {
-                if (conn != null)
+                if (conn != null && conn.State == (int)ADODB.ObjectStateEnum.adStateOpen)
                 {
                     conn.RollbackTrans();
                 }
@@ -192,7 +192,7 @@ namespace BriroRen.Controllers
             }
             catch (Exception ex)
             {
-                if (conn != null)
+                if (conn != null && conn.State == (int)ADODB.ObjectStateEnum.adStateOpen)
                 {
                     conn.RollbackTrans();
                 }
@@ -260,7 +260,7 @@ namespace BriroRen.Controllers
             }
             catch (Exception ex)
             {
-                if (conn != null)
+                if (conn != null && conn.State == (int)ADODB.ObjectStateEnum.adStateOpen)
                 {
                     conn.RollbackTrans();
                 }
@@ -317,7 +317,7 @@ namespace BriroRen.Controllers
             }
             catch (Exception ex)
             {
-                if (conn != null)
+                if (conn != null && conn.State == (int)ADODB.ObjectStateEnum.adStateOpen)
                 {
                     conn.RollbackTrans();
                 }
@@ -404,7 +404,7 @@ namespace BriroRen.Controllers
             }
             catch (Exception ex)
             {
-                if (conn != null)
+                if (conn != null && conn.State == (int)ADODB.ObjectStateEnum.adStateOpen)
                 {
                     conn.RollbackTrans();
                 }
@@ -600,7 +600,7 @@ namespace BriroRen.Controllers
             }
             catch (Exception ex)
             {
-                if (conn != null)
+                if (conn != null && conn.State == (int)ADODB.ObjectStateEnum.adStateOpen)
                 {
                     conn.RollbackTrans();
                 }
@@ -647,6 +647,7 @@ namespace BriroRen.Controllers
             var normalDal = new NormalDAL();
             MP_U8CommonParms curLoginUser = null;
             string strParms = JsonConvert.SerializeObject(listVouchDatas, Newtonsoft.Json.Formatting.Indented, jSetting);
+            bool inTrans = false;
             try
             {
                 curLoginUser = SystemController.GetU8CommonParms();
@@ -690,9 +691,11 @@ namespace BriroRen.Controllers
                                 }
                             }
                             conn.BeginTrans();
+                            inTrans = true;
                             var result = vouchSaveCore.OtherInAdd(U8Login, conn, mpsv.Data, curLoginUser, inum, actinName, strParms);
                             sRet.Add(result);
                             conn.CommitTrans();
+                            inTrans = false;
                         }
                     }
                 }
@@ -705,7 +708,7 @@ namespace BriroRen.Controllers
             }
             catch (Exception ex)
             {
-                if (conn != null)
+                if (inTrans)
                 {
                     conn.RollbackTrans();
                 }

@@ -110,9 +110,9 @@ namespace BriroRen.Controllers
             }
             catch (Exception e)
             {
-                // The connection is still null when the failure happens before it is created, for
+                // The connection is not open when the failure happens before or in Open, for
                 // example during login. In that case there is nothing to roll back.
-                if (u8Connection != null) u8Connection.RollbackTrans();
+                if (u8Connection != null && u8Connection.State == (int)ADODB.ObjectStateEnum.adStateOpen) u8Connection.RollbackTrans();
                 result.Msg = "新增其他出库单失败:" + e.Message;
                 help.SaveTxtData(actionParams, inum + "-" + NG);
                 execEndDaTime = DateTime.Now;
@@ -207,7 +207,7 @@ namespace BriroRen.Controllers
             }
             catch (Exception e)
             {
-                if (u8Connection != null) u8Connection.RollbackTrans();
+                if (u8Connection != null && u8Connection.State == (int)ADODB.ObjectStateEnum.adStateOpen) u8Connection.RollbackTrans();
                 result.Msg = "审核其他出库单失败:" + e.Message;
             }
             finally
@@ -271,7 +271,7 @@ namespace BriroRen.Controllers
             }
             catch (Exception e)
             {
-                if (u8Connection != null) u8Connection.RollbackTrans();
+                if (u8Connection != null && u8Connection.State == (int)ADODB.ObjectStateEnum.adStateOpen) u8Connection.RollbackTrans();
                 result.Msg = "弃审其他出库单失败:" + e.Message;
             }
             finally
@@ -328,7 +328,7 @@ namespace BriroRen.Controllers
             }
             catch (Exception e)
             {
-                if (u8Connection != null) u8Connection.RollbackTrans();
+                if (u8Connection != null && u8Connection.State == (int)ADODB.ObjectStateEnum.adStateOpen) u8Connection.RollbackTrans();
                 result.Msg = "删除其他出库单失败:" + e.Message;
             }
             finally
@@ -513,7 +513,7 @@ namespace BriroRen.Controllers
             }
             catch (Exception e)
             {
-                if (u8Connection != null) u8Connection.RollbackTrans();
+                if (u8Connection != null && u8Connection.State == (int)ADODB.ObjectStateEnum.adStateOpen) u8Connection.RollbackTrans();
                 result.Msg = "审核其他出库单失败:" + e.Message;
             }
             finally
@@ -558,6 +558,7 @@ namespace BriroRen.Controllers
             MP_U8CommonParms p = null;
             NormalDAL dal = new NormalDAL();
             string actionParams = JsonConvert.SerializeObject(listVouchDatas, Newtonsoft.Json.Formatting.Indented, jSetting);//返回参数信息
+            bool inTrans = false;
             try
             {
                 // Unlike Add, the login data comes from SystemController and not from the request.
@@ -589,9 +590,11 @@ namespace BriroRen.Controllers
                             // If a later voucher fails, the ones before it stay saved and only the
                             // failing voucher's transaction is rolled back.
                             u8Connection.BeginTrans();
+                            inTrans = true;
                             MP_SaveVouchResult vouchResult = vouchSaveCore.OtherOutAdd(u8Login, u8Connection, otherOut, p, inum, action, actionParams);
                             mP_SaveVouchResults.Add(vouchResult);
                             u8Connection.CommitTrans();
+                            inTrans = false;
                         }
 
                     }
@@ -605,8 +608,8 @@ namespace BriroRen.Controllers
             catch (Exception e)
             {
                 // The rollback here applies to the voucher that was being saved when the failure
-                // occurred.
-                if (u8Connection != null) u8Connection.RollbackTrans();
+                // occurred, if its transaction had begun.
+                if (inTrans) u8Connection.RollbackTrans();
                 result.Msg = "新增其他出库单失败:" + e.Message;
                 help.SaveTxtData(actionParams, inum + "-" + NG);
                 execEndDaTime = DateTime.Now;

@@ -102,7 +102,7 @@ namespace BriroRen.Controllers
             }
             catch (System.Exception ex)
             {
-                if (adoConn != null)
+                if (adoConn != null && adoConn.State == 1)
                 {
                     adoConn.RollbackTrans();
                 }
@@ -196,7 +196,7 @@ namespace BriroRen.Controllers
             }
             catch (System.Exception ex)
             {
-                if (adoConn != null)
+                if (adoConn != null && adoConn.State == 1)
                 {
                     adoConn.RollbackTrans();
                 }
@@ -264,7 +264,7 @@ namespace BriroRen.Controllers
             }
             catch (System.Exception ex)
             {
-                if (adoConn != null)
+                if (adoConn != null && adoConn.State == 1)
                 {
                     adoConn.RollbackTrans();
                 }
@@ -332,7 +332,7 @@ namespace BriroRen.Controllers
             }
             catch (System.Exception ex)
             {
-                if (adoConn != null)
+                if (adoConn != null && adoConn.State == 1)
                 {
                     adoConn.RollbackTrans();
                 }
@@ -387,6 +387,7 @@ namespace BriroRen.Controllers
 
             NormalDAL normalDAL = new NormalDAL();
             string sJsonData = Newtonsoft.Json.JsonConvert.SerializeObject(listVouchDatas, Newtonsoft.Json.Formatting.Indented, jSetting);
+            bool inTrans = false;
             try
             {
 
@@ -456,9 +457,11 @@ namespace BriroRen.Controllers
 
 
                             adoConn.BeginTrans();
+                            inTrans = true;
                             MP_SaveVouchResult vouchResult = vouchSaveCore.PurchaseInAdd(oU8PurchaseIn, adoConn, p, theCommonParms, _busCode, _servceName, sJsonData);
                             listResults.Add(vouchResult);
                             adoConn.CommitTrans();
+                            inTrans = false;
 
 
 
@@ -473,7 +476,7 @@ namespace BriroRen.Controllers
             }
             catch (System.Exception ex)
             {
-                if (adoConn != null)
+                if (inTrans)
                 {
                     adoConn.RollbackTrans();
                 }

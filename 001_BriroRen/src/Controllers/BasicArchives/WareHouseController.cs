@@ -81,9 +81,9 @@ namespace BriroRen.Controllers.BasicArchives
             }
             catch (Exception ex)
             {
-                // The connection is set just before Open. If Open itself throws, RollbackTrans
-                // runs on a connection that has no transaction.
-                if (conn != null)
+                // The connection is set just before Open. If Open itself throws, the connection
+                // is not open and has no transaction to roll back.
+                if (conn != null && conn.State == 1)
                 {
                     conn.RollbackTrans();
                 }
@@ -155,7 +155,7 @@ namespace BriroRen.Controllers.BasicArchives
             }
             catch (Exception ex)
             {
-                if (conn != null)
+                if (conn != null && conn.State == 1)
                 {
                     conn.RollbackTrans();
                 }

@@ -93,7 +93,7 @@ namespace BriroRen.Controllers.ST
             }
             catch (Exception ex)
             {
-                if (conn != null)
+                if (conn != null && conn.State == 1)
                 {
                     conn.RollbackTrans();
                 }
@@ -176,7 +176,7 @@ namespace BriroRen.Controllers.ST
             }
             catch (Exception ex)
             {
-                if (conn != null)
+                if (conn != null && conn.State == 1)
                 {
                     conn.RollbackTrans();
                 }
@@ -235,7 +235,7 @@ namespace BriroRen.Controllers.ST
             }
             catch (Exception ex)
             {
-                if (conn != null)
+                if (conn != null && conn.State == 1)
                 {
                     conn.RollbackTrans();
                 }
@@ -295,7 +295,7 @@ namespace BriroRen.Controllers.ST
             }
             catch (Exception ex)
             {
-                if (conn != null)
+                if (conn != null && conn.State == 1)
                 {
                     conn.RollbackTrans();
                 }
@@ -400,7 +400,7 @@ namespace BriroRen.Controllers.ST
             }
             catch (Exception ex)
             {
-                if (conn != null)
+                if (conn != null && conn.State == 1)
                 {
                     conn.RollbackTrans();
                 }
