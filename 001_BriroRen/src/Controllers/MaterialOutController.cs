@@ -92,6 +92,8 @@ namespace BriroRen.Controllers
                     conn.RollbackTrans();
                 }
 
+                apiResult.Flag = flagNG;
+                apiResult.Data = null;
                 apiResult.Msg = "新增材料出库单失败:" + ex.Message;
                 controllerHelper.SaveTxtData(sRequestJSON, busCode + "-" + flagNG);
 

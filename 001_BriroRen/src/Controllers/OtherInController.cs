@@ -409,6 +409,8 @@ namespace BriroRen.Controllers
                     conn.RollbackTrans();
                 }
 
+                r.Flag = flagNG;
+                r.Data = null;
                 r.Msg = "新增其他入库单失败:" + ex.Message;
                 cHlps.SaveTxtData(strParms, inum + "-" + flagNG);
                 

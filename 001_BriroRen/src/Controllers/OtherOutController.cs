@@ -113,6 +113,8 @@ namespace BriroRen.Controllers
                 // The connection is not open when the failure happens before or in Open, for
                 // example during login. In that case there is nothing to roll back.
                 if (u8Connection != null && u8Connection.State == (int)ADODB.ObjectStateEnum.adStateOpen) u8Connection.RollbackTrans();
+                result.Flag = NG;
+                result.Data = null;
                 result.Msg = "新增其他出库单失败:" + e.Message;
                 help.SaveTxtData(actionParams, inum + "-" + NG);
                 execEndDaTime = DateTime.Now;

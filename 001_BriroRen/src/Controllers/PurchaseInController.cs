@@ -106,6 +106,8 @@ namespace BriroRen.Controllers
                 {
                     adoConn.RollbackTrans();
                 }
+                apiResult.Flag = _NG;
+                apiResult.Data = null;
                 apiResult.Msg = "新增采购入库单失败:" + ex.Message;
                 cHelper.SaveTxtData(sJsonData, _busCode + "-" + _NG);
                 endTime = DateTime.Now;

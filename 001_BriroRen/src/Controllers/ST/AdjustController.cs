@@ -97,6 +97,8 @@ namespace BriroRen.Controllers.ST
                 {
                     conn.RollbackTrans();
                 }
+                apiResult.Flag = failFlag;
+                apiResult.Data = null;
                 apiResult.Msg = "新增货位调整单失败:" + ex.Message;
                 hp.SaveTxtData(completeParm, inum + "-" + failFlag);
                 netEnd = DateTime.Now;
@@ -404,6 +406,8 @@ namespace BriroRen.Controllers.ST
                 {
                     conn.RollbackTrans();
                 }
+                apiResult.Flag = failFlag;
+                apiResult.Data = null;
                 apiResult.Msg = "新增货位调整单失败:" + ex.Message;
                 hp.SaveTxtData(completeParm, inum + "-" + failFlag);
                 netEnd = DateTime.Now;
