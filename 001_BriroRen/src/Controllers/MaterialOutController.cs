@@ -111,14 +111,14 @@ namespace BriroRen.Controllers
                     ExecEndTime = dtEnd,
                     ExecFlag = false,
                     ExecResult = apiResult.Msg,
-                    UserID = parms.sUserId,
+                    UserID = parms?.sUserId,
                     VouchCode = string.Empty,
                     VouchID = 0,
                     ExceptionType = string.Empty,
                     ExceptionMessage = string.Empty,
 
                     cMemo = "保存材料出库单错误",
-                    DeviceMAC = string.IsNullOrEmpty(parms.DeviceMAC) ? "" : parms.DeviceMAC
+                    DeviceMAC = string.IsNullOrEmpty(parms?.DeviceMAC) ? "" : parms.DeviceMAC
                 };
                 controllerHelper.SaveLogs(conn, webApiLog);
             }

@@ -428,13 +428,13 @@ namespace BriroRen.Controllers
                     ExecEndTime = dateTime_end,
                     ExecFlag = false,
                     ExecResult = r.Msg,
-                    UserID = curLoginUser.sUserId,
+                    UserID = curLoginUser?.sUserId,
                     VouchCode = string.Empty,
                     VouchID = 0,
                     ExceptionType = string.Empty,
                     ExceptionMessage = string.Empty,
                     cMemo = "保存其他入库单错误",
-                    DeviceMAC = string.IsNullOrEmpty(curLoginUser.DeviceMAC) ? "" : curLoginUser.DeviceMAC
+                    DeviceMAC = string.IsNullOrEmpty(curLoginUser?.DeviceMAC) ? "" : curLoginUser.DeviceMAC
                 };
 
                 vouchSaveCore.SaveLogs(conn, log);

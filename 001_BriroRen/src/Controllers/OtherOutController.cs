@@ -131,13 +131,13 @@ namespace BriroRen.Controllers
                     ExecEndTime = execEndDaTime,
                     ExecFlag = false,
                     ExecResult = result.Msg,
-                    UserID = p.sUserId,
+                    UserID = p?.sUserId,
                     VouchCode = string.Empty,
                     VouchID = 0,
                     ExceptionType = string.Empty,
                     ExceptionMessage = string.Empty,
                     cMemo = "保存其他出库单错误",
-                    DeviceMAC = string.IsNullOrEmpty(p.DeviceMAC) ? "" : p.DeviceMAC
+                    DeviceMAC = string.IsNullOrEmpty(p?.DeviceMAC) ? "" : p.DeviceMAC
                 };
                 // The error log is written on the same connection after the rollback, so the log
                 // row is not undone along with the failed vouchers.

@@ -126,13 +126,13 @@ namespace BriroRen.Controllers
                     ExecEndTime = endTime,
                     ExecFlag = false,
                     ExecResult = apiResult.Msg,
-                    UserID = theCommonParms.sUserId,
+                    UserID = theCommonParms?.sUserId,
                     VouchCode = string.Empty,
                     VouchID = 0,
                     ExceptionType = string.Empty,
                     ExceptionMessage = string.Empty,
                     cMemo = "保存采购入库单错误",
-                    DeviceMAC = string.IsNullOrEmpty(theCommonParms.DeviceMAC) ? "" : theCommonParms.DeviceMAC
+                    DeviceMAC = string.IsNullOrEmpty(theCommonParms?.DeviceMAC) ? "" : theCommonParms.DeviceMAC
                 };
                 cHelper.SaveLogs(adoConn, apiLog);
             }

@@ -115,13 +115,13 @@ namespace BriroRen.Controllers.ST
                     ExecEndTime = netEnd,
                     ExecFlag = false,
                     ExecResult = apiResult.Msg,
-                    UserID = data.sUserId,
+                    UserID = data?.sUserId,
                     VouchCode = string.Empty,
                     VouchID = 0,
                     ExceptionType = string.Empty,
                     ExceptionMessage = String.Empty,
                     cMemo = "保存货位调整单错误",
-                    DeviceMAC = string.IsNullOrEmpty(data.DeviceMAC) ? "" :
+                    DeviceMAC = string.IsNullOrEmpty(data?.DeviceMAC) ? "" :
                         data.DeviceMAC
                 };
                 hp.SaveLogs(conn, logmodel);
@@ -424,13 +424,13 @@ namespace BriroRen.Controllers.ST
                     ExecEndTime = netEnd,
                     ExecFlag = false,
                     ExecResult = apiResult.Msg,
-                    UserID = data.sUserId,
+                    UserID = data?.sUserId,
                     VouchCode = string.Empty,
                     VouchID = 0,
                     ExceptionType = string.Empty,
                     ExceptionMessage = String.Empty,
                     cMemo = "保存货位调整单错误",
-                    DeviceMAC = string.IsNullOrEmpty(data.DeviceMAC) ? "" :
+                    DeviceMAC = string.IsNullOrEmpty(data?.DeviceMAC) ? "" :
                         data.DeviceMAC
                 };
                 hp.SaveLogs(conn, logmodel);
