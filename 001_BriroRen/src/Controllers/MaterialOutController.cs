@@ -87,11 +87,13 @@ namespace BriroRen.Controllers
             }
             catch (Exception ex)
             {
-                if (conn != null)
+                if (conn != null && conn.State == (int)ObjectStateEnum.adStateOpen)
                 {
                     conn.RollbackTrans();
                 }
 
+                apiResult.Flag = flagNG;
+                apiResult.Data = null;
                 apiResult.Msg = "新增材料出库单失败:" + ex.Message;
                 controllerHelper.SaveTxtData(sRequestJSON, busCode + "-" + flagNG);
 
@@ -109,14 +111,14 @@ namespace BriroRen.Controllers
                     ExecEndTime = dtEnd,
                     ExecFlag = false,
                     ExecResult = apiResult.Msg,
-                    UserID = parms.sUserId,
+                    UserID = parms?.sUserId,
                     VouchCode = string.Empty,
                     VouchID = 0,
                     ExceptionType = string.Empty,
                     ExceptionMessage = string.Empty,
 
                     cMemo = "保存材料出库单错误",
-                    DeviceMAC = string.IsNullOrEmpty(parms.DeviceMAC) ? "" : parms.DeviceMAC
+                    DeviceMAC = string.IsNullOrEmpty(parms?.DeviceMAC) ? "" : parms.DeviceMAC
                 };
                 controllerHelper.SaveLogs(conn, webApiLog);
             }
@@ -171,7 +173,7 @@ namespace BriroRen.Controllers
             }
             catch (Exception ex)
             {
-                if (conn != null)
+                if (conn != null && conn.State == (int)ObjectStateEnum.adStateOpen)
                 {
                     conn.RollbackTrans();
                 }
@@ -226,7 +228,7 @@ namespace BriroRen.Controllers
             }
             catch (Exception ex)
             {
-                if (conn != null)
+                if (conn != null && conn.State == (int)ObjectStateEnum.adStateOpen)
                 {
                     conn.RollbackTrans();
                 }
@@ -275,7 +277,7 @@ namespace BriroRen.Controllers
             }
             catch (Exception ex)
             {
-                if (conn != null)
+                if (conn != null && conn.State == (int)ObjectStateEnum.adStateOpen)
                 {
                     conn.RollbackTrans();
                 }
@@ -800,6 +802,7 @@ namespace BriroRen.Controllers
             MP_U8CommonParms parms = null;
             NormalDAL normalDal = new NormalDAL();
             string sRequestJSON = JsonConvert.SerializeObject(listVouchDatas, jSetting);
+            bool inTrans = false;
             try
             {
                 parms = AS.SystemController.GetU8CommonParms();
@@ -837,9 +840,11 @@ namespace BriroRen.Controllers
                                 }
                             }
                             conn.BeginTrans();
+                            inTrans = true;
                             MP_SaveVouchResult saveResult = vouchSaveCore.MaterialOutAdd(u8Login, conn, dispatch, parms, busCode, action, sRequestJSON);
                             datas.Add(saveResult);
                             conn.CommitTrans();
+                            inTrans = false;
                         }
                     }
                 }
@@ -850,7 +855,7 @@ namespace BriroRen.Controllers
             }
             catch (Exception ex)
             {
-                if (conn != null)
+                if (inTrans)
                 {
                     conn.RollbackTrans();
                 }

@@ -71,7 +71,7 @@ namespace BriroRen.Controllers
             }
             catch (Exception ex)
             {
-                if (conn != null)
+                if (conn != null && conn.State == (int)ADODB.ObjectStateEnum.adStateOpen)
                 {
                     conn.RollbackTrans();
                 }
@@ -132,7 +132,7 @@ namespace BriroRen.Controllers
             }
             catch (Exception ex)
             {
-                if (conn != null)
+                if (conn != null && conn.State == (int)ADODB.ObjectStateEnum.adStateOpen)
                 {
                     conn.RollbackTrans();
                 }
@@ -192,7 +192,7 @@ namespace BriroRen.Controllers
             }
             catch (Exception ex)
             {
-                if (conn != null)
+                if (conn != null && conn.State == (int)ADODB.ObjectStateEnum.adStateOpen)
                 {
                     conn.RollbackTrans();
                 }
@@ -260,7 +260,7 @@ namespace BriroRen.Controllers
             }
             catch (Exception ex)
             {
-                if (conn != null)
+                if (conn != null && conn.State == (int)ADODB.ObjectStateEnum.adStateOpen)
                 {
                     conn.RollbackTrans();
                 }
@@ -317,7 +317,7 @@ namespace BriroRen.Controllers
             }
             catch (Exception ex)
             {
-                if (conn != null)
+                if (conn != null && conn.State == (int)ADODB.ObjectStateEnum.adStateOpen)
                 {
                     conn.RollbackTrans();
                 }
@@ -404,11 +404,13 @@ namespace BriroRen.Controllers
             }
             catch (Exception ex)
             {
-                if (conn != null)
+                if (conn != null && conn.State == (int)ADODB.ObjectStateEnum.adStateOpen)
                 {
                     conn.RollbackTrans();
                 }
 
+                r.Flag = flagNG;
+                r.Data = null;
                 r.Msg = "新增其他入库单失败:" + ex.Message;
                 cHlps.SaveTxtData(strParms, inum + "-" + flagNG);
                 
@@ -426,13 +428,13 @@ namespace BriroRen.Controllers
                     ExecEndTime = dateTime_end,
                     ExecFlag = false,
                     ExecResult = r.Msg,
-                    UserID = curLoginUser.sUserId,
+                    UserID = curLoginUser?.sUserId,
                     VouchCode = string.Empty,
                     VouchID = 0,
                     ExceptionType = string.Empty,
                     ExceptionMessage = string.Empty,
                     cMemo = "保存其他入库单错误",
-                    DeviceMAC = string.IsNullOrEmpty(curLoginUser.DeviceMAC) ? "" : curLoginUser.DeviceMAC
+                    DeviceMAC = string.IsNullOrEmpty(curLoginUser?.DeviceMAC) ? "" : curLoginUser.DeviceMAC
                 };
 
                 vouchSaveCore.SaveLogs(conn, log);
@@ -600,7 +602,7 @@ namespace BriroRen.Controllers
             }
             catch (Exception ex)
             {
-                if (conn != null)
+                if (conn != null && conn.State == (int)ADODB.ObjectStateEnum.adStateOpen)
                 {
                     conn.RollbackTrans();
                 }
@@ -647,6 +649,7 @@ namespace BriroRen.Controllers
             var normalDal = new NormalDAL();
             MP_U8CommonParms curLoginUser = null;
             string strParms = JsonConvert.SerializeObject(listVouchDatas, Newtonsoft.Json.Formatting.Indented, jSetting);
+            bool inTrans = false;
             try
             {
                 curLoginUser = SystemController.GetU8CommonParms();
@@ -690,9 +693,11 @@ namespace BriroRen.Controllers
                                 }
                             }
                             conn.BeginTrans();
+                            inTrans = true;
                             var result = vouchSaveCore.OtherInAdd(U8Login, conn, mpsv.Data, curLoginUser, inum, actinName, strParms);
                             sRet.Add(result);
                             conn.CommitTrans();
+                            inTrans = false;
                         }
                     }
                 }
@@ -705,7 +710,7 @@ namespace BriroRen.Controllers
             }
             catch (Exception ex)
             {
-                if (conn != null)
+                if (inTrans)
                 {
                     conn.RollbackTrans();
                 }

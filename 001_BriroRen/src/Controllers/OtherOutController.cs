@@ -110,9 +110,11 @@ namespace BriroRen.Controllers
             }
             catch (Exception e)
             {
-                // The connection is still null when the failure happens before it is created, for
+                // The connection is not open when the failure happens before or in Open, for
                 // example during login. In that case there is nothing to roll back.
-                if (u8Connection != null) u8Connection.RollbackTrans();
+                if (u8Connection != null && u8Connection.State == (int)ADODB.ObjectStateEnum.adStateOpen) u8Connection.RollbackTrans();
+                result.Flag = NG;
+                result.Data = null;
                 result.Msg = "新增其他出库单失败:" + e.Message;
                 help.SaveTxtData(actionParams, inum + "-" + NG);
                 execEndDaTime = DateTime.Now;
@@ -129,13 +131,13 @@ namespace BriroRen.Controllers
                     ExecEndTime = execEndDaTime,
                     ExecFlag = false,
                     ExecResult = result.Msg,
-                    UserID = p.sUserId,
+                    UserID = p?.sUserId,
                     VouchCode = string.Empty,
                     VouchID = 0,
                     ExceptionType = string.Empty,
                     ExceptionMessage = string.Empty,
                     cMemo = "保存其他出库单错误",
-                    DeviceMAC = string.IsNullOrEmpty(p.DeviceMAC) ? "" : p.DeviceMAC
+                    DeviceMAC = string.IsNullOrEmpty(p?.DeviceMAC) ? "" : p.DeviceMAC
                 };
                 // The error log is written on the same connection after the rollback, so the log
                 // row is not undone along with the failed vouchers.
@@ -207,7 +209,7 @@ namespace BriroRen.Controllers
             }
             catch (Exception e)
             {
-                if (u8Connection != null) u8Connection.RollbackTrans();
+                if (u8Connection != null && u8Connection.State == (int)ADODB.ObjectStateEnum.adStateOpen) u8Connection.RollbackTrans();
                 result.Msg = "审核其他出库单失败:" + e.Message;
             }
             finally
@@ -271,7 +273,7 @@ namespace BriroRen.Controllers
             }
             catch (Exception e)
             {
-                if (u8Connection != null) u8Connection.RollbackTrans();
+                if (u8Connection != null && u8Connection.State == (int)ADODB.ObjectStateEnum.adStateOpen) u8Connection.RollbackTrans();
                 result.Msg = "弃审其他出库单失败:" + e.Message;
             }
             finally
@@ -328,7 +330,7 @@ namespace BriroRen.Controllers
             }
             catch (Exception e)
             {
-                if (u8Connection != null) u8Connection.RollbackTrans();
+                if (u8Connection != null && u8Connection.State == (int)ADODB.ObjectStateEnum.adStateOpen) u8Connection.RollbackTrans();
                 result.Msg = "删除其他出库单失败:" + e.Message;
             }
             finally
@@ -513,7 +515,7 @@ namespace BriroRen.Controllers
             }
             catch (Exception e)
             {
-                if (u8Connection != null) u8Connection.RollbackTrans();
+                if (u8Connection != null && u8Connection.State == (int)ADODB.ObjectStateEnum.adStateOpen) u8Connection.RollbackTrans();
                 result.Msg = "审核其他出库单失败:" + e.Message;
             }
             finally
@@ -558,6 +560,7 @@ namespace BriroRen.Controllers
             MP_U8CommonParms p = null;
             NormalDAL dal = new NormalDAL();
             string actionParams = JsonConvert.SerializeObject(listVouchDatas, Newtonsoft.Json.Formatting.Indented, jSetting);//返回参数信息
+            bool inTrans = false;
             try
             {
                 // Unlike Add, the login data comes from SystemController and not from the request.
@@ -589,9 +592,11 @@ namespace BriroRen.Controllers
                             // If a later voucher fails, the ones before it stay saved and only the
                             // failing voucher's transaction is rolled back.
                             u8Connection.BeginTrans();
+                            inTrans = true;
                             MP_SaveVouchResult vouchResult = vouchSaveCore.OtherOutAdd(u8Login, u8Connection, otherOut, p, inum, action, actionParams);
                             mP_SaveVouchResults.Add(vouchResult);
                             u8Connection.CommitTrans();
+                            inTrans = false;
                         }
 
                     }
@@ -605,8 +610,8 @@ namespace BriroRen.Controllers
             catch (Exception e)
             {
                 // The rollback here applies to the voucher that was being saved when the failure
-                // occurred.
-                if (u8Connection != null) u8Connection.RollbackTrans();
+                // occurred, if its transaction had begun.
+                if (inTrans) u8Connection.RollbackTrans();
                 result.Msg = "新增其他出库单失败:" + e.Message;
                 help.SaveTxtData(actionParams, inum + "-" + NG);
                 execEndDaTime = DateTime.Now;

@@ -102,10 +102,12 @@ namespace BriroRen.Controllers
             }
             catch (System.Exception ex)
             {
-                if (adoConn != null)
+                if (adoConn != null && adoConn.State == 1)
                 {
                     adoConn.RollbackTrans();
                 }
+                apiResult.Flag = _NG;
+                apiResult.Data = null;
                 apiResult.Msg = "新增采购入库单失败:" + ex.Message;
                 cHelper.SaveTxtData(sJsonData, _busCode + "-" + _NG);
                 endTime = DateTime.Now;
@@ -124,13 +126,13 @@ namespace BriroRen.Controllers
                     ExecEndTime = endTime,
                     ExecFlag = false,
                     ExecResult = apiResult.Msg,
-                    UserID = theCommonParms.sUserId,
+                    UserID = theCommonParms?.sUserId,
                     VouchCode = string.Empty,
                     VouchID = 0,
                     ExceptionType = string.Empty,
                     ExceptionMessage = string.Empty,
                     cMemo = "保存采购入库单错误",
-                    DeviceMAC = string.IsNullOrEmpty(theCommonParms.DeviceMAC) ? "" : theCommonParms.DeviceMAC
+                    DeviceMAC = string.IsNullOrEmpty(theCommonParms?.DeviceMAC) ? "" : theCommonParms.DeviceMAC
                 };
                 cHelper.SaveLogs(adoConn, apiLog);
             }
@@ -196,7 +198,7 @@ namespace BriroRen.Controllers
             }
             catch (System.Exception ex)
             {
-                if (adoConn != null)
+                if (adoConn != null && adoConn.State == 1)
                 {
                     adoConn.RollbackTrans();
                 }
@@ -264,7 +266,7 @@ namespace BriroRen.Controllers
             }
             catch (System.Exception ex)
             {
-                if (adoConn != null)
+                if (adoConn != null && adoConn.State == 1)
                 {
                     adoConn.RollbackTrans();
                 }
@@ -332,7 +334,7 @@ namespace BriroRen.Controllers
             }
             catch (System.Exception ex)
             {
-                if (adoConn != null)
+                if (adoConn != null && adoConn.State == 1)
                 {
                     adoConn.RollbackTrans();
                 }
@@ -387,6 +389,7 @@ namespace BriroRen.Controllers
 
             NormalDAL normalDAL = new NormalDAL();
             string sJsonData = Newtonsoft.Json.JsonConvert.SerializeObject(listVouchDatas, Newtonsoft.Json.Formatting.Indented, jSetting);
+            bool inTrans = false;
             try
             {
 
@@ -456,9 +459,11 @@ namespace BriroRen.Controllers
 
 
                             adoConn.BeginTrans();
+                            inTrans = true;
                             MP_SaveVouchResult vouchResult = vouchSaveCore.PurchaseInAdd(oU8PurchaseIn, adoConn, p, theCommonParms, _busCode, _servceName, sJsonData);
                             listResults.Add(vouchResult);
                             adoConn.CommitTrans();
+                            inTrans = false;
 
 
 
@@ -473,7 +478,7 @@ namespace BriroRen.Controllers
             }
             catch (System.Exception ex)
             {
-                if (adoConn != null)
+                if (inTrans)
                 {
                     adoConn.RollbackTrans();
                 }

@@ -93,10 +93,12 @@ namespace BriroRen.Controllers.ST
             }
             catch (Exception ex)
             {
-                if (conn != null)
+                if (conn != null && conn.State == 1)
                 {
                     conn.RollbackTrans();
                 }
+                apiResult.Flag = failFlag;
+                apiResult.Data = null;
                 apiResult.Msg = "新增货位调整单失败:" + ex.Message;
                 hp.SaveTxtData(completeParm, inum + "-" + failFlag);
                 netEnd = DateTime.Now;
@@ -113,13 +115,13 @@ namespace BriroRen.Controllers.ST
                     ExecEndTime = netEnd,
                     ExecFlag = false,
                     ExecResult = apiResult.Msg,
-                    UserID = data.sUserId,
+                    UserID = data?.sUserId,
                     VouchCode = string.Empty,
                     VouchID = 0,
                     ExceptionType = string.Empty,
                     ExceptionMessage = String.Empty,
                     cMemo = "保存货位调整单错误",
-                    DeviceMAC = string.IsNullOrEmpty(data.DeviceMAC) ? "" :
+                    DeviceMAC = string.IsNullOrEmpty(data?.DeviceMAC) ? "" :
                         data.DeviceMAC
                 };
                 hp.SaveLogs(conn, logmodel);
@@ -176,7 +178,7 @@ namespace BriroRen.Controllers.ST
             }
             catch (Exception ex)
             {
-                if (conn != null)
+                if (conn != null && conn.State == 1)
                 {
                     conn.RollbackTrans();
                 }
@@ -235,7 +237,7 @@ namespace BriroRen.Controllers.ST
             }
             catch (Exception ex)
             {
-                if (conn != null)
+                if (conn != null && conn.State == 1)
                 {
                     conn.RollbackTrans();
                 }
@@ -295,7 +297,7 @@ namespace BriroRen.Controllers.ST
             }
             catch (Exception ex)
             {
-                if (conn != null)
+                if (conn != null && conn.State == 1)
                 {
                     conn.RollbackTrans();
                 }
@@ -400,10 +402,12 @@ namespace BriroRen.Controllers.ST
             }
             catch (Exception ex)
             {
-                if (conn != null)
+                if (conn != null && conn.State == 1)
                 {
                     conn.RollbackTrans();
                 }
+                apiResult.Flag = failFlag;
+                apiResult.Data = null;
                 apiResult.Msg = "新增货位调整单失败:" + ex.Message;
                 hp.SaveTxtData(completeParm, inum + "-" + failFlag);
                 netEnd = DateTime.Now;
@@ -420,13 +424,13 @@ namespace BriroRen.Controllers.ST
                     ExecEndTime = netEnd,
                     ExecFlag = false,
                     ExecResult = apiResult.Msg,
-                    UserID = data.sUserId,
+                    UserID = data?.sUserId,
                     VouchCode = string.Empty,
                     VouchID = 0,
                     ExceptionType = string.Empty,
                     ExceptionMessage = String.Empty,
                     cMemo = "保存货位调整单错误",
-                    DeviceMAC = string.IsNullOrEmpty(data.DeviceMAC) ? "" :
+                    DeviceMAC = string.IsNullOrEmpty(data?.DeviceMAC) ? "" :
                         data.DeviceMAC
                 };
                 hp.SaveLogs(conn, logmodel);
