@@ -228,6 +228,18 @@ namespace BriroRen.Tests
         }
 
         [Fact]
+        public void SaleOut_AddByPDA_refuses_a_missing_dispatch_note_and_keeps_the_vouchers_saved_before_it()
+        {
+            var account = new Account("001", "demo", "demo");
+            Dispatch(account);
+            JObject answer = Service.Post("api/SaleOut/AddByPDA", new object[] { new { Inum = "SaleOut", Data = SaleOut("PDA-4") },
+                new { Inum = "SaleOut", Data = new { iHead = new { cWhCode = "01", cCode = "PDA-5", cSource = "发货单", cDLCode = 99 }, iBody = TwoLines } } });
+            Assert.Equal("NG|新增销售出库单失败:无法找到该发货单数据!", answer["Flag"] + "|" + answer["Msg"]);
+            Assert.Equal("PDA-4", account.Query("SELECT cdefine3 FROM RdRecord32").Rows[0]["cdefine3"]);
+            Assert.Equal(1L, Count(account, "SELECT COUNT(*) FROM KL_BAR_WebApiLogs WHERE BusCode = 'SaleOut' AND ExecResult = '新增销售出库单失败:无法找到该发货单数据!'"));
+        }
+
+        [Fact]
         public void MaterialOut_Add_fills_the_lines_from_the_production_order()
         {
             var account = new Account();

@@ -98,10 +98,12 @@ namespace BriroRen.Controllers
             }
             catch (Exception ex)
             {
-                // objConnection can be set but not yet open, or opened without BeginTrans. In
-                // either case RollbackTrans raises a further error, and that error replaces the
-                // original one.
-                if (objConnection != null) objConnection.RollbackTrans();//异常时执行回滚
+                // A connection that never opened has no transaction to roll back. The batch is
+                // rolled back, so a failure after the saves (the text log or the commit) answers NG
+                // without their results.
+                if (objConnection != null && objConnection.State == (int)ObjectStateEnum.adStateOpen) objConnection.RollbackTrans();//异常时执行回滚
+                apiResult.Flag = flag_fail;
+                apiResult.Data = null;
                 apiResult.Msg = "新增销售出库单失败:" + ex.Message;
                 conHelper.SaveTxtData(jsonParms, controllerName + "-" + flag_fail);
                 ExecEndTime = DateTime.Now;
@@ -118,13 +120,13 @@ namespace BriroRen.Controllers
                     ExecEndTime = ExecEndTime,
                     ExecFlag = false,
                     ExecResult = apiResult.Msg,
-                    UserID = commonParms.sUserId,
+                    UserID = commonParms?.sUserId,
                     VouchCode = string.Empty,
                     VouchID = 0,
                     ExceptionType = string.Empty,
                     ExceptionMessage = string.Empty,
                     cMemo = "保存销售出库单错误",
-                    DeviceMAC = string.IsNullOrEmpty(commonParms.DeviceMAC) ? "" : commonParms.DeviceMAC
+                    DeviceMAC = string.IsNullOrEmpty(commonParms?.DeviceMAC) ? "" : commonParms.DeviceMAC
                 };
                 // The log is written through the connection just rolled back and still open, and
                 // outside any transaction, so the log entry survives the rollback.
@@ -187,7 +189,7 @@ namespace BriroRen.Controllers
             }
             catch (Exception ex)
             {
-                if (objConnection != null) objConnection.RollbackTrans();//异常时执行回滚
+                if (objConnection != null && objConnection.State == (int)ObjectStateEnum.adStateOpen) objConnection.RollbackTrans();//异常时执行回滚
                 apiResult.Msg = "审核销售出库单失败:" + ex.Message;
             }
             finally
@@ -250,7 +252,7 @@ namespace BriroRen.Controllers
             }
             catch (Exception ex)
             {
-                if (objConnection != null) objConnection.RollbackTrans();//异常时执行回滚
+                if (objConnection != null && objConnection.State == (int)ObjectStateEnum.adStateOpen) objConnection.RollbackTrans();//异常时执行回滚
                 apiResult.Msg = "查找拣货路径失败:" + ex.Message;
             }
             finally
@@ -302,7 +304,7 @@ namespace BriroRen.Controllers
             }
             catch (Exception ex)
             {
-                if (objConnection != null) objConnection.RollbackTrans();//异常时执行回滚
+                if (objConnection != null && objConnection.State == (int)ObjectStateEnum.adStateOpen) objConnection.RollbackTrans();//异常时执行回滚
                 apiResult.Msg = "弃审销售出库单失败:" + ex.Message;
             }
             finally
@@ -354,7 +356,7 @@ namespace BriroRen.Controllers
             }
             catch (Exception ex)
             {
-                if (objConnection != null) objConnection.RollbackTrans();//异常时执行回滚
+                if (objConnection != null && objConnection.State == (int)ObjectStateEnum.adStateOpen) objConnection.RollbackTrans();//异常时执行回滚
                 apiResult.Msg = "删除销售出库单失败:" + ex.Message;
             }
             finally
@@ -453,6 +455,7 @@ namespace BriroRen.Controllers
             MP_U8CommonParms commonParms = null;
             EVVIVO.Api.CO.Bus.NormalDAL normalDAL = new EVVIVO.Api.CO.Bus.NormalDAL();
             string jsonParms = JsonConvert.SerializeObject(listVouchDatas, Newtonsoft.Json.Formatting.Indented, jSetting);
+            bool inTransaction = false;
             try
             {
                 // AddByPDA takes its credentials from SystemController.GetU8CommonParms rather
@@ -535,9 +538,12 @@ namespace BriroRen.Controllers
                                 string strSql2 = "SELECT  ISNULL(cShipAddress,'')cShipAddress,ISNULL(cMemo,'')cMemo,ISNULL(caddcode,'') caddcode  FROM DispatchList with(nolock)  WHERE DLID='" + EscapeSql(SaleOutItem.iHead.cDLCode) + "'";
                                 SaleOutItem.iBody[i].cDefine33 = "";
                                 DataSet ds2 = DBhelper.ExecuteReturnDs(objConnection, strSql2, null);
-                                // Row 0 is read without a count check. If no delivery header
-                                // matches, this throws, and the catch rolls back only the
-                                // transaction currently open.
+                                // A voucher whose dispatch note is missing is refused before its
+                                // transaction begins.
+                                if (ds2.Tables[0].Rows.Count < 1)
+                                {
+                                    throw new Exception("无法找到该发货单数据!");
+                                }
                                 string xiaoshouheTong = ds2.Tables[0].Rows[0][0].ToString();
                                 string kehujiuhuo = ds2.Tables[0].Rows[0][1].ToString();
                                 SaleOutItem.iHead.cShipAddress = xiaoshouheTong;
@@ -550,10 +556,12 @@ namespace BriroRen.Controllers
                             // when a later one fails, unlike Add, where the whole batch shares one
                             // transaction.
                             objConnection.BeginTrans();//开启事务,保证数据一致性 
+                            inTransaction = true;
                             MP_SaveVouchResult result = vouchSaveCore.SaleOutAdd(oUFAppU8Obj, objConnection, SaleOutItem, commonParms,
                                 controllerName, exeActionName, jsonParms);
                             results.Add(result);
                             objConnection.CommitTrans();//提交事务
+                            inTransaction = false;
                         }
                     }
                 }
@@ -564,10 +572,9 @@ namespace BriroRen.Controllers
             }
             catch (Exception ex)
             {
-                // RollbackTrans is called even when no transaction is open, for example after a
-                // failure during the lookups or after the last commit. The ADO connection then
-                // raises an error, and that error escapes the catch.
-                if (objConnection != null) objConnection.RollbackTrans();//异常时执行回滚
+                // Only the voucher whose transaction is open is rolled back. A failure during the
+                // lookups or after the last commit has nothing to roll back.
+                if (objConnection != null && inTransaction) objConnection.RollbackTrans();//异常时执行回滚
                 apiResult.Msg = "新增销售出库单失败:" + ex.Message;
                 conHelper.SaveTxtData(jsonParms, controllerName + "-" + flag_fail);
                 ExecEndTime = DateTime.Now;
@@ -584,13 +591,13 @@ namespace BriroRen.Controllers
                     ExecEndTime = ExecEndTime,
                     ExecFlag = false,
                     ExecResult = apiResult.Msg,
-                    UserID = commonParms.sUserId,
+                    UserID = commonParms?.sUserId,
                     VouchCode = string.Empty,
                     VouchID = 0,
                     ExceptionType = string.Empty,
                     ExceptionMessage = string.Empty,
                     cMemo = "保存销售出库单错误",
-                    DeviceMAC = string.IsNullOrEmpty(commonParms.DeviceMAC) ? "" : commonParms.DeviceMAC
+                    DeviceMAC = string.IsNullOrEmpty(commonParms?.DeviceMAC) ? "" : commonParms.DeviceMAC
                 };
                 conHelper.SaveLogs(objConnection, LogMode);
             }
