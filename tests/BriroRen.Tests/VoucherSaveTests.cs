@@ -353,6 +353,22 @@ namespace BriroRen.Tests
         }
 
         [Fact]
+        public void ShapeChange_AddByPDA_refuses_an_unknown_item_and_keeps_the_slips_saved_before_it()
+        {
+            var account = new Account("001", "demo", "demo");
+            account.Exec("INSERT INTO Inventory(cInvCode,cSTComUnitCode,bInvBatch,bInvQuality,bfree1) VALUES('A1','PCS',0,0,0);");
+            JObject answer = Service.Post("api/ShapeChange/AddByPDA", new[] {
+                new { Inum = "ShapeChange", Data = new { iHead = new { cAVCode = "XT2" }, iBody = new[] { new { cInvCode = "A1", bAVType = "转换前", iAVQuantity = 2m, cWhCode = "01" },
+                    new { cInvCode = "A1", bAVType = "转换后", iAVQuantity = 2m, cWhCode = "02" } } } },
+                new { Inum = "ShapeChange", Data = new { iHead = new { cAVCode = "XT3" }, iBody = new[] { new { cInvCode = "ZZ", bAVType = "转换前", iAVQuantity = 2m, cWhCode = "01" },
+                    new { cInvCode = "A1", bAVType = "转换后", iAVQuantity = 2m, cWhCode = "02" } } } } });
+            Assert.Equal("NG", (string)answer["Flag"]);
+            Assert.StartsWith("新增形态转换单失败:", (string)answer["Msg"]);
+            Assert.Equal("XT2", account.Query("SELECT cAVCode FROM AssemVouch").Rows[0]["cAVCode"]);
+            Assert.Equal(1L, Count(account, "SELECT COUNT(*) FROM KL_BAR_WebApiLogs WHERE cMemo = '保存形态转换单错误'"));
+        }
+
+        [Fact]
         public void Adjust_Add_saves_a_position_adjustment()
         {
             var account = new Account();

@@ -100,15 +100,15 @@ namespace BriroRen.Controllers
             }
             catch (Exception ex)
             {
-                if (conn != null)
+                if (conn != null && conn.State == 1)
                 {
                     conn.RollbackTrans();
                 }
+                result.Flag = ngFlag;
+                result.Data = null;
                 result.Msg = "新增调拨单失败:" + ex.Message;
                 controllerHelpler.SaveTxtData(actionParms, Inum + "-" + ngFlag);
                 execEndTime = DateTime.Now;
-                // commonParms stays null if GetCurrentUserData throws, and building this log then
-                // throws from inside the catch.
                 KL_BAR_WebApiLogs logs = new KL_BAR_WebApiLogs()
                 {
                     Action = Action,
@@ -122,13 +122,13 @@ namespace BriroRen.Controllers
                     ExecEndTime = execEndTime,
                     ExecFlag = false,
                     ExecResult = result.Msg,
-                    UserID = commonParms.sUserId,
+                    UserID = commonParms?.sUserId,
                     VouchCode = string.Empty,
                     VouchID = 0L,
                     ExceptionType = string.Empty,
                     ExceptionMessage = string.Empty,
                     cMemo = "保存调拨单错误",
-                    DeviceMAC = string.IsNullOrEmpty(commonParms.DeviceMAC) ? "" : commonParms.DeviceMAC
+                    DeviceMAC = string.IsNullOrEmpty(commonParms?.DeviceMAC) ? "" : commonParms.DeviceMAC
                 };
                 controllerHelpler.SaveLogs(conn, logs);
             }
@@ -196,7 +196,7 @@ namespace BriroRen.Controllers
             }
             catch (Exception ex)
             {
-                if (conn != null)
+                if (conn != null && conn.State == 1)
                 {
                     conn.RollbackTrans();
                 }
@@ -287,7 +287,7 @@ namespace BriroRen.Controllers
             }
             catch (Exception ex)
             {
-                if (conn != null)
+                if (conn != null && conn.State == 1)
                 {
                     conn.RollbackTrans();
                 }
@@ -346,7 +346,7 @@ namespace BriroRen.Controllers
             }
             catch (Exception ex)
             {
-                if (conn != null)
+                if (conn != null && conn.State == 1)
                 {
                     conn.RollbackTrans();
                 }
@@ -404,7 +404,7 @@ namespace BriroRen.Controllers
             }
             catch (Exception ex)
             {
-                if (conn != null)
+                if (conn != null && conn.State == 1)
                 {
                     conn.RollbackTrans();
                 }
@@ -508,6 +508,7 @@ namespace BriroRen.Controllers
 
             NormalDAL normalDAL = new NormalDAL();
             string actionParms = JsonConvert.SerializeObject(listVouchDatas, jSetting);
+            bool inTransaction = false;
             try
             {
                 //数据库连接提取
@@ -574,6 +575,7 @@ namespace BriroRen.Controllers
                             // lookups. Slips already committed in earlier passes stay committed if
                             // a later slip fails.
                             conn.BeginTrans();
+                            inTransaction = true;
                             MP_SaveVouchResult saveResult = vouchSaveCore.ShapeChangeAdd(u8Obj, conn, vouchVer, commonParms, Inum, Action, actionParms);
                             resultList.Add(saveResult);
                             ShapeChangDAL dal = new ShapeChangDAL();
@@ -616,6 +618,7 @@ namespace BriroRen.Controllers
                             test = JsonConvert.DeserializeObject<List<SourceData>>(ssWs);
 
                             conn.CommitTrans();
+                            inTransaction = false;
                         }
                     }
                 }
@@ -626,9 +629,9 @@ namespace BriroRen.Controllers
             }
             catch (Exception ex)
             {
-                // RollbackTrans runs for any failure once a connection object exists. This
-                // includes failures before BeginTrans, such as the Inventory lookup at line 526.
-                if (conn != null)
+                // Only the slip whose transaction is open is rolled back. A failure before its
+                // BeginTrans, such as the Inventory lookup, has nothing to roll back.
+                if (conn != null && inTransaction)
                 {
                     conn.RollbackTrans();
                 }
@@ -649,13 +652,13 @@ namespace BriroRen.Controllers
                     ExecEndTime = execEndTime,
                     ExecFlag = false,
                     ExecResult = result.Msg,
-                    UserID = commonParms.sUserId,
+                    UserID = commonParms?.sUserId,
                     VouchCode = string.Empty,
                     VouchID = 0L,
                     ExceptionType = string.Empty,
                     ExceptionMessage = string.Empty,
                     cMemo = "保存形态转换单错误",
-                    DeviceMAC = string.IsNullOrEmpty(commonParms.DeviceMAC) ? "" : commonParms.DeviceMAC
+                    DeviceMAC = string.IsNullOrEmpty(commonParms?.DeviceMAC) ? "" : commonParms.DeviceMAC
                 };
                 // The failure log is written through the same connection after the rollback, so it
                 // is not undone with the slip.
