@@ -179,8 +179,10 @@ namespace BriroRen.Tests
             Assert.Equal("审核调拨单失败:调拨单ID不能为空!", (string)Service.Post("api/TransVouch/Verify", new { VouchId = 0 }, token)["Msg"]);
             Assert.Equal("弃审调拨单失败:货位调整单ID不能为空!", (string)Service.Post("api/TransVouch/UnVerify", new { VouchId = 0 }, token)["Msg"]);
             Assert.Equal("审核货位调整单失败:货位调整单ID不能为空!", (string)Service.Post("api/Adjust/Verify", new { VouchId = 0 }, token)["Msg"]);
-            new Account("001", "demo", "demo"); // VerifyOtherIn logs in with DefaultLoginInfo before it checks the code
+            var pda = new Account("001", "demo", "demo"); // VerifyOtherIn logs in with DefaultLoginInfo before it checks the code
             Assert.Equal("单据号不能为空!", (string)Service.Post("api/TransVouch/VerifyOtherIn", new { VouchCode = "" })["Msg"]);
+            // The refusal ends the transaction it opened, so the job's own log row is kept.
+            Assert.Equal(1, pda.Query("SELECT * FROM KL_BAR_WebApiLogs WHERE Controller = 'TransVouch' AND ExecResult = '单据号不能为空!'").Rows.Count);
         }
 
         [Fact]

@@ -250,6 +250,8 @@ namespace BriroRen.Tests
             Assert.Equal("表名不存在,请检查!!", (string)Service.Post("api/TransVouch/CheckDeleteData", new { VouchCode = "PDA-9", TableName = "transvouch" })["Msg"]);
             Assert.Equal("单据号不能为空!", (string)Service.Post("api/TransVouch/CheckDeleteData", new { VouchCode = "", TableName = "TransVouch" })["Msg"]);
             Assert.Equal("表名不能为空!", (string)Service.Post("api/TransVouch/CheckDeleteData", new { VouchCode = "PDA-9" })["Msg"]);
+            // Both refusals end the transaction they opened, so the job's own log rows are kept.
+            Assert.Equal(2, account.Query("SELECT * FROM KL_BAR_WebApiLogs WHERE Controller = 'CheckDeleteData' AND ExecResult IN ('单据号不能为空!', '表名不能为空!')").Rows.Count);
         }
     }
 }

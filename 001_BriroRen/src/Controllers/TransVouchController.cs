@@ -94,10 +94,12 @@ namespace BriroRen.Controllers
             }
             catch (Exception e)
             {
-                if (conn != null)
+                if (conn != null && conn.State == 1)
                 {
                     conn.RollbackTrans();
                 }
+                apiResult.Flag = ngFlag;
+                apiResult.Data = null;
                 apiResult.Msg = "新增调拨单失败:" + e.Message;
                 _controllerHelper.SaveTxtData(data, inum + "-" + ngFlag);
                 log_endtime = DateTime.Now;
@@ -114,13 +116,13 @@ namespace BriroRen.Controllers
                     ExecEndTime = log_endtime,
                     ExecFlag = false,
                     ExecResult = apiResult.Msg,
-                    UserID = parms.sUserId,
+                    UserID = parms?.sUserId,
                     VouchCode = string.Empty,
                     VouchID = 0,
                     ExceptionType = string.Empty,
                     ExceptionMessage = string.Empty,
                     cMemo = "保存调拨单错误",
-                    DeviceMAC = string.IsNullOrEmpty(parms.DeviceMAC) ? "" : parms.DeviceMAC
+                    DeviceMAC = string.IsNullOrEmpty(parms?.DeviceMAC) ? "" : parms.DeviceMAC
                 };
                 _controllerHelper.SaveLogs(conn, log);
             }
@@ -182,7 +184,7 @@ namespace BriroRen.Controllers
             }
             catch (Exception e)
             {
-                if (conn != null)
+                if (conn != null && conn.State == 1)
                 {
                     conn.RollbackTrans();
                 }
@@ -261,7 +263,7 @@ namespace BriroRen.Controllers
             }
             catch (Exception e)
             {
-                if (conn != null)
+                if (conn != null && conn.State == 1)
                 {
                     conn.RollbackTrans();
                 }
@@ -318,7 +320,7 @@ namespace BriroRen.Controllers
             }
             catch (Exception e)
             {
-                if (conn != null)
+                if (conn != null && conn.State == 1)
                 {
                     conn.RollbackTrans();
                 }
@@ -376,7 +378,7 @@ namespace BriroRen.Controllers
             }
             catch (Exception e)
             {
-                if (conn != null)
+                if (conn != null && conn.State == 1)
                 {
                     conn.RollbackTrans();
                 }
@@ -487,6 +489,7 @@ namespace BriroRen.Controllers
 
                 if (string.IsNullOrEmpty(commonParms.VouchCode))
                 {
+                    conn.RollbackTrans();
                     apiResult.Msg = "单据号不能为空!";
                     return apiResult;
                 }
@@ -520,7 +523,7 @@ namespace BriroRen.Controllers
             }
             catch (Exception e)
             {
-                if (conn != null)
+                if (conn != null && conn.State == 1)
                 {
                     conn.RollbackTrans();
                 }
@@ -625,12 +628,14 @@ namespace BriroRen.Controllers
 
                 if (string.IsNullOrEmpty(commonParms.VouchCode))
                 {
+                    conn.RollbackTrans();
                     apiResult.Msg = "单据号不能为空!";
                     return apiResult;
                 }
 
                 if (string.IsNullOrEmpty(commonParms.TableName))
                 {
+                    conn.RollbackTrans();
                     apiResult.Msg = "表名不能为空!";
                     return apiResult;
                 }
@@ -813,7 +818,7 @@ namespace BriroRen.Controllers
             }
             catch (Exception e)
             {
-                if (conn != null)
+                if (conn != null && conn.State == 1)
                 {
                     conn.RollbackTrans();
                 }
@@ -946,7 +951,7 @@ namespace BriroRen.Controllers
             }
             catch (Exception e)
             {
-                if (conn != null)
+                if (conn != null && conn.State == 1)
                 {
                     conn.RollbackTrans();
                 }
@@ -1297,13 +1302,13 @@ namespace BriroRen.Controllers
                     ExecEndTime = log_endtime,
                     ExecFlag = false,
                     ExecResult = apiResult.Msg,
-                    UserID = parms.sUserId,
+                    UserID = parms?.sUserId,
                     VouchCode = string.Empty,
                     VouchID = 0,
                     ExceptionType = string.Empty,
                     ExceptionMessage = string.Empty,
                     cMemo = "保存调拨单错误",
-                    DeviceMAC = string.IsNullOrEmpty(parms.DeviceMAC) ? "" : parms.DeviceMAC
+                    DeviceMAC = string.IsNullOrEmpty(parms?.DeviceMAC) ? "" : parms.DeviceMAC
                 };
                 _controllerHelper.SaveLogs(conn, log);
             }
