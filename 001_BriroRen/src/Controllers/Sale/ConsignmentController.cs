@@ -70,7 +70,7 @@ namespace BriroRen.Controllers.Sale
             }
             catch (Exception ex)
             {
-                apiResult.Msg = "审核发货单失败:" + ex.Message + commonParms.VouchId;
+                apiResult.Msg = "审核发货单失败:" + ex.Message + commonParms?.VouchId;
             }
             finally
             {
@@ -134,7 +134,7 @@ namespace BriroRen.Controllers.Sale
             }
             catch (Exception ex)
             {
-                apiResult.Msg = "弃审销发货单失败:" + ex.Message + commonParms.VouchId;
+                apiResult.Msg = "弃审销发货单失败:" + ex.Message + commonParms?.VouchId;
             }
             finally
             {
@@ -188,7 +188,7 @@ namespace BriroRen.Controllers.Sale
             }
             catch (Exception ex)
             {
-                if (conn != null)
+                if (conn != null && conn.State == 1)
                 {
                     conn.RollbackTrans();
                 }

@@ -92,7 +92,7 @@ namespace BriroRen.Controllers.Sale
             catch (System.Exception ex)
             {
                 // Appends the voucher id so the client can tell which order failed.
-                apiResult.Msg = "审核销售订单失败:" + ex.Message + commonParms.VouchId;
+                apiResult.Msg = "审核销售订单失败:" + ex.Message + commonParms?.VouchId;
             }
             finally
             {
@@ -155,7 +155,7 @@ namespace BriroRen.Controllers.Sale
             }
             catch (System.Exception ex)
             {
-                apiResult.Msg = "弃审销销售订单失败:" + ex.Message + commonParms.VouchId;
+                apiResult.Msg = "弃审销销售订单失败:" + ex.Message + commonParms?.VouchId;
             }
             finally
             {
