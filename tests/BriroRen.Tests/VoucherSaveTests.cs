@@ -240,6 +240,18 @@ namespace BriroRen.Tests
         }
 
         [Fact]
+        public void SaleOut_AddByPDA_refuses_a_missing_dispatch_note_and_keeps_the_vouchers_saved_before_it()
+        {
+            var account = new Account("001", "demo", "demo");
+            Dispatch(account);
+            JObject answer = Service.Post("api/SaleOut/AddByPDA", new object[] { new { Inum = "SaleOut", Data = SaleOut("PDA-4") },
+                new { Inum = "SaleOut", Data = new { iHead = new { cWhCode = "01", cCode = "PDA-5", cSource = "发货单", cDLCode = 99 }, iBody = TwoLines } } });
+            Assert.Equal("NG|新增销售出库单失败:无法找到该发货单数据!", answer["Flag"] + "|" + answer["Msg"]);
+            Assert.Equal("PDA-4", account.Query("SELECT cdefine3 FROM RdRecord32").Rows[0]["cdefine3"]);
+            Assert.Equal(1L, Count(account, "SELECT COUNT(*) FROM KL_BAR_WebApiLogs WHERE BusCode = 'SaleOut' AND ExecResult = '新增销售出库单失败:无法找到该发货单数据!'"));
+        }
+
+        [Fact]
         public void MaterialOut_Add_fills_the_lines_from_the_production_order()
         {
             var account = new Account();
@@ -351,6 +363,22 @@ namespace BriroRen.Tests
             Assert.Equal(new[] { "BOX", "B2", "F2" }, lines.Rows[1].ItemArray.Select(Convert.ToString));
             Assert.Equal("A1", account.Query("SELECT b.cinvcode FROM RdRecord09 h JOIN rdrecords09 b ON b.id = h.id WHERE h.cbuscode = 'XT1' AND h.chandler = 'User 001'").Rows[0]["cinvcode"]);
             Assert.Equal("A2", account.Query("SELECT b.cinvcode FROM RdRecord08 h JOIN rdrecords08 b ON b.id = h.id WHERE h.cbuscode = 'XT1' AND h.chandler = 'User 001'").Rows[0]["cinvcode"]);
+        }
+
+        [Fact]
+        public void ShapeChange_AddByPDA_refuses_an_unknown_item_and_keeps_the_slips_saved_before_it()
+        {
+            var account = new Account("001", "demo", "demo");
+            account.Exec("INSERT INTO Inventory(cInvCode,cSTComUnitCode,bInvBatch,bInvQuality,bfree1) VALUES('A1','PCS',0,0,0);");
+            JObject answer = Service.Post("api/ShapeChange/AddByPDA", new[] {
+                new { Inum = "ShapeChange", Data = new { iHead = new { cAVCode = "XT2" }, iBody = new[] { new { cInvCode = "A1", bAVType = "转换前", iAVQuantity = 2m, cWhCode = "01" },
+                    new { cInvCode = "A1", bAVType = "转换后", iAVQuantity = 2m, cWhCode = "02" } } } },
+                new { Inum = "ShapeChange", Data = new { iHead = new { cAVCode = "XT3" }, iBody = new[] { new { cInvCode = "ZZ", bAVType = "转换前", iAVQuantity = 2m, cWhCode = "01" },
+                    new { cInvCode = "A1", bAVType = "转换后", iAVQuantity = 2m, cWhCode = "02" } } } } });
+            Assert.Equal("NG", (string)answer["Flag"]);
+            Assert.StartsWith("新增形态转换单失败:", (string)answer["Msg"]);
+            Assert.Equal("XT2", account.Query("SELECT cAVCode FROM AssemVouch").Rows[0]["cAVCode"]);
+            Assert.Equal(1L, Count(account, "SELECT COUNT(*) FROM KL_BAR_WebApiLogs WHERE cMemo = '保存形态转换单错误'"));
         }
 
         [Fact]
