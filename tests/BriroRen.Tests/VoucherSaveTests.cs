@@ -264,7 +264,7 @@ namespace BriroRen.Tests
             Assert.Equal("材料出库单", (string)saved["VouchType"]);
             DataRow head = account.Query("SELECT * FROM RecordOutQ WHERE id = " + (long)saved["VouchId"]).Rows[0];
             Assert.Equal("P1", head["cPsPcode"]);
-            Assert.Equal(3, head["iproorderid"]);
+            Assert.Equal(31, head["iproorderid"]);
             DataTable lines = account.Query("SELECT * FROM RecordOutSQ WHERE id = " + (long)saved["VouchId"] + " ORDER BY irowno");
             Assert.Equal(new[] { "MO3", "MO3" }, Column(lines, "cmocode"));
             Assert.Equal(new[] { "0010", "0020" }, Column(lines, "iopseq"));

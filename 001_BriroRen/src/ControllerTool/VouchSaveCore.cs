@@ -164,9 +164,6 @@ namespace BriroRen.ControllerTool
             {
                 throw new Exception("保存其他入库单失败:请输入正确的其他入库单数据!");
             }
-            // The flag is reset to 0 before the workflow check, so in this method the check below
-            // cannot reject the call.
-            OtherInData.iHead.iswfcontrolled = 0;
             MP_SaveVouchResult result;//返回结果
             //审批流过滤
             WorkFlowDAL WF = new WorkFlowDAL();
@@ -179,6 +176,7 @@ namespace BriroRen.ControllerTool
                     throw new Exception("单据已启用审批流,当前接口不支持审批流保存单据!");
                 }
             }
+            OtherInData.iHead.iswfcontrolled = 0;
 
             execStartTime = System.DateTime.Now;
 
@@ -527,7 +525,7 @@ namespace BriroRen.ControllerTool
                     throw new Exception("无法找到该生产订单数据!");
                 }
                 // Header fields the caller left empty are filled from the first allocation row
-                // only. In this branch iproorderid takes the order's MOID.
+                // only; iproorderid takes its order detail id (MoDId).
                 DataRow dr = dt.Rows[0];
                 if (!MaterialOutData.iHead.iMQuantity.HasValue)
                 {
@@ -539,7 +537,7 @@ namespace BriroRen.ControllerTool
                 }
                 if (!MaterialOutData.iHead.iproorderid.HasValue)
                 {
-                    MaterialOutData.iHead.iproorderid = Convert.ToInt32(dr["MOID"]);
+                    MaterialOutData.iHead.iproorderid = Convert.ToInt32(dr["MoDId"]);
                 }
                 foreach (DataRow dr2 in dt.Rows)
                 {
@@ -615,8 +613,8 @@ namespace BriroRen.ControllerTool
                         }
                         if (!MaterialOutData.iHead.iproorderid.HasValue)
                         {
-                            // In this branch the header's iproorderid takes the order detail id
-                            // (MoDId), not the order id used in the production-order branch.
+                            // The header's iproorderid takes the order detail id (MoDId), as in the
+                            // production-order branch.
                             MaterialOutData.iHead.iproorderid = Convert.ToInt32(dr["MoDId"]);
                         }
                         if (string.IsNullOrEmpty(MaterialOutData.iHead.cMPoCode))
@@ -852,7 +850,8 @@ namespace BriroRen.ControllerTool
                 for (int i = 0; i < ProductInData.iBody.Count; i++)
                 {
                     ProductInData.iBody[i].iordercode = Convert.ToString(dr["OrderCode"]);
-                    ProductInData.iBody[i].iorderdid = Convert.ToInt32(dr["OrderDId"]);
+                    // An order made without a sales order has no order line id.
+                    ProductInData.iBody[i].iorderdid = dr["OrderDId"] == DBNull.Value ? (int?)null : Convert.ToInt32(dr["OrderDId"]);
                     ProductInData.iBody[i].iorderseq = Convert.ToInt32(dr["OrderSeq"]);
                     // OrderType and SourceQCVouchType must not be null for these byte conversions.
                     ProductInData.iBody[i].iordertype = Convert.ToByte(dr["OrderType"]);
