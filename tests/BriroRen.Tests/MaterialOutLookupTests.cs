@@ -138,6 +138,9 @@ namespace BriroRen.Tests
 
             account.Exec($"UPDATE EquipArchive SET cAuditor='a' WHERE EquipcCode='E3';");
             Assert.Equal(2, Service.Post("api/MaterialOut/GetEquipByDepCode", new { cDepCode = dep }, token)["Data"].Count());
+            var other = new Account();
+            other.Exec($"INSERT INTO EquipArchive(EquipcCode,EquipName,cDepCode,cAuditor) VALUES('E9','Eq 9','{dep}','a');");
+            Assert.Equal(new[] { "E9" }, Service.Post("api/MaterialOut/GetEquipByDepCode", new { cDepCode = dep }, other.Login())["Data"].Select(e => (string)e["EquipcCode"]));
             Assert.Equal("部门不能为空!", (string)Service.Post("api/MaterialOut/GetEquipByDepCode", new { cDepCode = "" }, token)["Msg"]);
         }
 

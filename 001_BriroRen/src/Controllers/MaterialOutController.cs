@@ -315,7 +315,7 @@ namespace BriroRen.Controllers
 
                 //先获取Redis数据
                 RedisHelper rds = new RedisHelper(0);
-                string keyAssemblyAmartialInvData = "MaterialOut-GetMaterialOutInvData-" + commonParms.cBarCode + "-";
+                string keyAssemblyAmartialInvData = "MaterialOut-GetMaterialOutInvData-" + parms.U8DbName + "-" + commonParms.cBarCode + "-";
                 string redisMaterialOutInvDataKey = keyAssemblyAmartialInvData + "MaterialOutInvData";
                 string redisProcedure_MatKey = keyAssemblyAmartialInvData + "Procedure_Mat";
                 //Redis中没有数据则从数据库查询
@@ -934,7 +934,7 @@ namespace BriroRen.Controllers
 
                 //先获取Redis数据
                 RedisHelper rds = new RedisHelper(0);
-                string keyEquipByDepCode = "MaterialOut-GetEquipByDepCode-"+ commonParms.cDepCode;
+                string keyEquipByDepCode = "MaterialOut-GetEquipByDepCode-" + parms.U8DbName + "-" + commonParms.cDepCode;
                 //Redis中没有数据则从数据库查询
                 if (rds.KeyExists(keyEquipByDepCode))
                 {
