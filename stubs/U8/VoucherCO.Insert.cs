@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.Text.RegularExpressions;
 using System.Xml;
 using ADODB;
 using MSXML2;
@@ -28,7 +27,7 @@ namespace USERPCO
         /// <summary>
         /// Saves a voucher: the head z:row of DomHead into the type's head table and each z:row of domBody into its body table,
         /// in cnnFrom (inside its transaction) or, when that is not open, in the login's account catalog. Attributes that are no
-        /// column of the table are left out. The ids are the highest + 1; a code already used gets the next free number.
+        /// column of the table are left out. The ids are the highest + 1; a code that the head table holds already is refused.
         /// Returns the head id through VouchId; false with errMsg when a row can't be written.
         /// </summary>
         public bool Insert(string sVouchType, object DomHead, object domBody, object domPosition, ref string errMsg, ref object cnnFrom,
@@ -88,7 +87,7 @@ namespace USERPCO
                         head["cMaker"] = user.cUserName;
                     string code;
                     if (head.TryGetValue(tables[2], out code))
-                        head[tables[2]] = code = SaveFreeCode(conn, tables[0], tables[2], code);
+                        SaveCodeFree(conn, tables[0], tables[2], code);
                     SaveInsert(conn, tables[0], headColumns, head);
 
                     foreach (XmlElement row in bodies)
@@ -216,18 +215,12 @@ namespace USERPCO
             return Convert.ToInt64(rs.Fields["id"].Value, CultureInfo.InvariantCulture);
         }
 
-        /// <summary>The code itself when the head table does not hold it yet, else the next number (trailing digits + 1) that is free.</summary>
-        static string SaveFreeCode(Connection conn, string table, string column, string code)
+        /// <summary>Throws when the head table holds the code already: the component refuses a code that is taken.</summary>
+        static void SaveCodeFree(Connection conn, string table, string column, string code)
         {
             string sql = "SELECT COUNT(*) AS n FROM " + table + " WHERE " + column + " = ?";
-            while (Convert.ToInt64(SaveExecute(conn, sql, code).Fields["n"].Value) > 0)
-            {
-                Match m = Regex.Match(code, @"^(.*?)(\d*)$");
-                string digits = m.Groups[2].Value;
-                decimal next = digits.Length == 0 ? 1 : decimal.Parse(digits, CultureInfo.InvariantCulture) + 1;
-                code = m.Groups[1].Value + next.ToString(CultureInfo.InvariantCulture).PadLeft(Math.Max(digits.Length, 1), '0');
-            }
-            return code;
+            if (Convert.ToInt64(SaveExecute(conn, sql, code).Fields["n"].Value) > 0)
+                throw new Exception("单据号重复(code already used): " + code);
         }
 
         /// <summary>Inserts one row; each text is converted to its column's type first (a text that does not convert fails the row).</summary>

@@ -41,8 +41,9 @@ namespace BriroRen.Tests
             var account = new Account();
             string folder = Path.Combine(Service.Root, "001_BriroRen", "UpLoad", "VoucherDatas");
             int files = Directory.Exists(folder) ? Directory.GetFiles(folder, "OtherOut-OK-*").Length : 0;
+            string token = account.Login();
             JToken saved = Saved(Save("api/OtherOut/Add", "OtherOut", new {
-                iHead = new { cWhCode = "01", cRdCode = "201", cCode = "OO0001", dDate = "2020-06-02 00:00:00" }, iBody = TwoLines }, account.Login()));
+                iHead = new { cWhCode = "01", cRdCode = "201", cCode = "OO0001", dDate = "2020-06-02 00:00:00" }, iBody = TwoLines }, token));
             Assert.Equal("其他出库单", (string)saved["VouchType"]);
             Assert.Equal("OO0001", (string)saved["VouchCode"]);
 
@@ -58,6 +59,10 @@ namespace BriroRen.Tests
             Assert.Equal("OO0001", log["VouchCode"]);
             Assert.Equal("OtherOut", log["BusCode"]);
             Assert.Equal(files + 1, Directory.GetFiles(folder, "OtherOut-OK-*").Length);
+
+            // Saved without a code, each voucher takes the number after the latest one.
+            Assert.Equal(new[] { "OO0002", "OO0003" }, new[] { 1, 2 }.Select(i => (string)Saved(Save("api/OtherOut/Add", "OtherOut",
+                new { iHead = new { cWhCode = "01" }, iBody = TwoLines }, token))["VouchCode"]).ToArray());
         }
 
         [Fact]
@@ -286,12 +291,17 @@ namespace BriroRen.Tests
         public void TransVouch_Add_saves_a_transfer()
         {
             var account = new Account();
-            JToken saved = Saved(Save("api/TransVouch/Add", "TransVouch", Transfer("TR1"), account.Login()));
+            string token = account.Login();
+            JToken saved = Saved(Save("api/TransVouch/Add", "TransVouch", Transfer("TR1"), token));
             Assert.Equal("调拨单", (string)saved["VouchType"]);
             DataRow head = account.Query("SELECT * FROM TransM WHERE id = " + (long)saved["VouchId"]).Rows[0];
             Assert.Equal("TR1", head["ctvcode"]);
             Assert.Equal("02", head["ciwhcode"]);
             Assert.Equal(new[] { "2.000000", "3.000000" }, Column(account.Query("SELECT itvquantity FROM TransD WHERE id = " + (long)saved["VouchId"] + " ORDER BY irowno"), "itvquantity").Select(q => decimal.Parse(q).ToString("0.000000")).ToArray());
+
+            // Two earlier-dated transfers without a code: the latest by date stays TR1, so the second skips the TR2 that the first took.
+            Assert.Equal(new[] { "TR2", "TR3" }, new[] { 1, 2 }.Select(i => (string)Saved(Save("api/TransVouch/Add", "TransVouch", new {
+                iHead = new { cOWhCode = "01", cIWhCode = "02", dTVDate = "2020-06-02 00:00:00", cFunctionType = "调拨" }, iBody = new[] { new { cInvCode = "A1", iTVQuantity = 1m } } }, token))["VouchCode"]).ToArray());
         }
 
         [Fact]

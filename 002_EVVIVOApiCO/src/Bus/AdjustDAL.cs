@@ -102,7 +102,7 @@ namespace EVVIVO.Api.CO.Bus
                     DataTable dtt = DBhelper.ExecuteReturnDt(cnnFrom, sql, null);
                     if (dtt != null && dtt.Rows.Count > 0)
                     {
-                        cVouchCode = Convert.ToString(dtt.Rows[0]["cVouchCode"]);
+                        cVouchCode = NormalDAL.NextVouchCode(cnnFrom, "AdjustPVouch", "cVouchCode", Convert.ToString(dtt.Rows[0]["cVouchCode"]));
                     }
                     else
                     {

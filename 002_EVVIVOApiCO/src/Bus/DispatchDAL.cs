@@ -118,14 +118,14 @@ namespace EVVIVO.Api.CO.Bus
                 }
                 else//让系统自动生成
                 {
-                    // When no code is passed in, the code of the most recently made RdRecord32
-                    // document is reused as is. The date-based pattern is used only when that
+                    // When no code is passed in, the next free number after the code of the most recently made
+                    // RdRecord32 document is taken. The date-based pattern is used only when that
                     // table has no rows.
                     strSql = "SELECT TOP 1 cCode FROM dbo.RdRecord32 WITH(NOLOCK) ORDER BY dnmaketime  DESC";
                     DataTable dt = DBhelper.ExecuteReturnDt(cnnFrom, strSql);
                     if (dt != null && dt.Rows.Count > 0)
                     {
-                        strCode = (Convert.ToString(dt.Rows[0]["cCode"]));
+                        strCode = NormalDAL.NextVouchCode(cnnFrom, "RdRecord32", "cCode", Convert.ToString(dt.Rows[0]["cCode"]));
                     }
                     else
                     {

@@ -130,7 +130,7 @@ namespace EVVIVO.Api.CO.Bus
                 //给单据Xml里的属性赋值
                 U8APIHelper.ConvertU8HeadXML<EVVIVO.Api.Model.ST.MaterialOut.Head>(domHead, Head);
 
-                // When the caller gives no code, the latest code by make time is reused. If the
+                // When the caller gives no code, the next free number after the latest code by make time is taken. If the
                 // table is empty, a code is built from the date, e.g. 2024-03-05 gives
                 // "CLCK202403050001".
                 if (!string.IsNullOrEmpty(Head.cCode))
@@ -143,7 +143,7 @@ namespace EVVIVO.Api.CO.Bus
                     var dataRes = EVVIVO.Api.CO.Tool.DBhelper.ExecuteReturnDt(cnnFrom, strSql);
                     if (dataRes != null && dataRes.Rows.Count > 0)
                     {
-                        vouchID = Convert.ToString(dataRes.Rows[0]["cCode"]);
+                        vouchID = NormalDAL.NextVouchCode(cnnFrom, "RdRecord11", "cCode", Convert.ToString(dataRes.Rows[0]["cCode"]));
                     }
                     else
                     {

@@ -2,6 +2,7 @@ using System;
 using System.Reflection;
 using System.Data;
 using System.Data.SqlClient;
+using System.Text.RegularExpressions;
 using EVVIVO.Api.CO.Tool;
 using ADODB;
 using MSXML2;
@@ -56,6 +57,30 @@ namespace EVVIVO.Api.CO.Bus
             }
 
             return bilCode;
+        }
+
+        /// <summary>
+        /// 下一个单据号:单据号末尾的数字加一(位数不变),直到单据表中没有这个单据号
+        /// </summary>
+        /// <param name="cnnFrom">数据库链接对象</param>
+        /// <param name="tableName">单据表</param>
+        /// <param name="codeField">单据号字段</param>
+        /// <param name="lastCode">最新的单据号</param>
+        /// <returns></returns>
+        public static string NextVouchCode(ADODB.Connection cnnFrom, string tableName, string codeField, string lastCode)
+        {
+            string code = lastCode ?? "";
+            DataTable dt;
+            do
+            {
+                Match m = Regex.Match(code, @"^(.*?)(\d*)$");
+                string digits = m.Groups[2].Value;
+                decimal next = digits.Length == 0 ? 1 : decimal.Parse(digits) + 1;
+                code = m.Groups[1].Value + next.ToString().PadLeft(digits.Length, '0');
+                dt = DBhelper.ExecuteReturnDt(cnnFrom, "SELECT COUNT(*) AS n FROM dbo." + tableName + " WITH(NOLOCK) WHERE " + codeField + "=@code",
+                    new SqlParameter[] { new SqlParameter("@code", code) });
+            } while (Convert.ToInt32(dt.Rows[0]["n"]) > 0);
+            return code;
         }
 
         /// <summary>

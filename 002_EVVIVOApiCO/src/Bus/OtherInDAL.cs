@@ -157,7 +157,7 @@ namespace EVVIVO.Api.CO.Bus
 
                     if (dt != null && dt.Rows.Count > 0)
                     {
-                        vouchcode = Convert.ToString(dt.Rows[0]["cCode"]);
+                        vouchcode = NormalDAL.NextVouchCode(cnnFrom, "RdRecord08", "cCode", Convert.ToString(dt.Rows[0]["cCode"]));
                     }
                     else
                     {
@@ -390,7 +390,7 @@ namespace EVVIVO.Api.CO.Bus
 
                     if (dt != null && dt.Rows.Count > 0)
                     {
-                        vouchcode = Convert.ToString(dt.Rows[0]["cCode"]);
+                        vouchcode = NormalDAL.NextVouchCode(cnnFrom, "RdRecord08", "cCode", Convert.ToString(dt.Rows[0]["cCode"]));
                     }
                     else
                     {

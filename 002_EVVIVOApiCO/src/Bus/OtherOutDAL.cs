@@ -128,8 +128,8 @@ namespace EVVIVO.Api.CO.Bus
                 domHead = DBhelper.ExecuteAdodbXML(cnnFrom, strSql);
                 U8APIHelper.ConvertU8HeadXML<Head>(domHead, r09Head);
 
-                // When the caller supplies a code, it is used as given. Otherwise the code comes
-                // from the most recently made record, or from a date-based default when the table
+                // When the caller supplies a code, it is used as given. Otherwise the code is the
+                // next free number after the most recently made record's, or a date-based default when the table
                 // is empty.
                 if (!String.IsNullOrEmpty(r09Head.cCode))  //单号存在则用传入的
                 {
@@ -142,7 +142,7 @@ namespace EVVIVO.Api.CO.Bus
 
                     if (temp != null && temp.Rows.Count > 0)
                     {
-                        cCode = Convert.ToString(temp.Rows[0]["cCode"]);
+                        cCode = NormalDAL.NextVouchCode(cnnFrom, "RdRecord09", "cCode", Convert.ToString(temp.Rows[0]["cCode"]));
                     }
                     else
                     {

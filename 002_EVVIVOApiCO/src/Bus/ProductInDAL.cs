@@ -140,14 +140,14 @@ namespace EVVIVO.Api.CO.Bus
                 }
                 else
                 {
-                    // With no code given, the most recently made voucher's code is taken; if the
+                    // With no code given, the next free number after the most recently made voucher's code is taken; if the
                     // table is empty, the code is "CPRK" + date + "0001", e.g. "CPRK202401050001"
                     // for 5 Jan 2024.
                     sql = "SELECT TOP 1 cCode FROM dbo.RdRecord10 WITH(NOLOCK) ORDER BY dnmaketime  DESC";
                     var CodeDt = DBhelper.ExecuteReturnDt(cnnFrom, sql, null);
                     if (CodeDt != null && CodeDt.Rows.Count > 0)
                     {
-                        cCode = Convert.ToString(CodeDt.Rows[0]["cCode"]);
+                        cCode = NormalDAL.NextVouchCode(cnnFrom, "RdRecord10", "cCode", Convert.ToString(CodeDt.Rows[0]["cCode"]));
                     }
                     else
                     {

@@ -280,7 +280,7 @@ namespace EVVIVO.Api.CO.Bus
 
                     if (dtCode != null && dtCode.Rows.Count > 0)
                     {
-                        strCode = Convert.ToString(dtCode.Rows[0]["cCode"]);
+                        strCode = NormalDAL.NextVouchCode(cnnFrom, "RdRecord01", "cCode", Convert.ToString(dtCode.Rows[0]["cCode"]));
                     }
                     else
                     {

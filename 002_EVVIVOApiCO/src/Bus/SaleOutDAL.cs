@@ -100,14 +100,14 @@ namespace EVVIVO.Api.CO.Bus
                 }
                 else
                 {
-                    // Takes the code of the most recently made document as a starting value when
+                    // Takes the next free number after the code of the most recently made document when
                     // the caller gave none; the insert call below may assign the final code, which
                     // is why it is read back afterwards.
                     query = "SELECT TOP 1 cCode FROM dbo.RdRecord32 WITH(NOLOCK) ORDER BY dnmaketime  DESC";
                     DataTable dtId = DBhelper.ExecuteReturnDt(cnnFrom, query);
                     if (dtId != null && dtId.Rows.Count > 0)
                     {
-                        voucherCode = Convert.ToString(dtId.Rows[0]["cCode"]);
+                        voucherCode = NormalDAL.NextVouchCode(cnnFrom, "RdRecord32", "cCode", Convert.ToString(dtId.Rows[0]["cCode"]));
                     }
                     else
                     {

@@ -117,8 +117,8 @@ namespace EVVIVO.Api.CO.Bus
                 sql = "select 'A' as editprop,m.* from dbo.AssemM  m with(nolock) where 1=2";
                 DomHead = DBhelper.ExecuteAdodbXML(cnnFrom, sql);
                 U8APIHelper.ConvertU8HeadXML<Head>(DomHead, head);
-                // The header code is chosen in this order: the caller's cAVCode, then the code of
-                // the most recent AssemVouch by dAVDate, then "XTZH" + dAVDate as yyyyMMdd +
+                // The header code is chosen in this order: the caller's cAVCode, then the next free number after
+                // the code of the most recent AssemVouch by dAVDate, then "XTZH" + dAVDate as yyyyMMdd +
                 // "000001", an 18-character code.
                 if (!string.IsNullOrEmpty(head.cAVCode))
                 {
@@ -130,7 +130,7 @@ namespace EVVIVO.Api.CO.Bus
                     DataTable dtcode = DBhelper.ExecuteReturnDt(cnnFrom, sql);
                     if (dtcode != null && dtcode.Rows.Count > 0)
                     {
-                        resultsile = Convert.ToString(dtcode.Rows[0]["cAVCode"]);
+                        resultsile = NormalDAL.NextVouchCode(cnnFrom, "AssemVouch", "cAVCode", Convert.ToString(dtcode.Rows[0]["cAVCode"]));
                     }
                     else
                     {

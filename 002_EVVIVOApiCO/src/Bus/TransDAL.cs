@@ -107,14 +107,14 @@ namespace EVVIVO.Api.CO.Bus
                 }
                 else
                 {
-                    // When no code is given, the newest existing code by date is reused as is; the
-                    // component's save with this value decides the final number, which is read
-                    // back after Insert.
+                    // When no code is given, the next free number after the newest existing code by date is
+                    // taken; the component's save with this value decides the final number, which is
+                    // read back after Insert.
                     string sql = "SELECT TOP 1 cTVCode FROM dbo.TransVouch WITH(NOLOCK) ORDER BY  dTVDate DESC ";
                     var dt = DBhelper.ExecuteReturnDt(cnnFrom, sql, null);
                     if (dt != null && dt.Rows.Count > 0)
                     {
-                        cTVCode = Convert.ToString(dt.Rows[0]["cTVCode"]);
+                        cTVCode = NormalDAL.NextVouchCode(cnnFrom, "TransVouch", "cTVCode", Convert.ToString(dt.Rows[0]["cTVCode"]));
                     }
                     else
                     {
