@@ -363,6 +363,18 @@ namespace BriroRen.Tests
         }
 
         [Fact]
+        public void MuiltVouchAdd_saves_a_red_product_receipt_marked_red()
+        {
+            var account = new Account();
+            account.Exec("INSERT INTO mom_order(MoId,MoCode) VALUES(3,'MO3'); INSERT INTO mom_orderdetail(MoDId,MoId,SortSeq,InvCode,Qty) VALUES(31,3,1,'P1',10);");
+            JToken saved = Saved(Service.Post("api/System/MuiltVouchAdd", new object[] { new { Inum = "ProductIn", Data = new {
+                iHead = new { cWhCode = "01", cSource = "生产订单", cMPoCode = "MO3", iproorderid = 31, bIsRedVouch = true },
+                iBody = new[] { new { cInvCode = "P1", iQuantity = -2m } } } } }, account.Login()));
+            Assert.Equal("产成品入库单", (string)saved["VouchType"]);
+            Assert.Equal(1, account.Query("SELECT bredvouch FROM RdRecord10 WHERE id = " + (long)saved["VouchId"]).Rows[0]["bredvouch"]);
+        }
+
+        [Fact]
         public void MuiltVouchAdd_saves_other_in_other_out_and_adjust_vouchers_in_one_call()
         {
             var account = new Account();

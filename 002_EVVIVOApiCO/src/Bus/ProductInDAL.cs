@@ -80,10 +80,10 @@ namespace EVVIVO.Api.CO.Bus
                 }
                 #endregion
 
-                // Voucher type, red flag, receipt direction and business type are forced here, so
-                // callers cannot save another kind of voucher through this method.
+                // Voucher type, receipt direction and business type are forced here, so callers
+                // cannot save another kind of voucher through this method; the red flag follows bIsRedVouch.
                 Head.VT_ID = VouchVTID.ProductIn;
-                Head.bredvouch = 0;
+                Head.bredvouch = Head.bIsRedVouch ? 1 : 0;
                 Head.bRdFlag = 1;
                 Head.cBusType = "成品入库";
 

@@ -121,7 +121,8 @@ GO
 CREATE TABLE dbo.mom_order
 (
     MoId INT NOT NULL PRIMARY KEY,
-    MoCode NVARCHAR(30) NULL
+    MoCode NVARCHAR(30) NULL,
+    ufts TIMESTAMP NULL
 )
 GO
 
@@ -143,7 +144,14 @@ CREATE TABLE dbo.mom_orderdetail
     Free7 NVARCHAR(120) NULL,
     Free8 NVARCHAR(120) NULL,
     Free9 NVARCHAR(120) NULL,
-    Free10 NVARCHAR(120) NULL
+    Free10 NVARCHAR(120) NULL,
+    OrderCode NVARCHAR(30) NULL,
+    OrderDId INT NULL,
+    OrderSeq INT NULL,
+    OrderType TINYINT NULL,
+    SourceQCVouchType TINYINT NULL,
+    PlanCode NVARCHAR(60) NULL,
+    LPlanCode NVARCHAR(60) NULL
 )
 GO
 
