@@ -178,9 +178,10 @@ namespace EVVIVO.Api.CO.Tool
 
              foreach (int k in Enumerable.Range(0, bound.Count).OrderBy(i => positions[i]))
              {
-                 string value = bound[k].Value.ToString().Trim();
+                 // null and DBNull are bound as SQL NULL; a text keeps its spaces.
+                 object value = bound[k].Value == null || bound[k].Value is DBNull ? (object)DBNull.Value : bound[k].Value.ToString();
                  cmd.Parameters.Append(cmd.CreateParameter(bound[k].ParameterName, DataTypeEnum.adVarWChar,
-                     ParameterDirectionEnum.adParamInput, Math.Max(value.Length, 1), value));
+                     ParameterDirectionEnum.adParamInput, Math.Max(Convert.ToString(value).Length, 1), value));
              }
              return SafeSQL;
          }
@@ -300,7 +301,10 @@ namespace EVVIVO.Api.CO.Tool
                          param.Value = pmm.Value;
                      }
                  }
-                 return ConvertRs2DTb(recordset); //返回数据集
+                 DataTable dt = ConvertRs2DTb(recordset); //返回数据集
+                 if (recordset.State != (int)ObjectStateEnum.adStateClosed)
+                     recordset.Close();
+                 return dt;
              }
              catch (Exception err)
              {
