@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations.Schema;
 using System.Data;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 
@@ -56,8 +57,8 @@ namespace EVVIVO.Api.CO.Tool
                         //参数为字符串时进行判断
                         if (dr[pi.Name] != DBNull.Value)
                         {
-                            Type type = pi.PropertyType;
-                            pi.SetValue(t, dr[pi.Name].ToString(), null);
+                            Type type = Nullable.GetUnderlyingType(pi.PropertyType) ?? pi.PropertyType;
+                            pi.SetValue(t, type == typeof(string) ? dr[pi.Name].ToString() : Convert.ChangeType(dr[pi.Name], type, CultureInfo.InvariantCulture), null);
                         }
                     }
                 }
@@ -137,8 +138,9 @@ namespace EVVIVO.Api.CO.Tool
                         if (!field.CanWrite) continue;
                         //属性值  
                         var val = row.getAttribute(fname);
+                        Type type = Nullable.GetUnderlyingType(field.PropertyType) ?? field.PropertyType;
                         if (val != null && val != DBNull.Value)
-                            field.SetValue(item, val, null);
+                            field.SetValue(item, Convert.ChangeType(val, type, CultureInfo.InvariantCulture), null);
                     }
                     ret.Add(item);
                 }
