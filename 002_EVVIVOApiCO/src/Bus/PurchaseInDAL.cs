@@ -324,7 +324,7 @@ namespace EVVIVO.Api.CO.Bus
 
                 bool bCheck = true;
                 bool bBeforCheckStock = true;
-                bool bIsRedVouch = false;
+                bool bIsRedVouch = head.bIsRedVouch;
                 string sAddedState = "";
                 bool bReMote = false;
                 string VouchId = "";
