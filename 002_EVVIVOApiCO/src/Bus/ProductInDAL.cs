@@ -332,7 +332,7 @@ namespace EVVIVO.Api.CO.Bus
                     bResult = (Boolean)LoginType.InvokeMember("CheckBody",
                         BindingFlags.InvokeMethod, null, TempObject, oPara, pms, null, paraname);
                     strOuterMsg = oPara[5].ToString();
-                    if (bResult == false)
+                    if (bResult == false || !String.IsNullOrEmpty(strOuterMsg))
                     {
                         throw new Exception(strOuterMsg);
                     }
@@ -352,8 +352,7 @@ namespace EVVIVO.Api.CO.Bus
                     // This array has nine entries while pm2 is sized for thirteen; positions 1 to
                     // 8 are marked by reference so errMsg at index 4 can be read back afterwards.
                     object[] oPara2 = new object[] { voucherType, domHead, domBody, domposition_2, strOuterMsg, cnnFrom, domMsg, checkStock, beforeCheckStock };
-                    // Update runs only when CheckBody left no message; otherwise bResult keeps
-                    // CheckBody's true and the check below reads the same message back.
+                    // Update runs only when CheckBody left no message (a message has thrown above).
                     if (String.IsNullOrEmpty(strOuterMsg))
                     {
                         bResult = (Boolean)LoginType.InvokeMember("Update",
