@@ -459,7 +459,7 @@ namespace EVVIVO.Api.CO.Bus
                     ArrayAdd = new string[] { "sVouchType", "sWhere", "DomHead", "domBody", "domPos", "errMsg", "bGetBlank", "sBodyWhere_Order" };
 
                     bList = false;//是否列表方式展示
-                    sWhere = "ID='1000000539'";//跳转来的单据标识
+                    sWhere = "ID='" + objPara1[6] + "'";//跳转来的单据标识
                     sBodyWhere_Order = "";//表体排序
 
                     // The voucher type "08" here names the other-receipt voucher for Load.
@@ -478,6 +478,9 @@ namespace EVVIVO.Api.CO.Bus
                     bResult = (bool)type.InvokeMember("Load", BindingFlags.InvokeMethod,
                         null, objVou关Co, objPara2, parameterModifiers4, null, ArrayAdd);
 
+                    domPos = (IXMLDOMDocument2)objPara2[2];
+                    domTranNO = (IXMLDOMDocument2)objPara2[3];
+                    domSrc = (IXMLDOMDocument2)objPara2[4];
                     sWhere = domPos.xml;
                     sWhere = domTranNO.xml;
                     sWhere = domSrc.xml;
