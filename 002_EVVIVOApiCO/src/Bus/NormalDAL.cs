@@ -34,11 +34,13 @@ namespace EVVIVO.Api.CO.Bus
                 Type clsCommonType = NormalDAL.CreateComTypeFromString("USCOMMON.PublicSub");
                 object clsCommon = Activator.CreateInstance(clsCommonType);
                 string sPassword = "";
-                // sPassword is passed by value, so it stays empty. A failed initialisation
-                // therefore throws with an empty message, which is swallowed below.
-                bool bret = (bool)clsVoucherType.InvokeMember("IniLogin", BindingFlags.InvokeMethod, null, clsVoucher, new object[] { u8login, sPassword });
+                // errMsg (index 1) is by reference: the component's reason comes back in the array.
+                object[] iniArgs = new object[] { u8login, sPassword };
+                ParameterModifier iniRef = new ParameterModifier(2);
+                iniRef[1] = true;
+                bool bret = (bool)clsVoucherType.InvokeMember("IniLogin", BindingFlags.InvokeMethod, null, clsVoucher, iniArgs, new ParameterModifier[] { iniRef }, null, null);
                 if (!bret)
-                    throw new Exception(sPassword);
+                    throw new Exception(Convert.ToString(iniArgs[1]));
 
                 //获取login类的对象
                 sLogin = clsVoucherType.InvokeMember("Login", BindingFlags.GetProperty, null, clsVoucher, null);
@@ -52,8 +54,7 @@ namespace EVVIVO.Api.CO.Bus
             }
             catch (Exception ex)
             {
-                bilCode = "";
-                string str = ex.Message;
+                throw ex;
             }
 
             return bilCode;
@@ -131,12 +132,14 @@ namespace EVVIVO.Api.CO.Bus
                 Type clsCommonType = NormalDAL.CreateComTypeFromString("UFBillComponent.clsBillComponent");
                 object clsCommon = Activator.CreateInstance(clsCommonType);
 
-                // InitBill's result is not checked, so a failed init surfaces as a format or parse
-                // error below.
                 bool bret = (bool)clsCommonType.InvokeMember("InitBill", BindingFlags.InvokeMethod, null, clsCommon, new object[] { connection.ConnectionString, cardNumber });
+                if (!bret)
+                    throw new Exception("初始化单据格式失败!");
                 string format = clsCommonType.InvokeMember("GetBillFormat", BindingFlags.InvokeMethod, null, clsCommon, null).ToString();
                 doc.loadXML(format);
                 test = (MSXML2.IXMLDOMElement)doc.selectSingleNode("//单据编号");
+                if (test == null || test.getAttribute("允许手工修改") == null)
+                    throw new Exception("单据格式中没有单据编号的设置!");
                 if (test.getAttribute("允许手工修改").ToString().ToLower().Equals("true"))
                 {
                     return false;
