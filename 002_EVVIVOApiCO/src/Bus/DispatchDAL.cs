@@ -326,6 +326,8 @@ namespace EVVIVO.Api.CO.Bus
         public bool Verify(int dlid, ADODB.Connection conn, object u8login, bool bVerify, bool bRedVouch, ref string strError)
         {
             bool bRet = false;
+            Type objInterFace = null;
+            object objInterFaceObj = null;
 
             try
             {
@@ -351,8 +353,8 @@ namespace EVVIVO.Api.CO.Bus
                     throw new Exception("用户登录失败");
                 }
 
-                Type objInterFace = NormalDAL.CreateComTypeFromString("USSAServer.clsSystem");
-                object objInterFaceObj = Activator.CreateInstance(objInterFace);
+                objInterFace = NormalDAL.CreateComTypeFromString("USSAServer.clsSystem");
+                objInterFaceObj = Activator.CreateInstance(objInterFace);
                 // Init and then INIMySAInfor must run before the sales-system object is handed to
                 // ClsVoucherCO_SA.Init as its last argument.
                 objInterFace.InvokeMember("Init", BindingFlags.InvokeMethod, null, objInterFaceObj, new object[] { u8login });
@@ -379,8 +381,6 @@ namespace EVVIVO.Api.CO.Bus
                 {
                     throw new Exception(strErrA);
                 }
-                // CloseSys is reached only when VerifyVouch returns no error.
-                objInterFace.InvokeMember("CloseSys", BindingFlags.InvokeMethod, null, objInterFaceObj, null);
                 #endregion
                 bRet = true;
             }
@@ -388,6 +388,12 @@ namespace EVVIVO.Api.CO.Bus
             {
                 bRet = false;
                 strError = ex.Message;
+            }
+            finally
+            {
+                // The sales-system object is closed on every path once it was made.
+                if (objInterFaceObj != null)
+                    objInterFace.InvokeMember("CloseSys", BindingFlags.InvokeMethod, null, objInterFaceObj, null);
             }
 
 

@@ -18,6 +18,8 @@ namespace EVVIVO.Api.CO.Bus
         public bool Verify(int dlid, Connection conn, object u8login, bool bVerify, bool bRedVouch, ref string strError)
         {
             bool bRet = false;
+            Type cssaClientType = null;
+            object cssaClientObj = null;
             try
             {
                 DOMDocument bodysDoc = new DOMDocumentClass();
@@ -35,8 +37,8 @@ namespace EVVIVO.Api.CO.Bus
                 {
                     throw new Exception("用户登录失败");
                 }
-                Type cssaClientType = NormalDAL.CreateComTypeFromString("USSAServer.clsSystem");
-                object cssaClientObj = Activator.CreateInstance(cssaClientType);
+                cssaClientType = NormalDAL.CreateComTypeFromString("USSAServer.clsSystem");
+                cssaClientObj = Activator.CreateInstance(cssaClientType);
                 cssaClientType.InvokeMember("Init", BindingFlags.InvokeMethod, null, cssaClientObj, new object[] { u8login });
                 cssaClientType.InvokeMember("INIMySAInfor", BindingFlags.InvokeMethod, null, cssaClientObj, null);
                 Type clientType = NormalDAL.CreateComTypeFromString("VoucherCO_Sa.ClsVoucherCO_SA");
@@ -62,8 +64,6 @@ namespace EVVIVO.Api.CO.Bus
                 {
                     throw new Exception(strErrMsg);
                 }
-                // Reached only on success; on an exception the system object is not closed.
-                cssaClientType.InvokeMember("CloseSys", BindingFlags.InvokeMethod, null, cssaClientObj, null);
                 bRet = true;
             }
             catch (Exception ex)
@@ -71,6 +71,12 @@ namespace EVVIVO.Api.CO.Bus
                 bRet = false;
                 strError = ex.Message;
 
+            }
+            finally
+            {
+                // The system object is closed on every path once it was made.
+                if (cssaClientObj != null)
+                    cssaClientType.InvokeMember("CloseSys", BindingFlags.InvokeMethod, null, cssaClientObj, null);
             }
             return bRet;
         }
