@@ -2,6 +2,7 @@ using System;
 using System.Reflection;
 using System.Data;
 using System.Data.SqlClient;
+using System.Text.RegularExpressions;
 using EVVIVO.Api.CO.Tool;
 using ADODB;
 using MSXML2;
@@ -33,11 +34,13 @@ namespace EVVIVO.Api.CO.Bus
                 Type clsCommonType = NormalDAL.CreateComTypeFromString("USCOMMON.PublicSub");
                 object clsCommon = Activator.CreateInstance(clsCommonType);
                 string sPassword = "";
-                // sPassword is passed by value, so it stays empty. A failed initialisation
-                // therefore throws with an empty message, which is swallowed below.
-                bool bret = (bool)clsVoucherType.InvokeMember("IniLogin", BindingFlags.InvokeMethod, null, clsVoucher, new object[] { u8login, sPassword });
+                // errMsg (index 1) is by reference: the component's reason comes back in the array.
+                object[] iniArgs = new object[] { u8login, sPassword };
+                ParameterModifier iniRef = new ParameterModifier(2);
+                iniRef[1] = true;
+                bool bret = (bool)clsVoucherType.InvokeMember("IniLogin", BindingFlags.InvokeMethod, null, clsVoucher, iniArgs, new ParameterModifier[] { iniRef }, null, null);
                 if (!bret)
-                    throw new Exception(sPassword);
+                    throw new Exception(Convert.ToString(iniArgs[1]));
 
                 //获取login类的对象
                 sLogin = clsVoucherType.InvokeMember("Login", BindingFlags.GetProperty, null, clsVoucher, null);
@@ -51,11 +54,34 @@ namespace EVVIVO.Api.CO.Bus
             }
             catch (Exception ex)
             {
-                bilCode = "";
-                string str = ex.Message;
+                throw ex;
             }
 
             return bilCode;
+        }
+
+        /// <summary>
+        /// 下一个单据号:单据号末尾的数字加一(位数不变),直到单据表中没有这个单据号
+        /// </summary>
+        /// <param name="cnnFrom">数据库链接对象</param>
+        /// <param name="tableName">单据表</param>
+        /// <param name="codeField">单据号字段</param>
+        /// <param name="lastCode">最新的单据号</param>
+        /// <returns></returns>
+        public static string NextVouchCode(ADODB.Connection cnnFrom, string tableName, string codeField, string lastCode)
+        {
+            string code = lastCode ?? "";
+            DataTable dt;
+            do
+            {
+                Match m = Regex.Match(code, @"^(.*?)(\d*)$");
+                string digits = m.Groups[2].Value;
+                decimal next = digits.Length == 0 ? 1 : decimal.Parse(digits) + 1;
+                code = m.Groups[1].Value + next.ToString().PadLeft(digits.Length, '0');
+                dt = DBhelper.ExecuteReturnDt(cnnFrom, "SELECT COUNT(*) AS n FROM dbo." + tableName + " WITH(NOLOCK) WHERE " + codeField + "=@code",
+                    new SqlParameter[] { new SqlParameter("@code", code) });
+            } while (Convert.ToInt32(dt.Rows[0]["n"]) > 0);
+            return code;
         }
 
         /// <summary>
@@ -106,12 +132,14 @@ namespace EVVIVO.Api.CO.Bus
                 Type clsCommonType = NormalDAL.CreateComTypeFromString("UFBillComponent.clsBillComponent");
                 object clsCommon = Activator.CreateInstance(clsCommonType);
 
-                // InitBill's result is not checked, so a failed init surfaces as a format or parse
-                // error below.
                 bool bret = (bool)clsCommonType.InvokeMember("InitBill", BindingFlags.InvokeMethod, null, clsCommon, new object[] { connection.ConnectionString, cardNumber });
+                if (!bret)
+                    throw new Exception("初始化单据格式失败!");
                 string format = clsCommonType.InvokeMember("GetBillFormat", BindingFlags.InvokeMethod, null, clsCommon, null).ToString();
                 doc.loadXML(format);
                 test = (MSXML2.IXMLDOMElement)doc.selectSingleNode("//单据编号");
+                if (test == null || test.getAttribute("允许手工修改") == null)
+                    throw new Exception("单据格式中没有单据编号的设置!");
                 if (test.getAttribute("允许手工修改").ToString().ToLower().Equals("true"))
                 {
                     return false;

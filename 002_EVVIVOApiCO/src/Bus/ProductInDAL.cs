@@ -80,10 +80,10 @@ namespace EVVIVO.Api.CO.Bus
                 }
                 #endregion
 
-                // Voucher type, red flag, receipt direction and business type are forced here, so
-                // callers cannot save another kind of voucher through this method.
+                // Voucher type, receipt direction and business type are forced here, so callers
+                // cannot save another kind of voucher through this method; the red flag follows bIsRedVouch.
                 Head.VT_ID = VouchVTID.ProductIn;
-                Head.bredvouch = 0;
+                Head.bredvouch = Head.bIsRedVouch ? 1 : 0;
                 Head.bRdFlag = 1;
                 Head.cBusType = "成品入库";
 
@@ -140,14 +140,14 @@ namespace EVVIVO.Api.CO.Bus
                 }
                 else
                 {
-                    // With no code given, the most recently made voucher's code is taken; if the
+                    // With no code given, the next free number after the most recently made voucher's code is taken; if the
                     // table is empty, the code is "CPRK" + date + "0001", e.g. "CPRK202401050001"
                     // for 5 Jan 2024.
                     sql = "SELECT TOP 1 cCode FROM dbo.RdRecord10 WITH(NOLOCK) ORDER BY dnmaketime  DESC";
                     var CodeDt = DBhelper.ExecuteReturnDt(cnnFrom, sql, null);
                     if (CodeDt != null && CodeDt.Rows.Count > 0)
                     {
-                        cCode = Convert.ToString(CodeDt.Rows[0]["cCode"]);
+                        cCode = NormalDAL.NextVouchCode(cnnFrom, "RdRecord10", "cCode", Convert.ToString(CodeDt.Rows[0]["cCode"]));
                     }
                     else
                     {
@@ -332,7 +332,7 @@ namespace EVVIVO.Api.CO.Bus
                     bResult = (Boolean)LoginType.InvokeMember("CheckBody",
                         BindingFlags.InvokeMethod, null, TempObject, oPara, pms, null, paraname);
                     strOuterMsg = oPara[5].ToString();
-                    if (bResult == false)
+                    if (bResult == false || !String.IsNullOrEmpty(strOuterMsg))
                     {
                         throw new Exception(strOuterMsg);
                     }
@@ -352,8 +352,7 @@ namespace EVVIVO.Api.CO.Bus
                     // This array has nine entries while pm2 is sized for thirteen; positions 1 to
                     // 8 are marked by reference so errMsg at index 4 can be read back afterwards.
                     object[] oPara2 = new object[] { voucherType, domHead, domBody, domposition_2, strOuterMsg, cnnFrom, domMsg, checkStock, beforeCheckStock };
-                    // Update runs only when CheckBody left no message; otherwise bResult keeps
-                    // CheckBody's true and the check below reads the same message back.
+                    // Update runs only when CheckBody left no message (a message has thrown above).
                     if (String.IsNullOrEmpty(strOuterMsg))
                     {
                         bResult = (Boolean)LoginType.InvokeMember("Update",
