@@ -413,6 +413,13 @@ namespace BriroRen.Tests
                 iBody = new[] { new { cInvCode = "P1", iQuantity = -2m } } } } }, account.Login()));
             Assert.Equal("产成品入库单", (string)saved["VouchType"]);
             Assert.Equal(1, account.Query("SELECT bredvouch FROM RdRecord10 WHERE id = " + (long)saved["VouchId"]).Rows[0]["bredvouch"]);
+
+            // An order made without a sales order has no order line id: its receipt is saved with none.
+            account.Exec("INSERT INTO mom_order(MoId,MoCode) VALUES(4,'MO4'); INSERT INTO mom_orderdetail(MoDId,MoId,SortSeq,InvCode,Qty,OrderSeq,OrderType,SourceQCVouchType) VALUES(41,4,1,'P1',10,0,0,0);");
+            JToken plain = Saved(Service.Post("api/System/MuiltVouchAdd", new object[] { new { Inum = "ProductIn", Data = new {
+                iHead = new { cWhCode = "01", cSource = "生产订单", cMPoCode = "MO4" }, iBody = new[] { new { cInvCode = "P1", iQuantity = 2m } } } } }, account.Login()));
+            Assert.Equal(41L, account.Query("SELECT iproorderid FROM RdRecord10 WHERE id = " + (long)plain["VouchId"]).Rows[0][0]);
+            Assert.Equal(DBNull.Value, account.Query("SELECT iorderdid FROM rdrecords10 WHERE id = " + (long)plain["VouchId"]).Rows[0][0]);
         }
 
         [Fact]
