@@ -42,6 +42,8 @@ namespace ADODB
         {
             if (StandInConnection == null)
                 throw new Exception("Operation is not allowed when the object is closed.");
+            if (StandInConnection.TransactionLevel > 0)
+                throw new Exception("Connection object cannot be explicitly closed while in a transaction.");
             StandInConnection.Close();
             StandInConnection = null;
         }
