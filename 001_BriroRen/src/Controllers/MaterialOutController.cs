@@ -526,27 +526,33 @@ namespace BriroRen.Controllers
             }
 
             conn.Open("", "", "", -1);
-            string sSql = $@" 
+            try
+            {
+                string sSql = $@" 
                                                         SELECT mom.*,inv.cInvName,inv.cInvAddCode  FROM  mom_moallocate mom
                                                         LEFT JOIN dbo.Inventory inv ON mom.InvCode=inv.cInvCode
                                                         WHERE MoDId=(SELECT top 1  MoDId FROM KL_BAR_AssignMaterialDetails WHERE cAMNo='{commonParms.VouchCode.Replace("'", "''")}')";
 
-            DataSet ds = DBhelper.ExecuteReturnDs(conn, sSql);
-            if (ds.Tables.Count != 1 || ds.Tables[0].Rows.Count < 1 )
-            {
-                apiResult.Msg = "获取数据失败:当前单据不存在请检查!";
-            }
-            else
-            {
-                List<mom_moallocate> listmom_moallocate = DBhelper.ConvertDtToModel<mom_moallocate>(ds.Tables[0]);
-                apiResult.Data = new
+                DataSet ds = DBhelper.ExecuteReturnDs(conn, sSql);
+                if (ds.Tables.Count != 1 || ds.Tables[0].Rows.Count < 1 )
                 {
-                    AssemblyAmartialInvData = listmom_moallocate
-                };
-                apiResult.Msg = "";
-                apiResult.Flag = "OK";
+                    apiResult.Msg = "获取数据失败:当前单据不存在请检查!";
+                }
+                else
+                {
+                    List<mom_moallocate> listmom_moallocate = DBhelper.ConvertDtToModel<mom_moallocate>(ds.Tables[0]);
+                    apiResult.Data = new
+                    {
+                        AssemblyAmartialInvData = listmom_moallocate
+                    };
+                    apiResult.Msg = "";
+                    apiResult.Flag = "OK";
+                }
             }
-            conn.Close();
+            finally
+            {
+                conn.Close();
+            }
             return apiResult;
         }
 

@@ -476,36 +476,42 @@ namespace BriroRen.Controllers
                 return r;
             }
             conn.Open("", "", "", (int)ADODB.ConnectOptionEnum.adConnectUnspecified);
-            var sql = @"
+            try
+            {
+                var sql = @"
             SELECT * FROM dbo.Proc_Procedure_StockVoucher WITH(NOLOCK) WHERE VouchID=@VouchID;
             SELECT pb.* FROM dbo.Proc_Procedure_StockVouchers pb WITH(NOLOCK) INNER JOIN dbo.Proc_Procedure_StockVoucher pa WITH(NOLOCK) ON pb.id=pa.id WHERE pa.VouchID=@VouchID;
             ";
-            SqlParameter[] sqlParms = new SqlParameter[] {
-                new SqlParameter("@VouchID", commonParms.VouchCode)
-            };
-
-            var ds = DBhelper.ExecuteReturnDs(conn, sql, sqlParms);
-            if (ds.Tables.Count != 2 || ds.Tables[0].Rows.Count < 1)
-            {
-                r.Msg = "获取数据失败:当前单据不存在请检查!";
-            }
-            else
-            {
-                var Header = DBhelper.ConvertDtToModel<Proc_Procedure_StockVoucher>(ds.Tables[0]).FirstOrDefault();
-
-                var Body = DBhelper.ConvertDtToModel<Proc_Procedure_StockVouchers>(ds.Tables[1]);
-
-                var result = new
-                {
-                    Header = Header,
-                    Body = Body
+                SqlParameter[] sqlParms = new SqlParameter[] {
+                    new SqlParameter("@VouchID", commonParms.VouchCode)
                 };
 
-                r.Data = result;
-                r.Msg = "";
-                r.Flag = "OK";
+                var ds = DBhelper.ExecuteReturnDs(conn, sql, sqlParms);
+                if (ds.Tables.Count != 2 || ds.Tables[0].Rows.Count < 1)
+                {
+                    r.Msg = "获取数据失败:当前单据不存在请检查!";
+                }
+                else
+                {
+                    var Header = DBhelper.ConvertDtToModel<Proc_Procedure_StockVoucher>(ds.Tables[0]).FirstOrDefault();
+
+                    var Body = DBhelper.ConvertDtToModel<Proc_Procedure_StockVouchers>(ds.Tables[1]);
+
+                    var result = new
+                    {
+                        Header = Header,
+                        Body = Body
+                    };
+
+                    r.Data = result;
+                    r.Msg = "";
+                    r.Flag = "OK";
+                }
             }
-            conn.Close();
+            finally
+            {
+                conn.Close();
+            }
             return r;
         }
 
@@ -799,7 +805,9 @@ namespace BriroRen.Controllers
                 return r;
             }
             conn.Open("", "", "", (int)ADODB.ConnectOptionEnum.adConnectUnspecified);
-            var sql = string.Format(@"
+            try
+            {
+                var sql = string.Format(@"
             SELECT TOP 1  iMassDate, K.cAMNo,K.cMaker,K.dDate,R.cRdCode,R.cRdName,W.cWhCode,W.cWhName,W.bWhPos,K.cHandler,K.cCloser,k.cBatchNo  AS cBatch,MD.MoDId,MO.MoCode,
             CAST(ISNULL(K.iInvQuantity,0) AS DECIMAL(38,6)) iInvQuantity,CAST(ISNULL(K.FinishWeight,0) AS DECIMAL(38,6)) FinishWeight,I.cInvCode,
             I.cInvAddCode,I.cInvName,I.cInvStd,I.cInvCCode,CAST(ISNULL(MD.Qty,0) AS DECIMAL(38,6)) Qty,MD.Free1 AS InvColorType,I.cInvDefine3 AS InvColor,
@@ -812,16 +820,20 @@ namespace BriroRen.Controllers
             LEFT JOIN dbo.Rd_Style R ON R.cRdCode='112'
             LEFT JOIN dbo.ComputationUnit cu ON cu.cComunitCode=I.cSTComUnitCode
             WHERE K.cAMNo=@cAMNo;--写死仓库用216留样仓，入库类别用112", commonParms.VouchCode);
-            //Params
-            SqlParameter[] parms = new SqlParameter[] {
-                new SqlParameter("@cAMNo",commonParms.VouchCode)
-            };
-            var data= DBhelper.ExecuteReturnT<KL_BAR_AssignMaterialMain>(conn, sql, parms);
+                //Params
+                SqlParameter[] parms = new SqlParameter[] {
+                    new SqlParameter("@cAMNo",commonParms.VouchCode)
+                };
+                var data= DBhelper.ExecuteReturnT<KL_BAR_AssignMaterialMain>(conn, sql, parms);
 
-            r.Flag = flagOK;
-            r.Data = data;
+                r.Flag = flagOK;
+                r.Data = data;
 
-            conn.Close();
+            }
+            finally
+            {
+                conn.Close();
+            }
             return r;
         }
     }

@@ -379,33 +379,39 @@ namespace BriroRen.Controllers
                 return result;
             }
             u8Connection.Open();
-            // Single quotes are doubled because the number is placed inside the quoted SQL
-            // literals below.
-            string vouchCode = commonParms.VouchCode.Replace("'", "''");
-            //取出单据的表头信息
-            string sqlText =
-            $@"
+            try
+            {
+                // Single quotes are doubled because the number is placed inside the quoted SQL
+                // literals below.
+                string vouchCode = commonParms.VouchCode.Replace("'", "''");
+                //取出单据的表头信息
+                string sqlText =
+                $@"
             SELECT * FROM dbo.KCOtherOutH WHERE ccode='{vouchCode}';
             SELECT pb.* FROM dbo.KCOtherOutB pb WITH(NOLOCK) INNER JOIN dbo.KCOtherOutH pa WITH(NOLOCK) ON pb.id=pa.ID WHERE pa.cCode='{vouchCode}';
             ";
-            System.Data.DataSet ds = DBhelper.ExecuteReturnDs(u8Connection, sqlText, null);
-            // Two result sets are expected: the header and then the lines. A header is required,
-            // but a voucher with no lines still succeeds with an empty line list.
-            if (ds.Tables.Count == 2 && ds.Tables[0].Rows.Count >= 1)
-            {
-                // If more than one header matches the number, only the first is returned.
-                KCOtherOutH bill = DBhelper.ConvertDtToModel<KCOtherOutH>(ds.Tables[0]).FirstOrDefault();
-                List<KCOtherOutB> lineList = DBhelper.ConvertDtToModel<KCOtherOutB>(ds.Tables[1]);
-                result.Data = new { bill, lineList };
-                result.Msg = "";
-                result.Flag = "OK";
-            }
-            else
-            {
-                result.Msg = "获取数据失败:当前单据不存在请检查!";
-            }
+                System.Data.DataSet ds = DBhelper.ExecuteReturnDs(u8Connection, sqlText, null);
+                // Two result sets are expected: the header and then the lines. A header is required,
+                // but a voucher with no lines still succeeds with an empty line list.
+                if (ds.Tables.Count == 2 && ds.Tables[0].Rows.Count >= 1)
+                {
+                    // If more than one header matches the number, only the first is returned.
+                    KCOtherOutH bill = DBhelper.ConvertDtToModel<KCOtherOutH>(ds.Tables[0]).FirstOrDefault();
+                    List<KCOtherOutB> lineList = DBhelper.ConvertDtToModel<KCOtherOutB>(ds.Tables[1]);
+                    result.Data = new { bill, lineList };
+                    result.Msg = "";
+                    result.Flag = "OK";
+                }
+                else
+                {
+                    result.Msg = "获取数据失败:当前单据不存在请检查!";
+                }
 
-            u8Connection.Close();
+            }
+            finally
+            {
+                u8Connection.Close();
+            }
             return result;
         }
 

@@ -274,23 +274,29 @@ namespace BriroRen.Controllers.AS
 
                 var conn = new ADODB.ConnectionClass { ConnectionString = connString, ConnectionTimeout = 30 };
                 conn.Open();
-
-
-                u8Dbs = DBhelper.ExecuteReturnT<UA_Account>(conn, sql);
-                if (u8Dbs.Count == 0)
+                try
                 {
-                    result.Msg = "当前数据库没有安装U8系统,无法获取U8账套!";
+
+
+                    u8Dbs = DBhelper.ExecuteReturnT<UA_Account>(conn, sql);
+                    if (u8Dbs.Count == 0)
+                    {
+                        result.Msg = "当前数据库没有安装U8系统,无法获取U8账套!";
+                    }
+                    else
+                    {
+                        //存到REDIS--> 超时1天
+                        redis.KeyDelete(cacheKey);
+                        redis.StringSet(cacheKey, u8Dbs, TimeSpan.FromDays(1));
+
+                        result.Data = u8Dbs;
+                    }
+
                 }
-                else
+                finally
                 {
-                    //存到REDIS--> 超时1天
-                    redis.KeyDelete(cacheKey);
-                    redis.StringSet(cacheKey, u8Dbs, TimeSpan.FromDays(1));
-
-                    result.Data = u8Dbs;
+                    conn.Close();
                 }
-
-                conn.Close();
                 result.Flag = "OK";
             }
             return result;

@@ -62,35 +62,41 @@ namespace BriroRen.Controllers.Purchase
             }
 
             conn.Open();
+            try
+            {
 
-            // Two result sets: the head, then the lines joined through the arrival voucher. The
-            // same code is bound under two parameter names, one for each statement.
-            string sql = @"
+                // Two result sets: the head, then the lines joined through the arrival voucher. The
+                // same code is bound under two parameter names, one for each statement.
+                string sql = @"
             SELECT * FROM dbo.pu_ArrHead WHERE ccode=@cCode;
             SELECT pb.* FROM dbo.pu_ArrBody pb INNER JOIN dbo.PU_ArrivalVouch pa ON pb.id=pa.ID WHERE pa.cCode=@cCode2;
             ";
-            SqlParameter[] parameters = { new SqlParameter("@cCode", commonParms.VouchCode), new SqlParameter("@cCode2", commonParms.VouchCode) };
+                SqlParameter[] parameters = { new SqlParameter("@cCode", commonParms.VouchCode), new SqlParameter("@cCode2", commonParms.VouchCode) };
 
-            DataSet ds = DBhelper.ExecuteReturnDs(conn, sql, parameters);
+                DataSet ds = DBhelper.ExecuteReturnDs(conn, sql, parameters);
 
-            // A result counts as found only when both tables come back and the head has at least
-            // one row. An existing head with no lines still succeeds, with an empty body.
-            if (ds.Tables.Count != 2 || ds.Tables[0].Rows.Count<1)
-            {
-                apiResult.Msg = "获取数据失败:当前单据不存在请检查!";
+                // A result counts as found only when both tables come back and the head has at least
+                // one row. An existing head with no lines still succeeds, with an empty body.
+                if (ds.Tables.Count != 2 || ds.Tables[0].Rows.Count<1)
+                {
+                    apiResult.Msg = "获取数据失败:当前单据不存在请检查!";
+                }
+                else
+                {
+                    // Only the first head row is used.
+                    pu_ArrHead arrHead = DBhelper.ConvertDtToModel<pu_ArrHead>(ds.Tables[0]).FirstOrDefault();
+
+                    List <pu_ArrBody> arrBodys = DBhelper.ConvertDtToModel<pu_ArrBody>(ds.Tables[1]);
+
+                    apiResult.Data = new { head= arrHead,body= arrBodys };
+                    apiResult.Msg = "";
+                    apiResult.Flag = "OK";
+                }
             }
-            else
+            finally
             {
-                // Only the first head row is used.
-                pu_ArrHead arrHead = DBhelper.ConvertDtToModel<pu_ArrHead>(ds.Tables[0]).FirstOrDefault();
-
-                List <pu_ArrBody> arrBodys = DBhelper.ConvertDtToModel<pu_ArrBody>(ds.Tables[1]);
-
-                apiResult.Data = new { head= arrHead,body= arrBodys };
-                apiResult.Msg = "";
-                apiResult.Flag = "OK";
+                conn.Close();
             }
-            conn.Close();
 
             return apiResult;
 
