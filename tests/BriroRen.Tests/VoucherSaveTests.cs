@@ -16,6 +16,12 @@ namespace BriroRen.Tests
             return Service.Post(path, new[] { new { Inum = inum, Data = data } }, token);
         }
 
+        /// <summary>Posts a batch of vouchers of the given Inum without a token (the PDA jobs) and returns the answer.</summary>
+        static JObject SaveBatch(string path, string inum, params object[] datas)
+        {
+            return Service.Post(path, datas.Select(d => new { Inum = inum, Data = d }).ToArray());
+        }
+
         /// <summary>The saved voucher's result (Data[0]) of an answer that must be OK.</summary>
         static JToken Saved(JObject answer)
         {
@@ -100,6 +106,10 @@ namespace BriroRen.Tests
             Assert.Equal("PDA-9", head["ccode"]);
             Assert.Equal("PDA-9", head["cdefine3"]);
             Assert.Equal(2L, Count(account, "SELECT COUNT(*) FROM rdrecords09 WHERE id = " + (long)saved["VouchId"]));
+            // The batch shares one transaction: a voucher without lines rolls back the one saved before it.
+            Refused(account, SaveBatch("api/OtherOut/AddByPDA", "OtherOut", new { iHead = new { cWhCode = "01", cCode = "PDA-10" }, iBody = TwoLines }, new { iHead = new { cWhCode = "01", cCode = "PDA-11" } }),
+                "新增其他出库单失败:", "保存其他出库单错误");
+            Assert.Equal(1L, Count(account, "SELECT COUNT(*) FROM RdRecord09"));
         }
 
         [Fact]
@@ -130,8 +140,10 @@ namespace BriroRen.Tests
             Assert.Equal(5m, lines.Rows[1]["inquantity"]);
             Assert.Equal(DBNull.Value, lines.Rows[1]["inum"]);
             Assert.Equal("PDA-1", account.Query("SELECT cdefine3 FROM RdRecord08").Rows[0]["cdefine3"]);
-            // No transaction has begun when the lines are read, so there is nothing to roll back.
-            Refused(account, Save("api/OtherIn/AddByPDA", "OtherIn", new { iHead = new { cWhCode = "01", cCode = "PDA-2" } }), "新增其他入库单失败:", "保存其他入库单错误");
+            // The batch shares one transaction: a voucher without lines rolls back the one saved before it.
+            Refused(account, SaveBatch("api/OtherIn/AddByPDA", "OtherIn", new { iHead = new { cWhCode = "01", cCode = "PDA-2" }, iBody = TwoLines }, new { iHead = new { cWhCode = "01", cCode = "PDA-3" } }),
+                "新增其他入库单失败:", "保存其他入库单错误");
+            Assert.Equal(1L, Count(account, "SELECT COUNT(*) FROM RdRecord08"));
         }
 
         /// <summary>An arrival note ARV1 (vendor V1, cost 5, order PO1) with lines 11 and 12.</summary>
@@ -142,10 +154,10 @@ namespace BriroRen.Tests
                 INSERT INTO PU_ArrivalVouchs(Autoid,ID,cordercode,iTaxRate,iCost,bTaxCost,iinvexchrate,bgift,iPOsID,iNum,iQuantity) VALUES(12,1,'PO1',13,5,1,0,0,102,0,3);");
         }
 
-        static object PurchaseIn(bool calCost = false)
+        static object PurchaseIn(bool calCost = false, string code = "CG0001")
         {
             return new {
-                iHead = new { cWhCode = "01", cCode = "CG0001", cSource = "采购到货单", cARVCode = "ARV1", cBusType = "普通采购", bCalCost = calCost },
+                iHead = new { cWhCode = "01", cCode = code, cSource = "采购到货单", cARVCode = "ARV1", cBusType = "普通采购", bCalCost = calCost },
                 iBody = new[] { new { cInvCode = "A1", iQuantity = 2m, iArrsId = 11 }, new { cInvCode = "A2", iQuantity = 3m, iArrsId = 12 } } };
         }
 
@@ -186,9 +198,10 @@ namespace BriroRen.Tests
             JToken saved = Saved(Save("api/PurchaseIn/AddByPDA", "PurchaseIn", PurchaseIn(calCost: true)));
             DataTable lines = account.Query("SELECT iQuantity, iUnitCost, iPrice FROM rdrecords01 WHERE ID = " + (long)saved["VouchId"] + " ORDER BY irowno");
             Assert.Equal(new[] { "10", "15" }, lines.Rows.Cast<DataRow>().Select(r => ((decimal)r["iPrice"]).ToString("0")));
-            // The item's lookup fails before the voucher's transaction begins.
-            Refused(account, Save("api/PurchaseIn/AddByPDA", "PurchaseIn", new { iHead = new { cWhCode = "01", cCode = "CG0002" }, iBody = new[] { new { cInvCode = "ZZ", iQuantity = 1m } } }),
-                "新增采购入库单失败:", "保存采购入库单错误");
+            // An unknown item's lookup fails, and rolls back the voucher saved before it in the same batch.
+            Refused(account, SaveBatch("api/PurchaseIn/AddByPDA", "PurchaseIn", PurchaseIn(true, "CG0002"),
+                new { iHead = new { cWhCode = "01", cCode = "CG0003" }, iBody = new[] { new { cInvCode = "ZZ", iQuantity = 1m } } }), "新增采购入库单失败:", "保存采购入库单错误");
+            Assert.Equal(1L, Count(account, "SELECT COUNT(*) FROM RdRecord01"));
         }
 
         /// <summary>A dispatch note 7 (DL7) with lines 71 (item A1, ordered PE) and 72 (A2).</summary>
@@ -245,14 +258,14 @@ namespace BriroRen.Tests
         }
 
         [Fact]
-        public void SaleOut_AddByPDA_refuses_a_missing_dispatch_note_and_keeps_the_vouchers_saved_before_it()
+        public void SaleOut_AddByPDA_refuses_a_missing_dispatch_note_and_rolls_back_the_vouchers_saved_before_it()
         {
             var account = new Account("001", "demo", "demo");
             Dispatch(account);
             JObject answer = Service.Post("api/SaleOut/AddByPDA", new object[] { new { Inum = "SaleOut", Data = SaleOut("PDA-4") },
                 new { Inum = "SaleOut", Data = new { iHead = new { cWhCode = "01", cCode = "PDA-5", cSource = "发货单", cDLCode = 99 }, iBody = TwoLines } } });
             Assert.Equal("NG|新增销售出库单失败:无法找到该发货单数据!", answer["Flag"] + "|" + answer["Msg"]);
-            Assert.Equal("PDA-4", account.Query("SELECT cdefine3 FROM RdRecord32").Rows[0]["cdefine3"]);
+            Assert.Equal(0L, Count(account, "SELECT COUNT(*) FROM RdRecord32"));
             Assert.Equal(1L, Count(account, "SELECT COUNT(*) FROM KL_BAR_WebApiLogs WHERE BusCode = 'SaleOut' AND ExecResult = '新增销售出库单失败:无法找到该发货单数据!'"));
         }
 
@@ -303,7 +316,10 @@ namespace BriroRen.Tests
             Assert.Equal("委外发料", head["cBusType"]);
             Assert.Equal("V4", head["cVenCode"]);
             Assert.Equal(new[] { "OM4", "OM4" }, Column(account.Query("SELECT comcode FROM rdrecords11 ORDER BY irowno"), "comcode"));
-            Refused(account, Save("api/MaterialOut/AddByPDA", "MaterialOut", new { iHead = new { cWhCode = "01", cCode = "CL3" } }), "新增材料出库单失败:", "保存材料出库单错误");
+            // A voucher without lines rolls back the voucher saved before it in the same batch.
+            Refused(account, SaveBatch("api/MaterialOut/AddByPDA", "MaterialOut", new { iHead = new { cWhCode = "01", cCode = "CL3", cSource = "领料申请单" }, iBody = new[] { new { cInvCode = "A1", iQuantity = 1m, iOMoMID = 401 } } },
+                new { iHead = new { cWhCode = "01", cCode = "CL4" } }), "新增材料出库单失败:", "保存材料出库单错误");
+            Assert.Equal(1L, Count(account, "SELECT COUNT(*) FROM RdRecord11"));
         }
 
         static object Transfer(string code)
@@ -345,7 +361,8 @@ namespace BriroRen.Tests
         public void TransVouch_AddByPDA_refuses_a_transfer_without_its_function_name()
         {
             var account = new Account("001", "demo", "demo");
-            JObject answer = Save("api/TransVouch/AddByPDA", "TransVouch", new { iHead = new { cTVCode = "TR5", cOWhCode = "01", cIWhCode = "02" }, iBody = TwoLines });
+            // The transfer saved before it in the same batch is rolled back with it.
+            JObject answer = SaveBatch("api/TransVouch/AddByPDA", "TransVouch", Transfer("TR4"), new { iHead = new { cTVCode = "TR5", cOWhCode = "01", cIWhCode = "02" }, iBody = TwoLines });
             Assert.Equal("新增调拨单失败:传入数据错误,功能名称不能为空!", (string)answer["Msg"]);
             Assert.Equal(0L, Count(account, "SELECT COUNT(*) FROM TransVouch"));
         }
@@ -376,7 +393,7 @@ namespace BriroRen.Tests
         }
 
         [Fact]
-        public void ShapeChange_AddByPDA_refuses_an_unknown_item_and_keeps_the_slips_saved_before_it()
+        public void ShapeChange_AddByPDA_refuses_an_unknown_item_and_rolls_back_the_slips_saved_before_it()
         {
             var account = new Account("001", "demo", "demo");
             account.Exec("INSERT INTO Inventory(cInvCode,cSTComUnitCode,bInvBatch,bInvQuality,bfree1) VALUES('A1','PCS',0,0,0);");
@@ -387,7 +404,7 @@ namespace BriroRen.Tests
                     new { cInvCode = "A1", bAVType = "转换后", iAVQuantity = 2m, cWhCode = "02" } } } } });
             Assert.Equal("NG", (string)answer["Flag"]);
             Assert.StartsWith("新增形态转换单失败:", (string)answer["Msg"]);
-            Assert.Equal("XT2", account.Query("SELECT cAVCode FROM AssemVouch").Rows[0]["cAVCode"]);
+            Assert.Equal(0L, Count(account, "SELECT COUNT(*) FROM AssemVouch") + Count(account, "SELECT COUNT(*) FROM RdRecord09 WHERE cbuscode = 'XT2'"));
             Assert.Equal(1L, Count(account, "SELECT COUNT(*) FROM KL_BAR_WebApiLogs WHERE cMemo = '保存形态转换单错误'"));
         }
 

@@ -822,6 +822,8 @@ namespace BriroRen.Controllers
                 lock (AS.SystemController.vouchSaveCore)
                 {
                     conn.Open("", "", "", -1);
+                    conn.BeginTrans();
+                    inTrans = true;
                     foreach (var item in listVouchDatas)
                     {
                         if (item.Inum.Equals(busCode))
@@ -845,14 +847,12 @@ namespace BriroRen.Controllers
                                     dispatch.iBody[i].cAssUnit = null;
                                 }
                             }
-                            conn.BeginTrans();
-                            inTrans = true;
                             MP_SaveVouchResult saveResult = vouchSaveCore.MaterialOutAdd(u8Login, conn, dispatch, parms, busCode, action, sRequestJSON);
                             datas.Add(saveResult);
-                            conn.CommitTrans();
-                            inTrans = false;
                         }
                     }
+                    conn.CommitTrans();
+                    inTrans = false;
                 }
                 apiResult.Msg = "";
                 apiResult.Data = datas;

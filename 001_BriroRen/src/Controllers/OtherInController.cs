@@ -672,6 +672,8 @@ namespace BriroRen.Controllers
                 lock (SystemController.vouchSaveCore)
                 {
                     conn.Open("", "", "", (int)ADODB.ConnectOptionEnum.adConnectUnspecified);
+                    conn.BeginTrans();
+                    inTrans = true;
 
                     foreach (MP_SaveVouchDatas<EVVIVO.Api.Model.ST.OtherIn> mpsv in listVouchDatas)
                     {
@@ -698,14 +700,12 @@ namespace BriroRen.Controllers
                                     oo.iBody[i].cAssUnit = null;
                                 }
                             }
-                            conn.BeginTrans();
-                            inTrans = true;
                             var result = vouchSaveCore.OtherInAdd(U8Login, conn, mpsv.Data, curLoginUser, inum, actinName, strParms);
                             sRet.Add(result);
-                            conn.CommitTrans();
-                            inTrans = false;
                         }
                     }
+                    conn.CommitTrans();
+                    inTrans = false;
                 }
 
                 r.Msg = "";

@@ -587,6 +587,8 @@ namespace BriroRen.Controllers
                 {
                     // The connection is opened inside the lock and stays open for the whole batch.
                     u8Connection.Open();
+                    u8Connection.BeginTrans();
+                    inTrans = true;
                     foreach (MP_SaveVouchDatas<OtherOut> vouchData in listVouchDatas)
                     {
                         if (vouchData.Inum.Equals(inum))
@@ -594,18 +596,15 @@ namespace BriroRen.Controllers
                             OtherOut otherOut = vouchData.Data;
                             //PDA以制定单据号为主
                             otherOut.iHead.cDefine3 = otherOut.iHead.cCode;
-                            // Each voucher gets its own transaction and is committed on its own.
-                            // If a later voucher fails, the ones before it stay saved and only the
-                            // failing voucher's transaction is rolled back.
-                            u8Connection.BeginTrans();
-                            inTrans = true;
+                            // As in Add, every voucher in the batch shares one transaction. If a
+                            // later voucher fails, the ones before it are rolled back with it.
                             MP_SaveVouchResult vouchResult = vouchSaveCore.OtherOutAdd(u8Login, u8Connection, otherOut, p, inum, action, actionParams);
                             mP_SaveVouchResults.Add(vouchResult);
-                            u8Connection.CommitTrans();
-                            inTrans = false;
                         }
 
                     }
+                    u8Connection.CommitTrans();
+                    inTrans = false;
                 }
                 result.Msg = "";
                 result.Data = mP_SaveVouchResults;
@@ -615,8 +614,7 @@ namespace BriroRen.Controllers
             }
             catch (Exception e)
             {
-                // The rollback here applies to the voucher that was being saved when the failure
-                // occurred, if its transaction had begun.
+                // The rollback here undoes the whole batch, if its transaction had begun.
                 if (inTrans) u8Connection.RollbackTrans();
                 result.Msg = "新增其他出库单失败:" + e.Message;
                 help.SaveTxtData(actionParams, inum + "-" + NG);

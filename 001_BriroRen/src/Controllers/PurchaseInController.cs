@@ -408,6 +408,8 @@ namespace BriroRen.Controllers
                 lock (SystemController.vouchSaveCore)
                 {
                     adoConn.Open("", "", "", -1);
+                    adoConn.BeginTrans();
+                    inTrans = true;
 
                     foreach (MP_SaveVouchDatas<PurchaseIn> vouchData in listVouchDatas)
                     {
@@ -458,17 +460,15 @@ namespace BriroRen.Controllers
 
 
 
-                            adoConn.BeginTrans();
-                            inTrans = true;
                             MP_SaveVouchResult vouchResult = vouchSaveCore.PurchaseInAdd(oU8PurchaseIn, adoConn, p, theCommonParms, _busCode, _servceName, sJsonData);
                             listResults.Add(vouchResult);
-                            adoConn.CommitTrans();
-                            inTrans = false;
 
 
 
                         }
                     }
+                    adoConn.CommitTrans();
+                    inTrans = false;
                 }
                 apiResult.Msg = "";
                 apiResult.Data = listResults;

@@ -479,6 +479,8 @@ namespace BriroRen.Controllers
                     // The connection is opened inside the lock, so a handheld waiting for the lock
                     // does not hold an open database connection.
                     objConnection.Open("", "", "", -1);
+                    objConnection.BeginTrans();//开启事务,保证数据一致性
+                    inTransaction = true;
                     //加锁执行批量保存
                     //逐个单据执行保存;
                     foreach (MP_SaveVouchDatas<SaleOut> item in listVouchDatas)
@@ -551,19 +553,15 @@ namespace BriroRen.Controllers
                                 SaleOutItem.iHead.caddcode = ds2.Tables[0].Rows[0][2].ToString();
                             }
 
-                            // Here the transaction is opened per voucher, after the lookups and
-                            // inside the loop. Vouchers committed earlier in the batch stay saved
-                            // when a later one fails, unlike Add, where the whole batch shares one
-                            // transaction.
-                            objConnection.BeginTrans();//开启事务,保证数据一致性 
-                            inTransaction = true;
+                            // As in Add, the whole batch shares one transaction, so a voucher
+                            // that fails rolls back the vouchers saved before it.
                             MP_SaveVouchResult result = vouchSaveCore.SaleOutAdd(oUFAppU8Obj, objConnection, SaleOutItem, commonParms,
                                 controllerName, exeActionName, jsonParms);
                             results.Add(result);
-                            objConnection.CommitTrans();//提交事务
-                            inTransaction = false;
                         }
                     }
+                    objConnection.CommitTrans();//提交事务
+                    inTransaction = false;
                 }
                 apiResult.Msg = "";
                 apiResult.Data = results;
@@ -572,8 +570,8 @@ namespace BriroRen.Controllers
             }
             catch (Exception ex)
             {
-                // Only the voucher whose transaction is open is rolled back. A failure during the
-                // lookups or after the last commit has nothing to roll back.
+                // The whole batch is rolled back. A failure before BeginTrans or after the commit
+                // has nothing to roll back.
                 if (objConnection != null && inTransaction) objConnection.RollbackTrans();//异常时执行回滚
                 apiResult.Msg = "新增销售出库单失败:" + ex.Message;
                 conHelper.SaveTxtData(jsonParms, controllerName + "-" + flag_fail);

@@ -530,6 +530,8 @@ namespace BriroRen.Controllers
                 lock (BriroRen.Controllers.AS.SystemController.vouchSaveCore)
                 {
                     conn.Open();
+                    conn.BeginTrans();
+                    inTransaction = true;
 
 
                     foreach (var vouchData in listVouchDatas)
@@ -571,11 +573,8 @@ namespace BriroRen.Controllers
                                     vouchVer.iBody[i].cFree1 = "";
                                 }
                             }
-                            // Each slip gets its own transaction, begun only after its Inventory
-                            // lookups. Slips already committed in earlier passes stay committed if
-                            // a later slip fails.
-                            conn.BeginTrans();
-                            inTransaction = true;
+                            // All slips share one transaction, so a slip that fails rolls back
+                            // the slips saved before it.
                             MP_SaveVouchResult saveResult = vouchSaveCore.ShapeChangeAdd(u8Obj, conn, vouchVer, commonParms, Inum, Action, actionParms);
                             resultList.Add(saveResult);
                             ShapeChangDAL dal = new ShapeChangDAL();
@@ -593,7 +592,7 @@ namespace BriroRen.Controllers
                             DataTable ccrdGroup = DBhelper.ExecuteReturnDt(conn, rdusgroup);
                             var eecc = ccrdGroup.Rows[0]["ID"].ToString();
                             // The stock-out is approved before the stock-in. If either record is
-                            // missing, the whole slip's transaction is rolled back.
+                            // missing, the whole batch's transaction is rolled back.
                             if (cCCGroup != null && cCCGroup.Rows.Count > 0)
                             {
                                 int VouchID = Convert.ToInt32(cCCGroup.Rows[0]["ID"]);
@@ -617,10 +616,10 @@ namespace BriroRen.Controllers
                             //这就是生成的一个副本
                             test = JsonConvert.DeserializeObject<List<SourceData>>(ssWs);
 
-                            conn.CommitTrans();
-                            inTransaction = false;
                         }
                     }
+                    conn.CommitTrans();
+                    inTransaction = false;
                 }
                 result.Msg = "";
                 result.Data = resultList;
@@ -629,8 +628,8 @@ namespace BriroRen.Controllers
             }
             catch (Exception ex)
             {
-                // Only the slip whose transaction is open is rolled back. A failure before its
-                // BeginTrans, such as the Inventory lookup, has nothing to roll back.
+                // The whole batch is rolled back. A failure before BeginTrans, such as a failed
+                // Open, has nothing to roll back.
                 if (conn != null && inTransaction)
                 {
                     conn.RollbackTrans();

@@ -1236,6 +1236,8 @@ namespace BriroRen.Controllers
                 lock (SystemController.vouchSaveCore)
                 {
                     conn.Open();
+                    conn.BeginTrans();
+                    inTransaction = true;
                     foreach (MP_SaveVouchDatas<WhTrans> vouch in listVouchDatas)
                     {
                         if (vouch.Inum.Equals(inum))
@@ -1246,8 +1248,6 @@ namespace BriroRen.Controllers
                                 throw new Exception("传入数据错误,功能名称不能为空!");
                             }
                             transVouch.iHead.IsVerify = false;
-                            conn.BeginTrans();
-                            inTransaction = true;
                             MP_SaveVouchResult result = vouchSaveCore.TransVouchAdd(u8Obj, conn, transVouch, parms, inum, actionName, data);
                             resultList.Add(result);
                             var _transDAL = new TransDAL();
@@ -1270,11 +1270,11 @@ namespace BriroRen.Controllers
 
                             }
                             
-                            conn.CommitTrans();
-                            inTransaction = false;
 
                         }
                     }
+                    conn.CommitTrans();
+                    inTransaction = false;
                 }
                 apiResult.Msg = "";
                 apiResult.Data = resultList;
